@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Collections.Generic;
-using TorneNex.SymeLix.ProductData;
 
 namespace TorneNex.SymeLix
   {

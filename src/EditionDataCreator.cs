@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
-using TorneNex.San;
 
 namespace TorneNex.SymeLix
 {
@@ -72,6 +71,34 @@ namespace TorneNex.SymeLix
         
             ProtocolMajorAction(string.Format("- create directory '{0}'", aTargetDirectoryPath));
             CreateDirectory(aTargetDirectoryPath);
+        }
+
+
+        /* 
+         * Create empty target file. 
+         */
+        private void CreateFile(XElement theItem, string theTargetRootDirectoryPath)
+        {
+            FileInfo aTargetFileInfo 
+                = new FileInfo(string.Format("{0}\\{1}",
+                    theTargetRootDirectoryPath, 
+                    theItem.Attribute("TargetPath").Value));
+            String resultText = "done";
+
+            ProtocolMajorAction(string.Format("- create file '{0}'", aTargetFileInfo.FullName));
+            try
+            {
+                if (!aTargetFileInfo.Directory.Exists)
+                    CreateDirectory(aTargetFileInfo.Directory.FullName);
+                File.WriteAllText(aTargetFileInfo.FullName, string.Empty);
+            }
+            catch (Exception exception)
+            {
+                resultText = $"failed ({exception.Message})";
+                Controller.WorkerEventArguments.Cancel = true;
+            }
+
+            ProtocolNormalAction($"- create file '{aTargetFileInfo.FullName}': {resultText}");
         }
     
       

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using System.IO;
-using TorneNex.XhtmlHandling;
 
 namespace TorneNex.SymeLix
 {
