@@ -1,0 +1,23 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Thema der HTML4-Website: Topic[@DisplayTitle] mit der Buchseite (Section), deren Verweise auf "<UniformArtefactIdentifier>.html" zeigen. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns:wpf="http://schemas.microsoft.com/winfx/2006/xaml/presentation" exclude-result-prefixes="wpf">
+  <xsl:output method="html" encoding="utf-8" doctype-public="-//W3C//DTD HTML 4.01//EN" doctype-system="http://www.w3.org/TR/html4/strict.dtd" />
+
+  <xsl:template match="/Topic">
+    <html lang="de">
+      <head>
+        <title><xsl:value-of select="@DisplayTitle" /></title>
+      </head>
+      <body>
+        <xsl:apply-templates select="wpf:Section" />
+      </body>
+    </html>
+  </xsl:template>
+
+  <xsl:template match="wpf:Paragraph"><p><xsl:apply-templates /></p></xsl:template>
+  <xsl:template match="wpf:Paragraph[contains(@Tag, '.')]"><p><a href="{@Tag}"><xsl:apply-templates /></a></p></xsl:template>
+  <xsl:template match="wpf:Span[contains(@Tag, '.')]"><a href="{@Tag}"><xsl:apply-templates /></a></xsl:template>
+  <xsl:template match="wpf:List"><ul><xsl:apply-templates /></ul></xsl:template>
+  <xsl:template match="wpf:ListItem"><li><xsl:apply-templates /></li></xsl:template>
+  <xsl:template match="wpf:LineBreak"><br /></xsl:template>
+</xsl:stylesheet>
