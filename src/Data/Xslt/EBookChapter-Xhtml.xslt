@@ -1,7 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- Kapitelseite des eBooks: Chapter[@ChapterTitle] aus dem Dokumentenbaum mit seinen markierten Themen. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns="http://www.w3.org/1999/xhtml">
-  <xsl:output method="xml" encoding="utf-8" indent="yes" />
+  <xsl:output method="xml" encoding="utf-8" />
 
   <xsl:template match="/Chapter">
     <html xml:lang="de">

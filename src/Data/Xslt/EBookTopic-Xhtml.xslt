@@ -1,7 +1,7 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!-- Themenseite des eBooks: Topic[@DisplayTitle] mit der Buchseite (Section), deren Verweise auf "<UniformArtefactIdentifier>.html" zeigen. -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform" xmlns="http://www.w3.org/1999/xhtml" xmlns:wpf="http://schemas.microsoft.com/winfx/2006/xaml/presentation" exclude-result-prefixes="wpf">
-  <xsl:output method="xml" encoding="utf-8" indent="yes" />
+  <xsl:output method="xml" encoding="utf-8" />
 
   <xsl:template match="/Topic">
     <html xml:lang="de">
