@@ -20,4 +20,7 @@
   <xsl:template match="wpf:List"><ul><xsl:apply-templates /></ul></xsl:template>
   <xsl:template match="wpf:ListItem"><li><xsl:apply-templates /></li></xsl:template>
   <xsl:template match="wpf:LineBreak"><br /></xsl:template>
+  <xsl:template match="wpf:Table"><table><xsl:apply-templates select=".//wpf:TableRow" /></table></xsl:template>
+  <xsl:template match="wpf:TableRow"><tr><xsl:apply-templates /></tr></xsl:template>
+  <xsl:template match="wpf:TableCell"><td><xsl:apply-templates /></td></xsl:template>
 </xsl:stylesheet>
