@@ -31,17 +31,15 @@ namespace TorneNex.SymeLix
     public bool CreateXpsBook( XmlDocument theDocumentsTree, XmlNode theArtefactUidManagerTree, string theTargetDirectoryPath )
     {
       CreateXamlDirectory( theTargetDirectoryPath );
-      if( !CreateBook( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath ) ) return false;
 
-      return CreateProduct( "Create XPS Book", () => SaveAsXpsFile( theTargetDirectoryPath + ".xps" ) );
+      return CreateProduct( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath, "Create XPS Book", () => SaveAsXpsFile( theTargetDirectoryPath + ".xps" ) );
     }
 
     public bool CreateHtml4WebsitePages( XmlDocument theDocumentsTree, XmlNode theArtefactUidManagerTree, string theTargetDirectoryPath )
     {
       CreateXhtmlDirectory( theTargetDirectoryPath );
-      if( !CreateBook( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath ) ) return false;
 
-      return CreateProduct( "Create HTML4 Website Pages", () =>
+      return CreateProduct( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath, "Create HTML4 Website Pages", () =>
       {
         foreach( XElement aTopicData in GetTopicsData() )
           ProtocolPage( Html4WebsiteDocumentTransformer.GetHtml4WebsiteTopicFile( aTopicData, GetTopicFilePath( theTargetDirectoryPath, aTopicData ) ) );
@@ -51,9 +49,8 @@ namespace TorneNex.SymeLix
     public bool CreateHtml5WebsitePages( XmlDocument theDocumentsTree, XmlNode theArtefactUidManagerTree, string theTargetDirectoryPath )
     {
       CreateXhtmlDirectory( theTargetDirectoryPath );
-      if( !CreateBook( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath ) ) return false;
 
-      return CreateProduct( "Create HTML5 Website Pages", () =>
+      return CreateProduct( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath, "Create HTML5 Website Pages", () =>
       {
         ProtocolPage( Html5WebsiteDocumentTransformer.GetHtml5WebsiteIndexFile( myDocumentsTree, theTargetDirectoryPath + @"\index.html" ) );
         ProtocolPage( Html5WebsiteDocumentTransformer.GetHtml5WebsiteControlPanelDocumentsTextFile( myDocumentsTree, theTargetDirectoryPath + @"\ControlPanel.html" ) );
@@ -69,9 +66,8 @@ namespace TorneNex.SymeLix
     public bool CreateEBookPages( XmlDocument theDocumentsTree, XmlNode theArtefactUidManagerTree, string theTargetDirectoryPath )
     {
       CreateXhtmlDirectory( theTargetDirectoryPath );
-      if( !CreateBook( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath ) ) return false;
 
-      return CreateProduct( "Create EBook Pages", () =>
+      return CreateProduct( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath, "Create EBook Pages", () =>
       {
         IList<XElement> aChapters = myDocumentsTree.Elements( "Chapter" ).ToList();
         for( int aChapterCounter = 0; aChapterCounter < aChapters.Count; aChapterCounter++ )
@@ -163,8 +159,13 @@ namespace TorneNex.SymeLix
 
     #region Products
 
-    private bool CreateProduct( string theTaskTitle, Action theCreateProduct )
+    /// <summary>
+    /// The book first, then the product from it.
+    /// </summary>
+    private bool CreateProduct( XmlDocument theDocumentsTree, XmlNode theArtefactUidManagerTree, string theTargetDirectoryPath, string theTaskTitle, Action theCreateProduct )
     {
+      if( !CreateBook( theDocumentsTree, theArtefactUidManagerTree, theTargetDirectoryPath ) ) return false;
+
       ProtocolTaskStart( theTaskTitle );
 
       try
