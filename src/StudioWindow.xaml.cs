@@ -61,6 +61,8 @@ namespace TorneNex.SymeLix
 
         private void myBrowser_PresentationLinkClicked(object sender, RoutedPropertyChangedEventArgs<string> theEventArguments)
         {
+            // The slides link each other as "/Presentation/<slide>": the slide of the study record the presentation was opened with.
+            myBrowser.Navigate(string.Format("StudyPresentation::{0}##{1}", myPresentationStudyTitle, theEventArguments.NewValue.Substring("/Presentation/".Length)), myPresentationRecord);
         }
 
         #endregion
