@@ -76,7 +76,7 @@
       </xsl:otherwise>
     </xsl:choose>
     <xsl:if test="$theSlide != 'Material'">
-      <Span> | </Span>
+      <Span xml:space="preserve"> | </Span>
     </xsl:if>
   </xsl:template>
 

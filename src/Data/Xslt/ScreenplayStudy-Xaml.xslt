@@ -107,7 +107,7 @@
         <xsl:attribute name="Foreground">Gray</xsl:attribute>
       </xsl:if>
       <xsl:if test="@Prefix">
-        <Span><xsl:value-of select="concat(@Prefix, ' ')" /></Span>
+        <Span xml:space="preserve"><xsl:value-of select="concat(@Prefix, ' ')" /></Span>
       </xsl:if>
       <xsl:choose>
         <xsl:when test="@Reference">
@@ -129,13 +129,13 @@
         </xsl:otherwise>
       </xsl:choose>
       <xsl:if test="@Postfix">
-        <Span><xsl:value-of select="concat(' ', normalize-space(@Postfix))" /></Span>
+        <Span xml:space="preserve"><xsl:value-of select="concat(' ', normalize-space(@Postfix))" /></Span>
       </xsl:if>
       <xsl:if test="@Number">
-        <Span><xsl:value-of select="concat(' (', @Number, ')')" /></Span>
+        <Span xml:space="preserve"><xsl:value-of select="concat(' (', @Number, ')')" /></Span>
       </xsl:if>
       <xsl:if test="@mSTaRT">
-        <Span><xsl:value-of select="concat(' [mSTaRT: ', @mSTaRT, ']')" /></Span>
+        <Span xml:space="preserve"><xsl:value-of select="concat(' [mSTaRT: ', @mSTaRT, ']')" /></Span>
       </xsl:if>
     </Paragraph>
   </xsl:template>
@@ -154,7 +154,7 @@
 
   <xsl:template match="Announcement">
     <Paragraph Style="{{StaticResource Text}}">
-      <Span FontWeight="Bold"><xsl:value-of select="concat(@Title, ': ')" /></Span>
+      <Span FontWeight="Bold" xml:space="preserve"><xsl:value-of select="concat(@Title, ': ')" /></Span>
       <Span><xsl:value-of select="Message" /></Span>
     </Paragraph>
   </xsl:template>
@@ -166,7 +166,7 @@
 
   <xsl:template match="Scene/Location">
     <Paragraph Style="{{StaticResource HeadLine3}}">
-      <Span>Notfallort: </Span>
+      <Span xml:space="preserve">Notfallort: </Span>
       <xsl:call-template name="Link">
         <xsl:with-param name="theUniformDocumentIdentifier" select="concat('Location::', @Title)" />
         <xsl:with-param name="theText" select="@Title" />
@@ -218,7 +218,7 @@
   <!-- Anmerkungen, Glossar und Abkürzungen: Titel und Text. -->
   <xsl:template match="Remark | Entry | Abbreviation">
     <Paragraph Style="{{StaticResource Text}}" Margin="24,0,0,0">
-      <Span FontWeight="Bold"><xsl:value-of select="concat(@Title, ': ')" /></Span>
+      <Span FontWeight="Bold" xml:space="preserve"><xsl:value-of select="concat(@Title, ': ')" /></Span>
       <Span><xsl:value-of select="normalize-space(Text)" /></Span>
     </Paragraph>
   </xsl:template>
