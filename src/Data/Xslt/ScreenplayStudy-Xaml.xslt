@@ -73,7 +73,7 @@
       <xsl:when test="self::Keywords">Schlüsselwörter</xsl:when>
       <xsl:when test="self::GarralioMan">Verletzungen und Erkrankungen</xsl:when>
       <xsl:when test="self::Person">Person</xsl:when>
-      <xsl:when test="self::Acting">Darstellung</xsl:when>
+      <xsl:when test="self::Acting">Darstellung und Rolle</xsl:when>
       <xsl:when test="self::Diagnostic">Befund</xsl:when>
       <xsl:when test="self::Results">Vitalfunktionen</xsl:when>
       <xsl:when test="self::Findings">Befunde</xsl:when>
