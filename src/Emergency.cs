@@ -1334,9 +1334,7 @@ namespace TorneNex.SymeLix
                                   "")));
                 return;
             }
-            // The intoxication value is looked up in the infection ID list, so only values that
-            // list accepts pass.
-            if (EmergencyEnumerationListProvider.Instance.IsInfectionId(theEmergency.Element("Befund").Element("Erkrankungen").Attribute("Vergiftung").Value) == false)
+            if (EmergencyEnumerationListProvider.Instance.IsIntoxicationId(theEmergency.Element("Befund").Element("Erkrankungen").Attribute("Vergiftung").Value) == false)
             {
                 theErrors.Add(new XElement("Error",
                     String.Format("{0}{1}",
