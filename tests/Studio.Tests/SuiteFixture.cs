@@ -6,7 +6,7 @@ namespace TorneNex.SymeLix.Tests
 {
     /// <summary>
     /// Lays out a suite as the program finds it on Windows: Suite\Applications\Studio holds the
-    /// shipped Configuration.xml and Data (from the test output) plus the test data, beside
+    /// shipped Configuration.xml, Data and Archive (from the test output) plus the test data, beside
     /// Suite\Sf-Images and Suite\Sf-Pictures. The providers are singletons that read the current
     /// directory once, so it is set before any test runs and all tests share one collection.
     /// </summary>
@@ -28,6 +28,7 @@ namespace TorneNex.SymeLix.Tests
 
             File.Copy(Path.Combine(aOutputDirectoryPath, "Configuration.xml"), Path.Combine(ApplicationDirectoryPath, "Configuration.xml"));
             CopyDirectory(Path.Combine(aOutputDirectoryPath, "Data"), Path.Combine(ApplicationDirectoryPath, "Data"));
+            CopyDirectory(Path.Combine(aOutputDirectoryPath, "Archive"), Path.Combine(ApplicationDirectoryPath, "Archive"));
             if (Directory.Exists(Path.Combine(aOutputDirectoryPath, "TestData")))
                 CopyDirectory(Path.Combine(aOutputDirectoryPath, "TestData"), SuiteDirectoryPath);
 
