@@ -12,8 +12,14 @@ namespace TorneNex.SymeLix
     {
         #region information manager (J9): list, table and view titles
 
+        /// <summary>
+        /// The tab's content is loaded again each time the tab is selected; the lists are filled once,
+        /// so a chosen category and its title items stay.
+        /// </summary>
         private void myInformationGrid_Loaded(object sender, RoutedEventArgs theEventArguments)
         {
+            if (myXmlArtefactCategoryComboBox.ItemsSource != null) return;
+
             SetInformationTitles();
             myXmlArtefactCategoryComboBox.ItemsSource = XmlArtefactListProvider.CategoryTitleItems;
         }

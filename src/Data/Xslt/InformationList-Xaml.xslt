@@ -59,6 +59,7 @@
       <xsl:when test="Name"><xsl:value-of select="Name" /></xsl:when>
       <xsl:when test="LastName"><xsl:value-of select="concat(LastName, '-', FirstName)" /></xsl:when>
       <xsl:when test="Title"><xsl:value-of select="Title" /></xsl:when>
+      <xsl:when test="DisplayTitle"><xsl:value-of select="DisplayTitle" /></xsl:when>
       <xsl:when test="File/Name"><xsl:value-of select="File/Name" /></xsl:when>
       <xsl:otherwise><xsl:value-of select="local-name()" /></xsl:otherwise>
     </xsl:choose>
