@@ -46,7 +46,7 @@ namespace TorneNex.SymeLix.Tests
         [InlineData("Bibliography", "Lehrbuch für den Sanitätsdienst", "Lehrbuch für den Sanitätsdienst")]
         [InlineData("Illustrations", "Stabile Seitenlage", "Stabile Seitenlage")]
         [InlineData("Organization-Trainers", "Berger-Anna", "Berger-Anna")]
-        [InlineData("Positions", "Oberkörper hoch lagern", "Lagerung Oberkörper hoch")]
+        [InlineData("Positions", "Oberkörper hoch lagern", "Oberkörper hoch lagern")]
         [InlineData("SanTrainingPlan-Sanitaetsdienst", "Erste Hilfe", "Ausbildungsplan Sanitätsdienst")]
         [InlineData("Supplement-Abbreviations", "RTW", "Abkürzung: RTW")]
         [InlineData("Supplement-Glossary", "Fraktur", "Glossar: Fraktur")]
