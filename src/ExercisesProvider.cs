@@ -160,9 +160,9 @@ namespace TorneNex.SymeLix
 			try
 			{
 				LoadApplicationData();
-				if (WithArchiveData == true	&& Directory.Exists("Data-Archive"))		AddArchiveData();
-				if (WithPoolData    == true	&& Directory.Exists("Data-Pool"))				AddPoolData();
-				if (WithUserData    == true	&& Directory.Exists("Data-User"))				AddUserData();
+				if (WithArchiveData == true	&& Directory.Exists("Data-Archive\\Übungen"))		AddArchiveData();
+				if (WithPoolData    == true	&& Directory.Exists("Data-Pool\\Übungen"))				AddPoolData();
+				if (WithUserData    == true	&& Directory.Exists("Data-User\\Übungen"))				AddUserData();
 			}
 			catch (Exception exc)
 			{

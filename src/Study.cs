@@ -504,8 +504,8 @@ namespace TorneNex.SymeLix
         {
             // Location is checked only when the study title is known, because whether a location
             // is available depends on the study; an unknown study is reported by
-            // CheckSequenceStudy instead.
-            if (IsStudyTitleApplicable(theSequence.Element("StoryBook").Value) &&
+            // CheckSequenceStudy instead. Exercise sequences have no Location of their own.
+            if (theSequence.Element("Location") != null && IsStudyTitleApplicable(theSequence.Element("StoryBook").Value) &&
                     !IsLocationTitleApplicable(theSequence.Element("Location").Value, theSequence.Element("StoryBook").Value))
             {
                 // A location that exists in general but not for this study gets a different

@@ -192,13 +192,13 @@ namespace TorneNex.SymeLix
         LoadApplicationData();
 
         // optionally load archive trainings data
-        if (WithArchiveData && Directory.Exists("Data-Archive")) AddArchiveData();
+        if (WithArchiveData && Directory.Exists(@"Data-Archive\Trainings")) AddArchiveData();
 
         // optionally load pool trainings data
-        if (WithPoolData && Directory.Exists("Data-Pool")) AddPoolData();
+        if (WithPoolData && Directory.Exists(@"Data-Pool\Trainings")) AddPoolData();
 
         // optionally load user trainings data
-        if (WithUserData && Directory.Exists("Data-User")) AddUserData();
+        if (WithUserData && Directory.Exists(@"Data-User\Trainings")) AddUserData();
       }
       catch (Exception ex)
       {

@@ -1,0 +1,193 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Xml.Linq;
+using Xunit;
+
+namespace TorneNex.SymeLix.Tests
+{
+    /// <summary>
+    /// J4 and J5: the trainings and exercises of the shipped Data-Pool and Archive, their lists,
+    /// sequence checks, tables of content and remarks, as the StudioWindow reads them.
+    /// </summary>
+    [Collection("Suite")]
+    public class TrainingsTests
+    {
+        private const string TrainingFilePath = @"Data-Pool\Trainings\Grundlagen-Sanitaetsdienst\Fallsammlung--Grundlagen-Sanitaetsdienst.xml";
+        private const string ExerciseFilePath = @"Data-Pool\Übungen\Sportfest\Fallsammlung--Sportfest.xml";
+
+        private readonly SuiteFixture myFixture;
+
+        [DllImport("libc")]
+        private static extern int symlink(string theTargetPath, string theLinkPath);
+
+        [DllImport("libc")]
+        private static extern int rmdir(string thePath);
+
+        public TrainingsTests(SuiteFixture theFixture)
+        {
+            myFixture = theFixture;
+            // Data-Pool and Archive ship beside Data in the application folder.
+            foreach (string aName in new[] { "Data-Pool", "Archive" })
+                if (!Directory.Exists(theFixture.ApplicationPath(aName)))
+                    SuiteFixture.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, aName), theFixture.ApplicationPath(aName));
+            // The providers name these folders relative to the current directory, with backslashes:
+            // Mono reads such a path as one name, so each gets a link of that name, as on Windows.
+            foreach (string aPath in new[] { @"Data-Pool\Trainings", @"Data-Pool\Übungen", @"Archive\Übungen" })
+                if (!Directory.Exists(aPath))
+                    symlink(theFixture.ApplicationPath(aPath), aPath);
+            // As the window does: the catalogues first, then the providers add their case studies.
+            MedicalRecordProvider.Instance.LoadData();
+            TrainingsProvider.Instance.ReloadData();
+            ExercisesProvider.Instance.ReloadData();
+        }
+
+        [Fact]
+        public void PoolTrainingAndExerciseAreListedWithTheirCaseStudiesAndSequences()
+        {
+            XElement aTrainingItem = TrainingsListProvider.TitleItems.Single(aItem => aItem.Element("Title").Value == "Grundlagen Sanitätsdienst");
+            Assert.Equal("Plum", aTrainingItem.Element("ForegroundColor").Value);
+            Assert.Equal("Visible", aTrainingItem.Element("InformationFileVisibility").Value);
+            Assert.Null(aTrainingItem.Element("Error"));
+            Assert.Empty(TrainingsListProvider.UserTitleItems);
+            Assert.Equal("Pool", MedicalRecordProvider.Instance.GetStudy("Sturz von der Leiter").Attribute("Origin").Value);
+
+            XElement aSequenceItem = new TrainingSequenceListProvider(new Training(aTrainingItem.Element("DataFilePath").Value)).TitleItems.Single();
+            Assert.Equal("Study", aSequenceItem.Attribute("Type").Value);
+            Assert.Equal("Sturz von der Leiter / allgemein", aSequenceItem.Element("DisplayTitle").Value);
+
+            XElement anExerciseItem = ExercisesListProvider.TitleItems.Single(aItem => aItem.Element("Title").Value == "Sportfest");
+            Assert.Equal("Plum", anExerciseItem.Element("ForegroundColor").Value);
+            Assert.Null(anExerciseItem.Element("Error"));
+            Assert.Equal("Pool", MedicalRecordProvider.Instance.GetStudy("Kreislaufkollaps beim Sportfest").Attribute("Origin").Value);
+
+            XElement anActorItem = new ExerciseSequenceListProvider(new Exercise(anExerciseItem.Element("DataFilePath").Value)).TitleItems.Single();
+            Assert.Equal("Actor", anActorItem.Attribute("Type").Value);
+        }
+
+        [Fact]
+        public void FaultyFilesAreListedAsErrorsAndMissingFoldersAreSkipped()
+        {
+            string aDirectoryPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(aDirectoryPath);
+            // The training sequence lacks its Location, the exercise sequence has the wrong Type.
+            File.WriteAllText(Path.Combine(aDirectoryPath, "Fallsammlung--Training.xml"), "<Training><Title>T</Title><Sequences><Sequence Type=\"Study\"><StoryBook>Sturz von der Leiter</StoryBook></Sequence></Sequences></Training>");
+            File.WriteAllText(Path.Combine(aDirectoryPath, "Fallsammlung--Uebung.xml"), "<Exercise><Title>U</Title><Sequences><Sequence Type=\"Study\"><StoryBook>Sturz von der Leiter</StoryBook></Sequence></Sequences></Exercise>");
+            // A user folder holding only case studies, as the study editor leaves it.
+            bool aUserFolderExists = Directory.Exists(myFixture.ApplicationPath("Data-User"));
+            Directory.CreateDirectory(myFixture.ApplicationPath(@"Data-User\Fallbeispiele"));
+            try
+            {
+                TrainingsProvider.Instance.ReloadData();
+                ExercisesProvider.Instance.ReloadData();
+                TrainingsProvider.Instance.LoadTrainingFileData(Path.Combine(aDirectoryPath, "Fallsammlung--Training.xml"));
+                ExercisesProvider.Instance.LoadExerciseFileData(Path.Combine(aDirectoryPath, "Fallsammlung--Uebung.xml"));
+
+                foreach (XElement aItem in new[] { TrainingsListProvider.TitleItems.Single(aItem => aItem.Element("DataFileName").Value == "Fallsammlung--Training.xml"),
+                                                   ExercisesListProvider.TitleItems.Single(aItem => aItem.Element("DataFileName").Value == "Fallsammlung--Uebung.xml") })
+                {
+                    Assert.NotNull(aItem.Element("Error"));
+                    Assert.Equal("Silver", aItem.Element("ForegroundColor").Value);
+                    Assert.Equal("Strikethrough", aItem.Element("TextDecorations").Value);
+                    Assert.Null(aItem.Element("Origin"));
+                    Assert.StartsWith("Datei '", aItem.Element("ToolTip").Value);
+                }
+            }
+            finally
+            {
+                if (!aUserFolderExists) Directory.Delete(myFixture.ApplicationPath("Data-User"), true);
+                Directory.Delete(aDirectoryPath, true);
+                TrainingsProvider.Instance.ReloadData();
+                ExercisesProvider.Instance.ReloadData();
+            }
+        }
+
+        [Fact]
+        public void SequenceChecksReportAWrongStudyAndAWrongLaterality()
+        {
+            Training aTraining = new Training(myFixture.ApplicationPath(TrainingFilePath));
+            XElement aWrongStudy = Training.CreateScene("Unbekanntes Fallbeispiel", "allgemein", null, null);
+            XElement aWrongLaterality = Training.CreateScene("Sturz von der Leiter", "allgemein", "mitte", null);
+            Assert.True(Study.IsSequenceApplicable(aTraining.GetSequence(0)));
+            Assert.False(Study.IsSequenceApplicable(aWrongStudy));
+            Assert.False(Study.IsSequenceApplicable(aWrongLaterality));
+
+            Study.CheckSequence(aWrongStudy);
+            Study.CheckSequence(aWrongLaterality);
+            Assert.Equal("Error", aWrongStudy.Attribute("Status").Value);
+            Assert.Contains("Unbekanntes Fallbeispiel", aWrongStudy.Element("Errors").Element("Error").Value);
+            Assert.Contains("'mitte'", aWrongLaterality.Element("Errors").Elements("Error").Single().Value);
+
+            aTraining.AddSequence(aWrongLaterality);
+            XElement anErrorItem = new TrainingSequenceListProvider(aTraining).TitleItems.Last();
+            Assert.Equal("Error", anErrorItem.Attribute("Type").Value);
+            Assert.Equal("Silver", anErrorItem.Element("ForegroundColor").Value);
+            Assert.StartsWith("Szene ist fehlerhaft", anErrorItem.Element("ToolTip").Value);
+
+            // An exercise actor has no Location of its own: its faults are reported all the same.
+            Exercise anExercise = new Exercise(myFixture.ApplicationPath(ExerciseFilePath));
+            anExercise.AddSequence(Exercise.CreateActor("Kreislaufkollaps beim Sportfest", null, "mitte", null));
+            Assert.Contains("'mitte'", anExercise.CreateActorSequenceDescription(1).Elements("Section").Single(aSection => aSection.Attribute("Title").Value == "Fehlerreport").Value);
+            Assert.Equal("Error", new ExerciseSequenceListProvider(anExercise).TitleItems.Last().Attribute("Type").Value);
+        }
+
+        [Fact]
+        public void TableOfContentKeepsSequenceNumbersAndRemarksFillTheirSection()
+        {
+            Training aTraining = new Training(myFixture.ApplicationPath(TrainingFilePath));
+            XElement anUnknown = Training.CreateScene("Unbekanntes Fallbeispiel", "allgemein", null, null);
+            aTraining.Sequences = new[] { anUnknown, aTraining.GetSequence(0) };
+            Assert.Equal("Sequenz 2: Sturz von der Leiter / allgemein", aTraining.GetTableOfContent("Scripts").Elements("TableOfContentEntry").Single().Value);
+            Assert.Throws<ArgumentOutOfRangeException>(() => aTraining.GetTableOfContent("Script"));
+            Assert.EndsWith("Hinweise.xhtml", aTraining.GetRemarksInformation().Element("InformationFilePath").Value);
+
+            Exercise anExercise = new Exercise(myFixture.ApplicationPath(ExerciseFilePath));
+            Assert.Equal("Mime 1: Kreislaufkollaps beim Sportfest", anExercise.GetTableOfContent("Script").Elements("TableOfContentEntry").Single().Value);
+
+            // Without applicable sequences the documents hold no case studies, only title, contents
+            // and remarks: scripts take the remarks in, exercise data pages drop their place.
+            string aQualificationTitle = QualificationProvider.Instance.GetQualificationTitle("San");
+            aTraining.Sequences = new[] { anUnknown };
+            XElement aTrainingScripts = MedicalTrainingRecordXamlEngine.GetTrainingScriptsXamlXElement(aTraining, aQualificationTitle);
+            Assert.DoesNotContain(aTrainingScripts.Descendants(XamlEngine.WpfNamespace + "Section"), aSection => aSection.Attribute("Name") != null);
+            Assert.Contains("Dauer: etwa 45 Minuten", aTrainingScripts.Value);
+
+            anExercise.Sequences = new[] { anUnknown };
+            Assert.Contains("vom Spielfeldrand gerufen", MedicalExerciseRecordXamlEngine.GetExerciseScriptsXamlXElement(anExercise, aQualificationTitle).Value);
+            XElement anExerciseDataPages = MedicalExerciseRecordXamlEngine.GetExerciseDataPagesXamlXElement(anExercise);
+            Assert.DoesNotContain(anExerciseDataPages.Descendants(XamlEngine.WpfNamespace + "Section"), aSection => aSection.Attribute("Name") != null);
+            Assert.DoesNotContain("Hinweise", anExerciseDataPages.Value);
+        }
+
+        [Fact]
+        public void ArchivePoolAndUsedItems()
+        {
+            Assert.Equal(new[] { "Fallbeispiel--Sturz-von-der-Leiter.xml", "Fallsammlung--Grundlagen-Sanitaetsdienst.xml" },
+                         new TrainingsArchiveListProvider().PoolItems.Single(aItem => aItem.Attribute("Name").Value == "Grundlagen-Sanitaetsdienst").Elements("File").Select(aFile => aFile.Attribute("Name").Value));
+            Assert.Empty(new TrainingsArchiveListProvider().UsedItems);
+            Assert.Single(new ExercisesArchiveListProvider().PoolItems, aItem => aItem.Attribute("Name").Value == "Sportfest");
+            Assert.Empty(new ExercisesArchiveListProvider().UsedItems);
+
+            // A training is used once it is in the user's trainings, an exercise once it is in the
+            // data archive; the trainings pool keeps listing it, the exercises pool does not.
+            // Both are looked up relative to the current directory (one name under Mono, as above).
+            Directory.CreateDirectory(@"Data-User\Trainings\Grundlagen-Sanitaetsdienst");
+            Directory.CreateDirectory(@"Data-Archive\Übungen\Sportfest");
+            try
+            {
+                TrainingsArchiveListProvider aTrainingsArchive = new TrainingsArchiveListProvider();
+                Assert.Equal("Grundlagen-Sanitaetsdienst", aTrainingsArchive.UsedItems.Single().Attribute("Name").Value);
+                Assert.Single(aTrainingsArchive.PoolItems);
+                ExercisesArchiveListProvider anExercisesArchive = new ExercisesArchiveListProvider();
+                Assert.Equal("Sportfest", anExercisesArchive.UsedItems.Single().Attribute("Name").Value);
+                Assert.Empty(anExercisesArchive.PoolItems);
+            }
+            finally
+            {
+                rmdir(@"Data-User\Trainings\Grundlagen-Sanitaetsdienst");
+                rmdir(@"Data-Archive\Übungen\Sportfest");
+            }
+        }
+    }
+}
