@@ -15,7 +15,7 @@ namespace TorneNex.SymeLix.Tests
     public class TrainingsTests
     {
         private const string TrainingFilePath = @"Data-Pool\Trainings\Grundlagen-Sanitaetsdienst\Fallsammlung--Grundlagen-Sanitaetsdienst.xml";
-        private const string ExerciseFilePath = @"Data-Pool\Übungen\Sportfest\Fallsammlung--Sportfest.xml";
+        private const string ExerciseFilePath = @"Data-Pool\Übungen\Radtour\Fallsammlung--Radtour.xml";
 
         private readonly SuiteFixture myFixture;
 
@@ -57,10 +57,10 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal("Study", aSequenceItem.Attribute("Type").Value);
             Assert.Equal("Sturz von der Leiter / allgemein", aSequenceItem.Element("DisplayTitle").Value);
 
-            XElement anExerciseItem = ExercisesListProvider.TitleItems.Single(aItem => aItem.Element("Title").Value == "Sportfest");
+            XElement anExerciseItem = ExercisesListProvider.TitleItems.Single(aItem => aItem.Element("Title").Value == "Radtour");
             Assert.Equal("Plum", anExerciseItem.Element("ForegroundColor").Value);
             Assert.Null(anExerciseItem.Element("Error"));
-            Assert.Equal("Pool", MedicalRecordProvider.Instance.GetStudy("Kreislaufkollaps beim Sportfest").Attribute("Origin").Value);
+            Assert.Equal("Pool", MedicalRecordProvider.Instance.GetStudy("Sturz bei der Radtour").Attribute("Origin").Value);
 
             XElement anActorItem = new ExerciseSequenceListProvider(new Exercise(anExerciseItem.Element("DataFilePath").Value)).TitleItems.Single();
             Assert.Equal("Actor", anActorItem.Attribute("Type").Value);
@@ -127,7 +127,7 @@ namespace TorneNex.SymeLix.Tests
 
             // An exercise actor has no Location of its own: its faults are reported all the same.
             Exercise anExercise = new Exercise(myFixture.ApplicationPath(ExerciseFilePath));
-            anExercise.AddSequence(Exercise.CreateActor("Kreislaufkollaps beim Sportfest", null, "mitte", null));
+            anExercise.AddSequence(Exercise.CreateActor("Sturz bei der Radtour", null, "mitte", null));
             Assert.Contains("'mitte'", anExercise.CreateActorSequenceDescription(1).Elements("Section").Single(aSection => aSection.Attribute("Title").Value == "Fehlerreport").Value);
             Assert.Equal("Error", new ExerciseSequenceListProvider(anExercise).TitleItems.Last().Attribute("Type").Value);
         }
@@ -143,7 +143,7 @@ namespace TorneNex.SymeLix.Tests
             Assert.EndsWith("Hinweise.xhtml", aTraining.GetRemarksInformation().Element("InformationFilePath").Value);
 
             Exercise anExercise = new Exercise(myFixture.ApplicationPath(ExerciseFilePath));
-            Assert.Equal("Mime 1: Kreislaufkollaps beim Sportfest", anExercise.GetTableOfContent("Script").Elements("TableOfContentEntry").Single().Value);
+            Assert.Equal("Mime 1: Sturz bei der Radtour", anExercise.GetTableOfContent("Script").Elements("TableOfContentEntry").Single().Value);
 
             // Without applicable sequences the documents hold no case studies, only title, contents
             // and remarks: scripts take the remarks in, exercise data pages drop their place.
@@ -154,7 +154,7 @@ namespace TorneNex.SymeLix.Tests
             Assert.Contains("Dauer: etwa 45 Minuten", aTrainingScripts.Value);
 
             anExercise.Sequences = new[] { anUnknown };
-            Assert.Contains("vom Spielfeldrand gerufen", MedicalExerciseRecordXamlEngine.GetExerciseScriptsXamlXElement(anExercise, aQualificationTitle).Value);
+            Assert.Contains("von der Begleitung gerufen", MedicalExerciseRecordXamlEngine.GetExerciseScriptsXamlXElement(anExercise, aQualificationTitle).Value);
             XElement anExerciseDataPages = MedicalExerciseRecordXamlEngine.GetExerciseDataPagesXamlXElement(anExercise);
             Assert.DoesNotContain(anExerciseDataPages.Descendants(XamlEngine.WpfNamespace + "Section"), aSection => aSection.Attribute("Name") != null);
             Assert.DoesNotContain("Hinweise", anExerciseDataPages.Value);
@@ -166,27 +166,27 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal(new[] { "Fallbeispiel--Sturz-von-der-Leiter.xml", "Fallsammlung--Grundlagen-Sanitaetsdienst.xml" },
                          new TrainingsArchiveListProvider().PoolItems.Single(aItem => aItem.Attribute("Name").Value == "Grundlagen-Sanitaetsdienst").Elements("File").Select(aFile => aFile.Attribute("Name").Value));
             Assert.Empty(new TrainingsArchiveListProvider().UsedItems);
-            Assert.Single(new ExercisesArchiveListProvider().PoolItems, aItem => aItem.Attribute("Name").Value == "Sportfest");
+            Assert.Single(new ExercisesArchiveListProvider().PoolItems, aItem => aItem.Attribute("Name").Value == "Radtour");
             Assert.Empty(new ExercisesArchiveListProvider().UsedItems);
 
             // A training is used once it is in the user's trainings, an exercise once it is in the
             // data archive; the trainings pool keeps listing it, the exercises pool does not.
             // Both are looked up relative to the current directory (one name under Mono, as above).
             Directory.CreateDirectory(@"Data-User\Trainings\Grundlagen-Sanitaetsdienst");
-            Directory.CreateDirectory(@"Data-Archive\Übungen\Sportfest");
+            Directory.CreateDirectory(@"Data-Archive\Übungen\Radtour");
             try
             {
                 TrainingsArchiveListProvider aTrainingsArchive = new TrainingsArchiveListProvider();
                 Assert.Equal("Grundlagen-Sanitaetsdienst", aTrainingsArchive.UsedItems.Single().Attribute("Name").Value);
                 Assert.Single(aTrainingsArchive.PoolItems);
                 ExercisesArchiveListProvider anExercisesArchive = new ExercisesArchiveListProvider();
-                Assert.Equal("Sportfest", anExercisesArchive.UsedItems.Single().Attribute("Name").Value);
+                Assert.Equal("Radtour", anExercisesArchive.UsedItems.Single().Attribute("Name").Value);
                 Assert.Empty(anExercisesArchive.PoolItems);
             }
             finally
             {
                 rmdir(@"Data-User\Trainings\Grundlagen-Sanitaetsdienst");
-                rmdir(@"Data-Archive\Übungen\Sportfest");
+                rmdir(@"Data-Archive\Übungen\Radtour");
             }
         }
     }
