@@ -1,22 +1,20 @@
 <?xml version="1.0" encoding="utf-8"?>
-<!-- Training (Drehbücher, Datenblätter) als FlowDocument: Titel, Qualifikation, Inhalt, der Platz der Hinweise (Section TrainingRemarks), je Sequenz ein Abschnitt und die Übersicht. -->
+<!-- Training (Drehbücher, Datenblätter) als FlowDocument: Titel, Qualifikation, Inhalt, der Platz der Hinweise (Section TrainingRemarks), die Sequenzen wie ein Fallbeispiel (ScreenplayStudy-Xaml.xslt) und die Übersicht. -->
 <xsl:stylesheet version="1.0"
                 xmlns:xsl="http://www.w3.org/1999/XSL/Transform"
                 xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation"
-                xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml"
-                xmlns:w="http://schemas.microsoft.com/winfx/2006/xaml/presentation"
-                exclude-result-prefixes="w">
+                xmlns:x="http://schemas.microsoft.com/winfx/2006/xaml">
 
-  <xsl:include href="Styles-Xaml.xslt" />
+  <xsl:import href="ScreenplayStudy-Xaml.xslt" />
 
   <xsl:output method="xml" omit-xml-declaration="yes" indent="no" />
 
-  <xsl:template match="/Training">
+  <xsl:template match="/">
     <FlowDocument FontFamily="Verdana" FontSize="14" PagePadding="48">
       <xsl:call-template name="Styles" />
-      <xsl:apply-templates select="TrainingSpecification" />
-      <xsl:apply-templates select="MedicalRecords/MedicalRecord" />
-      <xsl:apply-templates select="TrainingSummary" />
+      <xsl:apply-templates select="Training/TrainingSpecification" />
+      <xsl:apply-templates select="Training/MedicalRecords/MedicalRecord" />
+      <xsl:apply-templates select="Training/TrainingSummary" />
     </FlowDocument>
   </xsl:template>
 
@@ -33,11 +31,11 @@
       <xsl:call-template name="HeadLine2">
         <xsl:with-param name="theTitle" select="'Inhalt'" />
       </xsl:call-template>
-      <List MarkerStyle="None">
-        <xsl:for-each select="TableOfContent/TableOfContentEntry">
-          <ListItem><Paragraph Style="{{StaticResource Text}}"><xsl:value-of select="." /></Paragraph></ListItem>
-        </xsl:for-each>
-      </List>
+      <xsl:for-each select="TableOfContent/TableOfContentEntry">
+        <xsl:call-template name="Text">
+          <xsl:with-param name="theText" select="." />
+        </xsl:call-template>
+      </xsl:for-each>
     </Section>
     <!-- Die Hinweise (InformationFileName) ersetzen den leeren Abschnitt TrainingRemarks. -->
     <xsl:if test="TrainingFiles">
@@ -46,15 +44,6 @@
       </xsl:call-template>
       <Section Name="TrainingRemarks" />
     </xsl:if>
-  </xsl:template>
-
-  <xsl:template match="MedicalRecord">
-    <Section BreakPageBefore="True">
-      <xsl:call-template name="HeadLine1">
-        <xsl:with-param name="theTitle" select="concat('Sequenz ', position(), ': ', SequenceSpecification/Study/Statement)" />
-      </xsl:call-template>
-      <xsl:apply-templates select="*" />
-    </Section>
   </xsl:template>
 
   <xsl:template match="TrainingSummary">
@@ -66,32 +55,17 @@
     </Section>
   </xsl:template>
 
-  <!-- Die Daten einer Sequenz: ein Element mit Title wird Überschrift, ein Text ohne Kindelemente Absatz, ein Verweis (Reference) Link; fertiges XAML (Zeichnungen) wird übernommen. -->
-  <xsl:template match="*">
-    <xsl:if test="@Title">
-      <Paragraph Style="{{StaticResource HeadLine3}}"><xsl:value-of select="@Title" /></Paragraph>
-    </xsl:if>
-    <xsl:choose>
-      <xsl:when test="not(*) and normalize-space(.) != '' and @Reference">
-        <Paragraph Style="{{StaticResource Text}}">
-          <xsl:call-template name="Link">
-            <xsl:with-param name="theUniformDocumentIdentifier" select="@Reference" />
-            <xsl:with-param name="theText" select="." />
-          </xsl:call-template>
-          <xsl:value-of select="@Postfix" />
-        </Paragraph>
-      </xsl:when>
-      <xsl:when test="not(*) and normalize-space(.) != ''">
-        <Paragraph Style="{{StaticResource Text}}"><xsl:value-of select="concat(., @Postfix)" /></Paragraph>
-      </xsl:when>
-      <xsl:otherwise>
-        <xsl:apply-templates select="*" />
-      </xsl:otherwise>
-    </xsl:choose>
-  </xsl:template>
-
-  <xsl:template match="w:*">
-    <BlockUIContainer><xsl:copy-of select="." /></BlockUIContainer>
+  <xsl:template match="TrainingMaterial | TrainingActors | TrainingCoverage">
+    <xsl:call-template name="HeadLine2">
+      <xsl:with-param name="theTitle">
+        <xsl:choose>
+          <xsl:when test="self::TrainingMaterial">Material</xsl:when>
+          <xsl:when test="self::TrainingActors">Mimen</xsl:when>
+          <xsl:otherwise>Abdeckung</xsl:otherwise>
+        </xsl:choose>
+      </xsl:with-param>
+    </xsl:call-template>
+    <xsl:apply-templates select="*" />
   </xsl:template>
 
 </xsl:stylesheet>
