@@ -101,5 +101,126 @@ namespace TorneNex.SymeLix
         }
 
         #endregion
+
+        #region product data: one menu item per creator run
+
+        // No creator of these runs reads the worker argument, so it stays empty.
+
+        private void myAgeGroupIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Altersgruppen'", null, aController => new AgeGroupIconsCreator(aController).Create());
+        }
+
+        private void myApplicationIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Applikationen'", null, aController => new ApplicationIconsCreator(aController).Create());
+        }
+
+        private void myLateralityIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Seitigkeiten'", null, aController => new LateralityIconsCreator(aController).Create());
+        }
+
+        private void myQualificationIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Qualifikationen'", null, aController => new QualificationIconsCreator(aController).Create());
+        }
+
+        private void myLocationsIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Notfallorte'", null, aController => new LocationsIconsCreator(aController).Create());
+        }
+
+        private void myStressFactorIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Stressfaktoren'", null, aController => new StressFactorIconsCreator(aController).Create());
+        }
+
+        private void myStudyIconsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Icons 'Fallbeispiele'", null, aController => new StudyIconsCreator(aController).Create());
+        }
+
+        private void myWeatherClipartsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Cliparts 'Wetter'", null, aController => new WeatherClipartsCreator(aController).Create());
+        }
+
+        private void myPatientClipartsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Cliparts 'Patienten'", null, aController => new PatientClipartsCreator(aController).Create());
+        }
+
+        private void myPositionClipartsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Cliparts 'Lagerungen'", null, aController => new PositionClipartsCreator(aController).Create());
+        }
+
+        private void myProcessingClipartsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Cliparts 'Beurteilungen'", null, aController => new ProcessingClipartsCreator(aController).Create());
+        }
+
+        private void myAcronymsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Abkürzungen", null, aController => new AcronymsDataCreator(aController).Create());
+        }
+
+        private void myScoresMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Scores", null, aController => new ScoresDataCreator(aController).Create());
+        }
+
+        private void myPageColorCodesMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Farbcodes", null, aController => new PageColorCodesCreator(aController).Create());
+        }
+
+        private void myProcedureSpecialDocumentFilesMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Hygieneplan", null, aController => new ProcedureSpecialDocumentFilesCreator(aController).Create());
+        }
+
+        private void myNewsCuttingTitlesMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Zeitungsausschnitte", null, aController => new NewsCuttingTitlesDataFileCreator(aController).Create());
+        }
+
+        private void myIllustrationsTitlesMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Abbildungen", null, aController => new IllustrationsTitlesDataFileCreator(aController).Create());
+        }
+
+        private void myDevelopementProcedureTitlesMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Praxisanleitungen (Entwicklung)", null, aController => new ProcedureTitlesDataFileCreator(aController).Create("Developement"));
+        }
+
+        private void myReleaseProcedureTitlesMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Praxisanleitungen (Freigabe)", null, aController => new ProcedureTitlesDataFileCreator(aController).Create("Release"));
+        }
+
+        private void myReferencesListsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Quellenverzeichnisse", null, aController => new ReferencesListDataFilesCreator(aController).Create());
+        }
+
+        private void myExaminationScriptTemplateMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Prüfungsvorlage", null, aController => new ExaminationScriptTemplateCreator(aController).Create());
+        }
+
+        private void mySanProgramsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Ausbildungsprogramme und Zeitpläne", null, aController => new SanProgramsDataCreator(aController).Create());
+        }
+
+        private void myQueryDataMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation("Suchindex Fallbeispiele", null, aController => new QueryDataCreator(aController).Create(PathProvider.Instance.ApplicationRootDirectoryPath));
+        }
+
+        #endregion
     }
 }
