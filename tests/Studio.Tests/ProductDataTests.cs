@@ -35,6 +35,32 @@ namespace TorneNex.SymeLix.Tests
             return Path.Combine(mySuite.SuiteDirectoryPath, theRelativePath.Replace('\\', Path.DirectorySeparatorChar));
         }
 
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int symlink(string theTargetPath, string theLinkPath);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int unlink(string thePath);
+
+        /// <summary>
+        /// Mono maps the code's backslash paths when they are absolute, but File.Exists and
+        /// Directory.GetFiles take a relative one such as Data\Procedures\Text literally: a link of
+        /// that literal name in the application folder stands in for Windows during theRun.
+        /// </summary>
+        private void WithBackslashLinks(Action theRun, params string[] theRelativePaths)
+        {
+            foreach (string aRelativePath in theRelativePaths)
+                symlink(mySuite.ApplicationPath(aRelativePath), Path.Combine(mySuite.ApplicationDirectoryPath, aRelativePath));
+            try
+            {
+                theRun();
+            }
+            finally
+            {
+                foreach (string aRelativePath in theRelativePaths)
+                    unlink(Path.Combine(mySuite.ApplicationDirectoryPath, aRelativePath));
+            }
+        }
+
         private static void DrawPng(string theFilePath)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(theFilePath));
@@ -100,6 +126,145 @@ namespace TorneNex.SymeLix.Tests
                 }
                 Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), aRegister.Attribute("Version").Value);
             }, @"Data\Images\Icons.xml");
+        }
+
+        /// <summary>
+        /// Writes an XHTML page below the application folder (its folder made if missing).
+        /// </summary>
+        private string WriteXhtml(string theRelativePath, string theTitle, string theBody, string theBodyAttributes = "")
+        {
+            string aFilePath = mySuite.ApplicationPath(theRelativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(aFilePath));
+            File.WriteAllText(aFilePath, string.Format("<html xmlns='http://www.w3.org/1999/xhtml'><head><title>{0}</title></head><body {2}><h1><span>{0}</span></h1>{1}</body></html>", theTitle, theBody, theBodyAttributes));
+            return aFilePath;
+        }
+
+        [Fact]
+        public void ProcedureTagsBecomeAcronymsScoresAndTheColorCodesPage()
+        {
+            Directory.CreateDirectory(mySuite.ApplicationPath(@"Data\Equipment\Text"));
+            KeepFiles(() =>
+            {
+                WriteXhtml(@"Data\Procedures\Text\Test-Bewusstsein.xhtml", "Praxisanleitung: Bewusstsein prüfen",
+                    "<div data.acronym='GCS' data.acronym-title='Glasgow Coma Scale'><p><span>Text</span></p></div>" +
+                    "<div class='Farbcode'><h3><span>Farbcode Grün</span></h3><p><span>grün</span></p></div>",
+                    "data.score='Glasgow Coma Scale'");
+
+                WithBackslashLinks(() =>
+                {
+                    Assert.True(new AcronymsDataCreator(NewController()).Create());
+                    Assert.True(new ScoresDataCreator(NewController()).Create());
+                    Assert.True(new PageColorCodesCreator(NewController()).Create());
+                }, @"Data\Procedures\Text");
+
+                XElement aAcronym = XElement.Load(mySuite.ApplicationPath(@"Data\Documents\Overviews\Acronyms.xml")).Elements("Acronym").Single(aItem => aItem.Element("AcronymCode").Value == "GCS");
+                Assert.Equal("Glasgow Coma Scale", aAcronym.Element("AcronymTitle").Value);
+                Assert.Equal("Praxisanleitung: Bewusstsein prüfen", aAcronym.Element("SourceTitle").Value);
+                Assert.Contains(XElement.Load(mySuite.ApplicationPath(@"Data\Documents\Overviews\Scores.xml")).Elements("Score"),
+                    aItem => aItem.Element("ScoreTitle").Value == "Glasgow Coma Scale" && aItem.Element("SourceTitle").Value == "Praxisanleitung: Bewusstsein prüfen");
+
+                // Below the template's h1 the colour code comes with an h2 and a link back to its procedure.
+                XElement aColorCode = XElement.Load(mySuite.ApplicationPath(@"Data\Equipment\Text\Farbcodes.xhtml")).Descendants(Xhtml + "div").Single(aItem => aItem.Attribute("data.color-code-title")?.Value == "Farbcode Grün");
+                Assert.Equal("Farbcode Grün", aColorCode.Element(Xhtml + "h2").Value);
+                Assert.Equal("Bewusstsein prüfen", aColorCode.Descendants(Xhtml + "a").Single().Value);
+            }, @"Data\Procedures\Text\Test-Bewusstsein.xhtml", @"Data\Documents\Overviews\Acronyms.xml", @"Data\Documents\Overviews\Scores.xml", @"Data\Equipment\Text\Farbcodes.xhtml");
+        }
+
+        [Fact]
+        public void InfectionsFillBothTablesOfTheHygienePlan()
+        {
+            Directory.CreateDirectory(mySuite.ApplicationPath(@"Data\Procedures\Text"));
+            KeepFiles(() =>
+            {
+                Assert.True(new ProcedureSpecialDocumentFilesCreator(NewController()).Create());
+
+                XElement[] aInfections = XElement.Load(mySuite.ApplicationPath(@"Data\Supplements\Infections.xml")).Elements("Infection").ToArray();
+                XElement aPlan = XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\Text\HygieneplanAnwenden-Orientierung.xhtml"));
+                XElement[] aTables = aPlan.Descendants(Xhtml + "table").ToArray();
+
+                // A layout row and a data row per infection: by name in the first table, by pathogen in the second.
+                Assert.Equal(aInfections.Select(aItem => aItem.Element("Name").Value).OrderBy(aName => aName),
+                    aTables[0].Elements(Xhtml + "tr").Skip(2).Where((aRow, i) => i % 2 == 0).Select(aRow => aRow.Elements(Xhtml + "td").First().Value));
+                Assert.Equal(aInfections.OrderBy(aItem => aItem.Element("Definition").Element("Pathogen").Value).Select(aItem => aItem.Element("Name").Value),
+                    aTables[1].Elements(Xhtml + "tr").Skip(2).Where((aRow, i) => i % 2 == 0).Select(aRow => aRow.Elements(Xhtml + "td").Last().Value));
+                Assert.Equal(aInfections.Count(aItem => aItem.Element("ProtectiveAction").Element("Patient") != null),
+                    aTables[0].Descendants(Xhtml + "span").Count(aSpan => aSpan.Value == "Patient:"));
+                Assert.Equal("Information.List.Supplement-Infections::" + aInfections[0].Element("Name").Value,
+                    aTables[0].Descendants(Xhtml + "a").Single(aLink => aLink.Value == aInfections[0].Element("Name").Value).Attribute("href").Value);
+            }, @"Data\Procedures\Text\HygieneplanAnwenden-Orientierung.xhtml");
+        }
+
+        [Fact]
+        public void NewsCuttingsAreIndexedWithTitleAndSource()
+        {
+            KeepFiles(() =>
+            {
+                WriteXhtml(@"Data\NewsCuttings\Text\Zeitung--Testunfall.xhtml", "Unfall auf der Teststraße", "<p><span>Quelle: Testblatt</span></p>");
+
+                Assert.True(new NewsCuttingTitlesDataFileCreator(NewController()).Create());
+
+                XElement aCutting = XElement.Load(mySuite.ApplicationPath(@"Data\NewsCuttings\NewsCuttings.xml")).Elements("NewsCutting").Single(aItem => aItem.Attribute("Reference").Value == "Zeitung--Testunfall.xhtml");
+                Assert.Equal("Unfall auf der Teststraße", aCutting.Attribute("Title").Value);
+                Assert.Equal("Testblatt", aCutting.Attribute("Source").Value);
+            }, @"Data\NewsCuttings\Text\Zeitung--Testunfall.xhtml", @"Data\NewsCuttings\NewsCuttings.xml");
+        }
+
+        [Fact]
+        public void ProcedureListsCarryTheWritingStateAndTheScopeSetsTheDocumentsList()
+        {
+            KeepFiles(() =>
+            {
+                File.WriteAllText(mySuite.ApplicationPath(@"Data\Procedures\Procedures.xml"),
+                    "<Procedures><Procedure Title='Ohne Datei' /><Procedure Title='Datei fehlt' File='Test-Fehlt' />" +
+                    "<Procedure Title='Fertig' Category='Test' File='Test-Fertig' /><Procedure Title='Entwurf' File='Test-Entwurf' /></Procedures>");
+                WriteXhtml(@"Data\Procedures\Text\Test-Fertig.xhtml", "Praxisanleitung: Fertig", "<p><span>Text</span></p>");
+                WriteXhtml(@"Data\Procedures\Text\Test-Entwurf.xhtml", "Praxisanleitung: Entwurf", "<p><span>xx</span><span>xx</span><span>xx</span></p>");
+
+                WithBackslashLinks(() =>
+                {
+                    Assert.True(new ProcedureTitlesDataFileCreator(NewController()).Create("Developement"));
+                    XElement aDevelopement = XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDevelopement.xml"));
+                    Assert.Equal(new[] { "created", "ready", "finished", "in work" }, aDevelopement.Elements("Procedure").Select(aItem => aItem.Attribute("State").Value));
+                    Assert.Equal(aDevelopement.ToString(), XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDocuments.xml")).ToString());
+
+                    Assert.True(new ProcedureTitlesDataFileCreator(NewController()).Create("Release"));
+                }, @"Data\Procedures\Text\Test-Fertig.xhtml", @"Data\Procedures\Text\Test-Entwurf.xhtml");
+                XElement aRelease = XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDocuments.xml"));
+                XElement aReleased = aRelease.Elements("Procedure").Single();
+                Assert.Equal("Praxisanleitung: Fertig", aReleased.Attribute("DisplayTitle").Value);
+                Assert.Equal("released", aReleased.Attribute("State").Value);
+                Assert.Equal("NotApplicable", aReleased.Attribute("IllustrationStatus").Value);
+            }, @"Data\Procedures\Procedures.xml", @"Data\Procedures\Text\Test-Fertig.xhtml", @"Data\Procedures\Text\Test-Entwurf.xhtml",
+               @"Data\Procedures\ProceduresDevelopement.xml", @"Data\Procedures\ProceduresRelease.xml", @"Data\Procedures\ProceduresDocuments.xml");
+        }
+
+        [Fact]
+        public void AFailingTemplateCancelsTheRunAndTheStatusReportSaysFailed()
+        {
+            string aBrokenTemplate = SuitePath(@"Sf-Pictures\Icons\Templates\Applikation-Kaputt.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(aBrokenTemplate));
+            File.WriteAllText(aBrokenTemplate, "kein Bild");
+            string aRegister = File.ReadAllText(mySuite.ApplicationPath(@"Data\Images\Icons.xml"));
+            try
+            {
+                DataCreationController aController = NewController();
+                var aLines = new System.Collections.Generic.List<string>();
+                aController.Worker.ProgressChanged += (aSender, theArguments) => aLines.Add(((CreatorProgressData)theArguments.UserState).ProgressInformation.Element("Text").Value);
+
+                Assert.False(new ApplicationIconsCreator(aController).Create());
+                Assert.True(aController.WorkerEventArguments.Cancel);
+                Assert.False(new ProductDataCreator(aController).CreateStatusReport(mySuite.ApplicationDirectoryPath));
+
+                Assert.Contains("[Test] Create Application Icons - cancelled", aLines);
+                Assert.Contains("[Test] - 1'D problematic actions found", aLines);
+                Assert.Contains(aLines, aLine => aLine.StartsWith("[Test] - create application icon files failed:") && aLine.Contains("Applikation-Kaputt.png"));
+                // The register is saved only after every template, so a failed run leaves it as it was.
+                Assert.Equal(aRegister, File.ReadAllText(mySuite.ApplicationPath(@"Data\Images\Icons.xml")));
+            }
+            finally
+            {
+                File.Delete(aBrokenTemplate);
+            }
         }
     }
 }
