@@ -389,7 +389,7 @@ namespace TorneNex.SymeLix
         {
             // A timestamp to the second keeps the names unique, but two calls in the same second
             // give the same path.
-            return string.Format(@"{0}\VirtuelleValleVan-Dravilix--{1}", theProductRootDirectoryPath, DateTime.Now.ToString("yyyy-MM-dd-HHmmss"));
+            return string.Format(@"{0}\BraraRio-Dravilix--{1}", theProductRootDirectoryPath, DateTime.Now.ToString("yyyy-MM-dd-HHmmss"));
         }
 
         private string GetRootDirectoryPath(string theId, string theFallbackDirectoryPath = null)

@@ -222,5 +222,60 @@ namespace TorneNex.SymeLix
         }
 
         #endregion
+
+        #region products: the editions into new product folders, the released products
+
+        /// <summary>
+        /// The Applications edition of the menu item's edition id (its Tag) into a new folder below
+        /// the applications root, by the release list ReleaseManager\ReleaseList--&lt;edition id&gt;.xml.
+        /// </summary>
+        private void myApplicationsEditionMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            string aEditionId = (string)((MenuItem)sender).Tag;
+
+            RunCreation(EditionIdConverter.GetEditionDisplalyTitle(aEditionId), aEditionId, aController =>
+            {
+                string aSourceRootDirectoryPath = PathProvider.Instance.ApplicationRootDirectoryPath;
+                string aTargetRootDirectoryPath = PathProvider.Instance.GetNewApplicationsRootDirectoryPath();
+
+                return new EnvironmentCreator(aController).Create(aSourceRootDirectoryPath, aTargetRootDirectoryPath)
+                    && new RootDirectoryCreator(aController).Create(aTargetRootDirectoryPath)
+                    && new ApplicationsEditionDataCreator(aController).Create(aSourceRootDirectoryPath, aTargetRootDirectoryPath)
+                    && new ProgramsConfigurationCreator(aController).Create(aTargetRootDirectoryPath);
+            });
+        }
+
+        /// <summary>
+        /// The Study Service into a new folder below the study service root: its data by the
+        /// release list ReleaseManager\ReleaseList--StudyService.xml, its configurations, the
+        /// favorite icon and the study search index.
+        /// </summary>
+        private void myStudyServiceMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            RunCreation(EditionIdConverter.GetEditionDisplalyTitle("StudyService"), "StudyService", aController =>
+            {
+                string aSourceRootDirectoryPath = PathProvider.Instance.ApplicationRootDirectoryPath;
+                string aTargetRootDirectoryPath = PathProvider.Instance.GetNewStudyServiceRootDirectoryPath();
+
+                return new EnvironmentCreator(aController).Create(aSourceRootDirectoryPath, aTargetRootDirectoryPath)
+                    && new StudyServiceEditionDataCreator(aController).Create(aSourceRootDirectoryPath, aTargetRootDirectoryPath, @"ReleaseManager\ReleaseList--StudyService.xml")
+                    && new StudyServiceProviderConfigurationCreator(aController).Create(aTargetRootDirectoryPath)
+                    && new StudyServiceWebConfigurationCreator(aController).Create(aTargetRootDirectoryPath)
+                    && new StudyServiceAspNetWebApiConfigurationCreator(aController).Create(aTargetRootDirectoryPath)
+                    && new StudyServiceFavoriteIconCreator(aController).Create(aTargetRootDirectoryPath)
+                    && new QueryDataCreator(aController).Create(aTargetRootDirectoryPath);
+            });
+        }
+
+        /// <summary>
+        /// The released products are read again each time the products menu opens.
+        /// </summary>
+        private void myProductsMenuItem_SubmenuOpened(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (theEventArguments.OriginalSource == myProductsMenuItem)
+                myReleasedProductsMenuItem.ItemsSource = ReleaseObjectListProvider.TitleItems;
+        }
+
+        #endregion
     }
 }
