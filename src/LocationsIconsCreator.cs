@@ -32,6 +32,7 @@ namespace TorneNex.SymeLix
             {
                 this.CreateTemplateBasedIconFiles("Notfallort");
                 this.CreatePlaceholderIconFiles();
+                this.CloseRegister();
             }
             catch (Exception exception)
             {

@@ -27,6 +27,7 @@ namespace TorneNex.SymeLix {
                 // PNG.
                 this.CreateTemplateBasedIconFiles("Stressfaktor");
                 this.CreatePlaceholderIconFiles();
+                this.CloseRegister();
                 }
             catch (Exception e) {
                 this.ProtocolNormalAction(string.Format("- create stress factor icon files failed:{0}", this.ConcatenateExceptionMessages(e)));

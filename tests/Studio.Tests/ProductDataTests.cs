@@ -266,5 +266,83 @@ namespace TorneNex.SymeLix.Tests
                 File.Delete(aBrokenTemplate);
             }
         }
+
+        [Fact]
+        public void StressFactorsWithoutTemplateGetPlaceholderIconsInTheRegister()
+        {
+            DrawPng(SuitePath(@"Sf-Pictures\Icons\Templates\Stressfaktor-Placeholder.png"));
+            DrawPng(SuitePath(@"Sf-Pictures\Icons\Templates\Stressfaktor-Test.png"));
+            Directory.CreateDirectory(SuitePath(@"Sf-Images\Data\Icons\Images"));
+
+            KeepFiles(() =>
+            {
+                Assert.True(new StressFactorIconsCreator(NewController()).Create());
+
+                string[] aIds = StressFactorsProvider.Instance.StressFactorsData.Elements("StressFactor").Select(aItem => "Stressfaktor-" + aItem.Attribute("Id").Value).ToArray();
+                string[] aRegistered = XElement.Load(mySuite.ApplicationPath(@"Data\Images\Icons.xml")).Element("Stressfaktor").Elements("Icon").Select(aIcon => aIcon.Attribute("UniformIconIdentifier").Value).ToArray();
+                foreach (string aId in aIds.Concat(new[] { "Stressfaktor-Test" }))
+                {
+                    Assert.True(File.Exists(SuitePath(string.Format(@"Sf-Images\Data\Icons\Images\{0}--048x048.png", aId))), aId);
+                    Assert.Contains(string.Format("Icon::{0}::048x048", aId), aRegistered);
+                }
+            }, @"Data\Images\Icons.xml");
+        }
+
+        [Fact]
+        public void SanProgramTemplatesBecomeProgramsAndTimeTables()
+        {
+            string aDirectoryPath = mySuite.ApplicationPath(@"Data\SanTraining\TimeTable");
+            KeepFiles(() =>
+            {
+                Assert.True(new SanProgramsDataCreator(NewController()).Create());
+
+                XElement aTemplate = XElement.Load(Path.Combine(aDirectoryPath, "TemplateProgram--Sanitaetsausbildung.xml"));
+                XElement aProgram = XElement.Load(Path.Combine(aDirectoryPath, aTemplate.Attribute("TargetProgramFileName").Value));
+                // Each Import gives way to the root of the file it names.
+                Assert.Equal(aTemplate.Elements("Import").Select(aImport => XElement.Load(Path.Combine(aDirectoryPath, aImport.Attribute("FileName").Value)).ToString()),
+                    aProgram.Elements().Select(aItem => aItem.ToString()));
+
+                // The time table is the training plan with the program as its last child.
+                XElement aTimeTable = XElement.Load(Path.Combine(aDirectoryPath, aProgram.Attribute("TargetTimeTableFileName").Value));
+                XElement aPlan = XElement.Load(Path.Combine(aDirectoryPath, "ErlangerModel-Ausbildungsplan.xml"));
+                Assert.Equal(aPlan.Elements().Count() + 1, aTimeTable.Elements().Count());
+                Assert.Equal(aProgram.ToString(), aTimeTable.Elements().Last().ToString());
+            }, @"Data\SanTraining\TimeTable\Program--Sanitaetsausbildung.xml", @"Data\SanTraining\TimeTable\TimeTable--Sanitaetsausbildung.xml");
+        }
+
+        [Fact]
+        public void ExaminationTemplateListsEveryTestItem()
+        {
+            Directory.CreateDirectory(mySuite.ApplicationPath(@"Data\SanTraining\Tests"));
+            KeepFiles(() =>
+            {
+                Assert.True(new ExaminationScriptTemplateCreator(NewController()).Create());
+
+                XElement aTemplate = XElement.Load(mySuite.ApplicationPath(@"Data\SanTraining\Tests\Test--Template.xml"));
+                Assert.Equal("Template", aTemplate.Element("MetaData").Element("DisplayTitle").Value);
+                Assert.Equal(ExaminationProvider.Instance.TestItems.Select(aItem => aItem.Attribute("Id").Value).OrderBy(aId => aId),
+                    aTemplate.Element("TestItemIds").Elements("TestItemId").Select(aItem => aItem.Value));
+            }, @"Data\SanTraining\Tests\Test--Template.xml");
+        }
+
+        [Fact]
+        public void CitationsAndFurtherReadingOfAllDocumentsMakeTheReferenceLists()
+        {
+            KeepFiles(() =>
+            {
+                WriteXhtml(@"Data\Documents\Text\Test-Quellen.xhtml", "Testdokument Quellen",
+                    "<div data-citation='www;https://www.example.org/a;Testanbieter;Seite A;abgerufen 2026-12-01' />" +
+                    "<div data-further-reading='www;https://www.example.org/b;Testanbieter;Seite B;abgerufen 2026-12-01' />");
+
+                Assert.True(new ReferencesListDataFilesCreator(NewController()).Create());
+
+                Func<string, string[]> aTitles = theType => XElement.Load(mySuite.ApplicationPath(string.Format(@"Data\Documents\References\{0}ListData.xml", theType)))
+                    .Elements("Reference").Where(aItem => aItem.Descendants("SourceTitle").Any(aTitle => aTitle.Value == "Testdokument Quellen")).Select(aItem => aItem.Element("DisplayTitle").Value).ToArray();
+                Assert.Equal(new[] { "Testanbieter: Seite A" }, aTitles("Citation"));
+                Assert.Equal(new[] { "Testanbieter: Seite B" }, aTitles("FurtherReading"));
+                Assert.Equal(new[] { "Testanbieter: Seite A", "Testanbieter: Seite B" }, aTitles("Reference"));
+            }, @"Data\Documents\Text\Test-Quellen.xhtml", @"Data\Documents\References\CitationListData.xml",
+               @"Data\Documents\References\FurtherReadingListData.xml", @"Data\Documents\References\ReferenceListData.xml");
+        }
     }
 }
