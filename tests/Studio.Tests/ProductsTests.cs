@@ -9,7 +9,8 @@ namespace TorneNex.SymeLix.Tests
     /// <summary>
     /// The products as the StudioWindow makes them: the creators of an edition one after the other
     /// on one controller whose worker argument is the edition id, from a laid-out source tree into
-    /// a new product folder. The configuration creators use EditionIdConverter (WPF) and are left out.
+    /// a new product folder. Left out: the configuration creators (EditionIdConverter is WPF) and
+    /// the study search index (the study data page draws the GarralioMan through WPF).
     /// </summary>
     [Collection("Suite")]
     public class ProductsTests
