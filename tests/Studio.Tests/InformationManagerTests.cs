@@ -50,7 +50,7 @@ namespace TorneNex.SymeLix.Tests
         [InlineData("SanTrainingPlan-Sanitaetsdienst", "Erste Hilfe", "Ausbildungsplan Sanitätsdienst")]
         [InlineData("Supplement-Abbreviations", "RTW", "Abkürzung: RTW")]
         [InlineData("Supplement-Glossary", "Fraktur", "Glossar: Fraktur")]
-        [InlineData("Supplement-Infections", "Wundinfektion", "Infektion: Wundinfektion")]
+        [InlineData("Supplement-Infections", "Influenza", "Infektion: Influenza")]
         [InlineData("Supplement-Notes", "Frakturzeichen", "Anmerkung: Frakturzeichen")]
         [InlineData("Supplement-Parasite", "Zecke", "Parasit: Zecke")]
         [InlineData("Supplement-Poisoning", "Alkohol", "Vergiftung: Alkohol")]
