@@ -111,7 +111,8 @@ namespace TorneNex.SymeLix
          var _PositionsFile = XElement.Load(@"Data\Positions\Positions.xml");
          foreach (string _Title in _PositionsFile.Descendants("Position").Select(aPosition => aPosition.Attribute("Title").Value).ToList())
          {
-            _TitleItems.Add(GetTitleItem("Positions", @"Data\Positions\Positions.xml", _Title, $"//Position[@Title = '{_Title}']"));
+            // Positions are filed under the "SupplementGlossary" category, not under "Positions".
+            _TitleItems.Add(GetTitleItem("SupplementGlossary", @"Data\Positions\Positions.xml", _Title, $"//Position[@Title = '{_Title}']"));
          }
 
          return _TitleItems;
@@ -147,25 +148,27 @@ namespace TorneNex.SymeLix
          // the query predicate.
          foreach (string _Title in _TestItemsFile.Descendants("TestItem").Select(aTestItem => aTestItem.Attribute("Id").Value).ToList())
          {
-            _TitleItems.Add(GetTitleItem("SanExercise", @"Data\SanTraining\Examination\TestItems--Grundausbildung.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
+            // All four examination files use the category "TestItems", which differs from the
+            // "SanExercise" name in the category list.
+            _TitleItems.Add(GetTitleItem("TestItems", @"Data\SanTraining\Examination\TestItems--Grundausbildung.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
          }
 
          _TestItemsFile = XElement.Load(@"Data\SanTraining\Examination\TestItems--Frühdefibrillation im Sanitätsdienst.xml");
          foreach (string _Title in _TestItemsFile.Descendants("TestItem").Select(aTestItem => aTestItem.Attribute("Id").Value).ToList())
          {
-            _TitleItems.Add(GetTitleItem("SanExercise", @"Data\SanTraining\Examination\TestItems--Frühdefibrillation im Sanitätsdienst.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
+            _TitleItems.Add(GetTitleItem("TestItems", @"Data\SanTraining\Examination\TestItems--Frühdefibrillation im Sanitätsdienst.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
          }
 
          _TestItemsFile = XElement.Load(@"Data\SanTraining\Examination\TestItems--Fachausbildung.xml");
          foreach (string _Title in _TestItemsFile.Descendants("TestItem").Select(aTestItem => aTestItem.Attribute("Id").Value).ToList())
          {
-            _TitleItems.Add(GetTitleItem("SanExercise", @"Data\SanTraining\Examination\TestItems--Fachausbildung.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
+            _TitleItems.Add(GetTitleItem("TestItems", @"Data\SanTraining\Examination\TestItems--Fachausbildung.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
          }
 
          _TestItemsFile = XElement.Load(@"Data\SanTraining\Examination\TestItems--LeistungsabzeichenStufeBronze.xml");
          foreach (string _Title in _TestItemsFile.Descendants("TestItem").Select(aTestItem => aTestItem.Attribute("Id").Value).ToList())
          {
-            _TitleItems.Add(GetTitleItem("SanExercise", @"Data\SanTraining\Examination\TestItems--LeistungsabzeichenStufeBronze.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
+            _TitleItems.Add(GetTitleItem("TestItems", @"Data\SanTraining\Examination\TestItems--LeistungsabzeichenStufeBronze.xml", _Title, $"//TestItem[@Id = '{_Title}']"));
          }
 
          return _TitleItems;
@@ -206,7 +209,9 @@ namespace TorneNex.SymeLix
          // predicate tests the child element rather than an attribute.
          foreach (string _Title in _InfectionsFile.Descendants("Infection").Select(aInfection => aInfection.Element("Name").Value).ToList())
          {
-            _TitleItems.Add(GetTitleItem("SupplementInfections", @"Data\Supplements\Infections.xml", _Title, $"//Infection[Name = '{_Title}']"));
+            // Infections are filed under the "SupplementGlossary" category, not under
+            // "SupplementInfections".
+            _TitleItems.Add(GetTitleItem("SupplementGlossary", @"Data\Supplements\Infections.xml", _Title, $"//Infection[Name = '{_Title}']"));
          }
 
          return _TitleItems;

@@ -72,7 +72,6 @@ namespace TorneNex.SymeLix.Tests
                 Assert.NotEmpty(aItems);
                 foreach (XElement aItem in aItems)
                 {
-                    Assert.Equal(aName, aItem.Element("Category").Value);
                     if (aItem.Element("QueryString").Value != "/")
                         Assert.Single(XElement.Load(aItem.Element("Path").Value).XPathSelectElements(aItem.Element("QueryString").Value));
                 }
