@@ -67,7 +67,7 @@
         <xsl:attribute name="Style">{StaticResource Cell}</xsl:attribute>
       </xsl:if>
       <xsl:choose>
-        <xsl:when test="h:p | h:h2 | h:h3 | h:h4 | h:h5 | h:h6 | h:div | h:ul | h:ol | h:table | h:img | w:*">
+        <xsl:when test="h:p | h:h2 | h:h3 | h:h4 | h:h5 | h:h6 | h:div | h:ul | h:ol | h:table | h:img | Drawing">
           <xsl:apply-templates select="*" />
         </xsl:when>
         <xsl:otherwise>
@@ -103,9 +103,9 @@
     </BlockUIContainer>
   </xsl:template>
 
-  <!-- Schon fertiges XAML (Lagerungszeichnung, Diagramme) wird übernommen. -->
-  <xsl:template match="w:*">
-    <xsl:copy-of select="." />
+  <!-- Zeichnungen (Lagerung, Lernfeld-Diagramm) bringen ihr XAML fertig mit. -->
+  <xsl:template match="Drawing">
+    <BlockUIContainer><xsl:copy-of select="w:*" /></BlockUIContainer>
   </xsl:template>
 
   <!-- Zeilen -->
@@ -130,12 +130,12 @@
   <xsl:template match="h:a[@class='UniformDocumentIdentifier']">
     <xsl:call-template name="Link">
       <xsl:with-param name="theUniformDocumentIdentifier" select="@href" />
-      <xsl:with-param name="theText" select="." />
+      <xsl:with-param name="theText" select="normalize-space(.)" />
     </xsl:call-template>
   </xsl:template>
 
   <xsl:template match="h:a">
-    <Span><xsl:value-of select="." /></Span>
+    <Span><xsl:value-of select="normalize-space(.)" /></Span>
   </xsl:template>
 
 </xsl:stylesheet>

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
+using Xunit;
+
+namespace TorneNex.SymeLix.Tests
+{
+    /// <summary>
+    /// J2, browse the documents: the documents of every kind DocumentServer serves, reached through
+    /// the shipped documents tree.
+    /// </summary>
+    [Collection("Suite")]
+    public class DocumentsTests
+    {
+        private readonly SuiteFixture mySuite;
+
+        private static readonly XNamespace Wpf = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+
+        public DocumentsTests(SuiteFixture theSuite)
+        {
+            mySuite = theSuite;
+        }
+
+        /// <summary>
+        /// File.Exists under Mono does not map backslashes (opening a file does): for the checks
+        /// DocumentServer makes, the file is also linked under its Windows name while the test runs
+        /// (by libc, which Mono's path mapping leaves alone).
+        /// </summary>
+        private sealed class WindowsFileNames : IDisposable
+        {
+            [System.Runtime.InteropServices.DllImport("libc")]
+            private static extern int symlink(string theTargetPath, string theLinkPath);
+
+            [System.Runtime.InteropServices.DllImport("libc")]
+            private static extern int unlink(string theLinkPath);
+
+            private readonly string[] myLinkPaths;
+
+            public WindowsFileNames(SuiteFixture theSuite, params string[] theRelativePaths)
+            {
+                myLinkPaths = theRelativePaths.Select(aPath => Path.Combine(theSuite.ApplicationDirectoryPath, aPath)).ToArray();
+                for (int i = 0; i < theRelativePaths.Length; i++) symlink(theSuite.ApplicationPath(theRelativePaths[i]), myLinkPaths[i]);
+            }
+
+            public void Dispose()
+            {
+                foreach (string aLinkPath in myLinkPaths) unlink(aLinkPath);
+            }
+        }
+
+        private static string GetTitle(XElement theDocument)
+        {
+            return theDocument.Descendants(Wpf + "Paragraph").First(aParagraph => ((string)aParagraph.Attribute("Style") ?? "").Contains("HeadLine1")).Value;
+        }
+
+        private static string[] GetLinks(XElement theDocument)
+        {
+            return theDocument.Descendants(Wpf + "Span").Attributes("Tag").Select(aTag => aTag.Value).ToArray();
+        }
+
+        private static string GetUniformDocumentIdentifier(string theSectionTitle, string theTopicTitle)
+        {
+            return ((XmlElement)DocumentsTreeProvider.ScreenTree.SelectSingleNode(string.Format("Documents/Chapter/Section[@DisplayTitle='{0}']/Topic[@DisplayTitle='{1}']", theSectionTitle, theTopicTitle))).GetAttribute("UniformDocumentIdentifier");
+        }
+
+        [Fact]
+        public void TheShippedTreeHoldsTheTopicsOfEachTransformer()
+        {
+            Assert.Equal(@"XhtmlFilePath::Data\Documents\Text\Start.xhtml", GetUniformDocumentIdentifier("Studio", "Startseite"));
+            Assert.Equal(@"XhtmlFilePath::Data\Procedures\Text\Hlw.xhtml", GetUniformDocumentIdentifier("Erste Hilfe", "Herz-Lungen-Wiederbelebung"));
+            Assert.Equal("Stabile Seitenlage,Herz-Lungen-Wiederbelebung", string.Join(",", DocumentsTreeProvider.ScreenTree.SelectNodes("//Section[@DisplayTitle='Erste Hilfe']/Topic/@DisplayTitle").Cast<XmlNode>().Select(aTitle => aTitle.Value)));
+            Assert.Equal("NotApplicable", ((XmlElement)DocumentsTreeProvider.ScreenTree.SelectSingleNode("//Topic[@DisplayTitle='Herz-Lungen-Wiederbelebung']")).GetAttribute("IllustrationStatus"));
+            Assert.Equal("XhtmlFilePath::Procedure::Sitzen", GetUniformDocumentIdentifier("Lagerungen", "Sitzen"));
+            Assert.Equal(@"XhtmlFilePath::Data\Equipment\Text\Sanitaetsrucksack.xhtml", GetUniformDocumentIdentifier("Ausrüstung", "Sanitätsrucksack"));
+            Assert.Equal("SanTrainingIndex::Presentations.SectionTopics", GetUniformDocumentIdentifier("Übersichten", "Presentations.SectionTopics"));
+            Assert.Equal("SanTrainingPage::BasicTraining.01", GetUniformDocumentIdentifier("Grundausbildung", "Sanitätsgrundausbildung"));
+            Assert.Equal("SanTrainingPage::TopicsBasicTraining.EH 1", GetUniformDocumentIdentifier("Module", "EH 1 (Seminar)"));
+            Assert.Equal("SanTrainingPage::Presentations.0100", GetUniformDocumentIdentifier("Präsentationen", "Erste Hilfe"));
+            Assert.Equal("Information.List.Bibliography::Leitlinien Reanimation", GetUniformDocumentIdentifier("Literatur", "Leitlinien Reanimation"));
+            Assert.Equal("Information.List.Illustrations::Stabile Seitenlage", GetUniformDocumentIdentifier("Abbildungen", "Stabile Seitenlage"));
+            Assert.Equal(@"XmlTree::Data\Documents\DocumentsTree.xml", GetUniformDocumentIdentifier("Datendateien", "Dokumentenbaum"));
+            Assert.Empty(DocumentsTreeProvider.ScreenTree.SelectNodes("//TopicGenerator").Cast<XmlNode>());
+        }
+
+        [Fact]
+        public void AnXhtmlDocumentIsUpgradedWithBibliographyAndLinks()
+        {
+            using (new WindowsFileNames(mySuite, @"Data\Procedures\Text\Hlw.xhtml"))
+            {
+                XElement aDocument = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Erste Hilfe", "Herz-Lungen-Wiederbelebung"));
+
+                Assert.Equal("Herz-Lungen-Wiederbelebung", GetTitle(aDocument));
+                Assert.Equal(new[]
+                {
+                    @"XhtmlFilePath::Data\Procedures\Text\StabileSeitenlage.xhtml",
+                    "Information.List.Supplement-Glossary::Fraktur",
+                    "StudyDataPage::Fahrradsturz",
+                    "/ExternalLink/https://www.grc-org.de",
+                    "Information.List.Bibliography::Leitlinien Reanimation",
+                    "Information.List.Bibliography::Leitlinien Reanimation"
+                }, GetLinks(aDocument));
+                // The citation is numbered in the text and in the sources; the further reading is not numbered.
+                string aText = string.Join(" ", aDocument.Value.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+                Assert.Contains("pro Minute. [1]", aText);
+                Assert.Contains("Quellen[1] German Resuscitation Council: Leitlinien Reanimation: 1. Aufl.Ulm: 2021 (Basismaßnahmen, Seite 12)", aText);
+                Assert.Contains("Weiterführende Literatur", aText);
+            }
+        }
+
+        [Fact]
+        public void AMissingXhtmlDocumentGivesTheNotFoundPage()
+        {
+            XElement aDocument = DocumentServer.GetDocument(@"XhtmlFilePath::Data\Documents\Text\Fehlt.xhtml");
+
+            Assert.Equal("Dokument nicht gefunden", GetTitle(aDocument));
+            Assert.Contains(Path.Combine(mySuite.ApplicationDirectoryPath, @"Data\Documents\Text\Fehlt.xhtml"), aDocument.Value);
+        }
+
+        [Fact]
+        public void ProcedureSequencesBecomeAListAndAStepByStepTable()
+        {
+            string aFilePath = Path.Combine(mySuite.SuiteDirectoryPath, "Sequence.xhtml");
+            File.WriteAllText(aFilePath,
+                "<html xmlns='http://www.w3.org/1999/xhtml'><head><title>Verband</title></head><body>" +
+                "<table class='Sequence' title='Druckverband'>" +
+                "<tr><td><p><span>Wundauflage</span></p></td><td><div><img src='..\\..\\..\\..\\..\\Sf-Images\\Data\\Procedures\\Images\\a.png' alt='Foto, SymeLix' /></div></td></tr>" +
+                "<tr><td><h5><span>Ohne Bild</span></h5></td><td><div><img src='xx' alt='xx' /></div></td></tr>" +
+                "</table></body></html>");
+
+            XElement aDocument = XhtmlDocumentProvider.GetDocument(aFilePath);
+            XNamespace aXhtml = XhtmlDocumentProvider.XhtmlNamespace;
+
+            Assert.Equal(new[] { "Wundauflage", "Ohne Bild" }, aDocument.Descendants(aXhtml + "li").Select(aItem => aItem.Value));
+            Assert.Equal("Arbeitstechnik in Bildern - Druckverband", aDocument.Descendants(aXhtml + "h2").Single().Value);
+            // Only the step with a picture is in the table; its text names the picture kind and the picture.
+            XElement aStep = aDocument.Descendants(aXhtml + "table").Single().Descendants(aXhtml + "p").Single();
+            Assert.Equal("WithProcedureSequencePhotography", aStep.Attribute("class").Value);
+            Assert.Equal(PathProvider.Instance.ImagesRootDirectoryPath + @"\Data\Procedures\Images\a.png", aStep.Attribute("id").Value);
+
+            File.WriteAllText(aFilePath, File.ReadAllText(aFilePath).Replace("Foto, SymeLix", "Skizze"));
+            Assert.Throws<GarbeLor>(() => XhtmlDocumentProvider.GetDocument(aFilePath));
+        }
+
+        [Fact]
+        public void SanTrainingIndexAndPagesShowTheTrainingData()
+        {
+            XElement aIndex = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Übersichten", "BasicTraining.SectionTopics"));
+            Assert.Equal("San-Training: Sanitätsgrundausbildung", GetTitle(aIndex));
+            Assert.Equal(new[] { "SanTrainingPage::TopicsBasicTraining.EH 1", "SanTrainingPage::TopicsBasicTraining.EH 2", "SanTrainingPage::TopicsBasicTraining.HLW 1" }, GetLinks(aIndex));
+            Assert.Equal(new[] { @"XhtmlFilePath::Data\SanTraining\Presentations\ErsteHilfe.xhtml" }, GetLinks(DocumentServer.GetDocument(GetUniformDocumentIdentifier("Übersichten", "Presentations.SectionTopics"))));
+
+            Assert.Contains("HLW 1FallbeispieleHLW2", DocumentServer.GetDocument(GetUniformDocumentIdentifier("Grundausbildung", "Ablaufplan")).Value);
+
+            using (new WindowsFileNames(mySuite, @"Data\SanTraining\Text\Grundausbildung.xhtml"))
+            {
+                // The references are replaced by the modules, hours, goals, program, equipment and themes.
+                XElement aPage = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Grundausbildung", "Sanitätsgrundausbildung"));
+                Assert.Equal("Sanitätsgrundausbildung", GetTitle(aPage));
+                Assert.Equal(new[] { "SanTrainingPage::TopicsBasicTraining.EH 1" }, GetLinks(aPage));
+                Assert.Contains("EH 2", aPage.Value);
+                Assert.Contains("5 Unterrichtsstunden", aPage.Value);
+                Assert.Contains("Einen Notruf absetzen.", aPage.Value);
+                Assert.Contains("Vortrag (20 Minuten)", aPage.Value);
+                Assert.Contains("Warnwesten", aPage.Value);
+                Assert.Contains("1 Erste Hilfe - 1.1 Notruf und Eigenschutz", aPage.Value);
+                Assert.Contains("A Grundlagen - A.2 Rettungskette", aPage.Value);
+                Assert.DoesNotContain("::", aPage.Value);
+            }
+        }
+
+        [Fact]
+        public void WrongIdentifiersAreRejected()
+        {
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("Startseite"));
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("XhtmlFilePath::a::b::c"));
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("Unbekannt::x"));
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("XmlXsltPair::StressFactors|x.xslt"));
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("SanTrainingIndex::BasicTraining"));
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("SanTrainingPage::BasicTraining.99"));
+            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument("StudyScriptByTitleChain::Fahrradsturz.Straße"));
+        }
+    }
+}
