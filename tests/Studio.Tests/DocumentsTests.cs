@@ -81,6 +81,11 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal("Information.List.Bibliography::Leitlinien Reanimation", GetUniformDocumentIdentifier("Literatur", "Leitlinien Reanimation"));
             Assert.Equal("Information.List.Illustrations::Stabile Seitenlage", GetUniformDocumentIdentifier("Abbildungen", "Stabile Seitenlage"));
             Assert.Equal(@"XmlTree::Data\Documents\DocumentsTree.xml", GetUniformDocumentIdentifier("Datendateien", "Dokumentenbaum"));
+            Assert.Equal("Information.List.Supplement-Glossary::Fraktur", GetUniformDocumentIdentifier("Glossar", "Fraktur"));
+            Assert.Equal(@"XmlXsltPair::StressFactors|Data\Xslt\StressFactorList-Xaml.xslt|uniform-document-identifier", GetUniformDocumentIdentifier("Belastungsfaktoren", "Übersicht"));
+            Assert.Equal("StressFactor::Regen", GetUniformDocumentIdentifier("Belastungsfaktoren", "Regen"));
+            Assert.Equal("StudyDataPage::Fahrradsturz", GetUniformDocumentIdentifier("Datenblätter", "Fahrradsturz"));
+            Assert.Equal("Location::Straße", GetUniformDocumentIdentifier("Notfallorte", "Straße"));
             Assert.Empty(DocumentsTreeProvider.ScreenTree.SelectNodes("//TopicGenerator").Cast<XmlNode>());
         }
 
@@ -168,6 +173,18 @@ namespace TorneNex.SymeLix.Tests
                 Assert.Contains("A Grundlagen - A.2 Rettungskette", aPage.Value);
                 Assert.DoesNotContain("::", aPage.Value);
             }
+        }
+
+        [Fact]
+        public void StressFactorDataPageAndTheStressFactorList()
+        {
+            XElement aList = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Belastungsfaktoren", "Übersicht"));
+            Assert.Equal("Belastungsfaktoren", GetTitle(aList));
+            Assert.Equal(new[] { "StressFactor::Regen", "StressFactor::Schaulustige" }, GetLinks(aList));
+
+            XElement aStressFactor = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Belastungsfaktoren", "Regen"));
+            Assert.Equal("Belastungsfaktor: Regen", GetTitle(aStressFactor));
+            Assert.Contains("Gruppe: Wetter", aStressFactor.Value);
         }
 
         [Fact]
