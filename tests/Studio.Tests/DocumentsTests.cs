@@ -21,6 +21,8 @@ namespace TorneNex.SymeLix.Tests
         public DocumentsTests(SuiteFixture theSuite)
         {
             mySuite = theSuite;
+            // As the window's start does: the generated topics of the tree read the catalogues.
+            MedicalRecordProvider.Instance.LoadData();
         }
 
         /// <summary>
@@ -70,9 +72,9 @@ namespace TorneNex.SymeLix.Tests
         {
             Assert.Equal(@"XhtmlFilePath::Data\Documents\Text\Start.xhtml", GetUniformDocumentIdentifier("Studio", "Startseite"));
             Assert.Equal(@"XhtmlFilePath::Data\Procedures\Text\Hlw.xhtml", GetUniformDocumentIdentifier("Erste Hilfe", "Herz-Lungen-Wiederbelebung"));
-            Assert.Equal("Stabile Seitenlage,Herz-Lungen-Wiederbelebung", string.Join(",", DocumentsTreeProvider.ScreenTree.SelectNodes("//Section[@DisplayTitle='Erste Hilfe']/Topic/@DisplayTitle").Cast<XmlNode>().Select(aTitle => aTitle.Value)));
+            Assert.Equal("Stabile Seitenlage,Herz-Lungen-Wiederbelebung,Vitalfunktionen überwachen", string.Join(",", DocumentsTreeProvider.ScreenTree.SelectNodes("//Section[@DisplayTitle='Erste Hilfe']/Topic/@DisplayTitle").Cast<XmlNode>().Select(aTitle => aTitle.Value)));
             Assert.Equal("NotApplicable", ((XmlElement)DocumentsTreeProvider.ScreenTree.SelectSingleNode("//Topic[@DisplayTitle='Herz-Lungen-Wiederbelebung']")).GetAttribute("IllustrationStatus"));
-            Assert.Equal("XhtmlFilePath::Procedure::Sitzen", GetUniformDocumentIdentifier("Lagerungen", "Sitzen"));
+            Assert.Equal("XhtmlFilePath::Procedure::Oberkörper hoch lagern", GetUniformDocumentIdentifier("Lagerungen", "Oberkörper hoch lagern"));
             Assert.Equal(@"XhtmlFilePath::Data\Equipment\Text\Sanitaetsrucksack.xhtml", GetUniformDocumentIdentifier("Ausrüstung", "Sanitätsrucksack"));
             Assert.Equal("SanTrainingIndex::Presentations.SectionTopics", GetUniformDocumentIdentifier("Übersichten", "Presentations.SectionTopics"));
             Assert.Equal("SanTrainingPage::BasicTraining.01", GetUniformDocumentIdentifier("Grundausbildung", "Sanitätsgrundausbildung"));
@@ -84,13 +86,14 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal("Information.List.Supplement-Glossary::Fraktur", GetUniformDocumentIdentifier("Glossar", "Fraktur"));
             Assert.Equal(@"XmlXsltPair::StressFactors|Data\Xslt\StressFactorList-Xaml.xslt|uniform-document-identifier", GetUniformDocumentIdentifier("Belastungsfaktoren", "Übersicht"));
             Assert.Equal("StressFactor::Regen", GetUniformDocumentIdentifier("Belastungsfaktoren", "Regen"));
-            Assert.Equal("StudyDataPage::Fahrradsturz", GetUniformDocumentIdentifier("Datenblätter", "Fahrradsturz"));
-            Assert.Equal("Location::Straße", GetUniformDocumentIdentifier("Notfallorte", "Straße"));
+            Assert.Equal("StudyDataPage::Sturz vom Fahrrad", GetUniformDocumentIdentifier("Datenblätter", "Sturz vom Fahrrad"));
+            Assert.Equal("Location::Radweg", GetUniformDocumentIdentifier("Notfallorte", "Radweg"));
+            Assert.Equal(@"XhtmlFilePath::Data\NewsCuttings\Text\Zeitung--Fahrradunfall.xhtml", GetUniformDocumentIdentifier("Zeitungsausschnitte", "Radfahrer stürzt am Stadtpark"));
             Assert.Empty(DocumentsTreeProvider.ScreenTree.SelectNodes("//TopicGenerator").Cast<XmlNode>());
         }
 
         [Fact]
-        public void AnXhtmlDocumentIsUpgradedWithBibliographyAndLinks()
+        public void XhtmlDocumentsAreUpgradedWithBibliographyLinksAndCopyright()
         {
             using (new WindowsFileNames(mySuite, @"Data\Procedures\Text\Hlw.xhtml"))
             {
@@ -101,7 +104,7 @@ namespace TorneNex.SymeLix.Tests
                 {
                     @"XhtmlFilePath::Data\Procedures\Text\StabileSeitenlage.xhtml",
                     "Information.List.Supplement-Glossary::Fraktur",
-                    "StudyDataPage::Fahrradsturz",
+                    "StudyDataPage::Sturz vom Fahrrad",
                     "/ExternalLink/https://www.grc-org.de",
                     "Information.List.Bibliography::Leitlinien Reanimation",
                     "Information.List.Bibliography::Leitlinien Reanimation"
@@ -111,6 +114,14 @@ namespace TorneNex.SymeLix.Tests
                 Assert.Contains("pro Minute. [1]", aText);
                 Assert.Contains("Quellen[1] German Resuscitation Council: Leitlinien Reanimation: 1. Aufl.Ulm: 2021 (Basismaßnahmen, Seite 12)", aText);
                 Assert.Contains("Weiterführende Literatur", aText);
+            }
+
+            using (new WindowsFileNames(mySuite, @"Data\NewsCuttings\Text\Zeitung--Fahrradunfall.xhtml"))
+            {
+                // A news cutting gets the publisher's copyright notice, in red.
+                XElement aNewsCutting = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Zeitungsausschnitte", "Radfahrer stürzt am Stadtpark"));
+                Assert.Equal("Radfahrer stürzt am Stadtpark", GetTitle(aNewsCutting));
+                Assert.StartsWith("Alle Teile der verwendeten Medienberichte", aNewsCutting.Descendants(Wpf + "Span").Single(aSpan => (string)aSpan.Attribute("Foreground") == "Red").Value);
             }
         }
 
@@ -176,15 +187,20 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
-        public void StressFactorDataPageAndTheStressFactorList()
+        public void StressFactorAndLocationDataPagesAndTheStressFactorList()
         {
             XElement aList = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Belastungsfaktoren", "Übersicht"));
             Assert.Equal("Belastungsfaktoren", GetTitle(aList));
-            Assert.Equal(new[] { "StressFactor::Regen", "StressFactor::Schaulustige" }, GetLinks(aList));
+            Assert.Equal(7, GetLinks(aList).Length);
+            Assert.Contains("StressFactor::Regen", GetLinks(aList));
 
             XElement aStressFactor = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Belastungsfaktoren", "Regen"));
             Assert.Equal("Belastungsfaktor: Regen", GetTitle(aStressFactor));
             Assert.Contains("Gruppe: Wetter", aStressFactor.Value);
+
+            XElement aLocation = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Notfallorte", "Radweg"));
+            Assert.Equal("Notfallort: Radweg", GetTitle(aLocation));
+            Assert.Equal(new[] { "StudyScriptByTitleChain::Sturz vom Fahrrad.Radweg.Sanitätsdienst (San).rechts" }, GetLinks(aLocation));
         }
 
         [Fact]

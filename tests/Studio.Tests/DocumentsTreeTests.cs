@@ -10,6 +10,8 @@ namespace TorneNex.SymeLix.Tests
     {
         public DocumentsTreeTests(SuiteFixture theSuite)
         {
+            // As the window's start does: the generated topics of the tree read the catalogues.
+            MedicalRecordProvider.Instance.LoadData();
         }
 
         [Fact]

@@ -114,6 +114,11 @@
     <Span><xsl:apply-templates /></Span>
   </xsl:template>
 
+  <!-- Hinweise in Rot (Urheberrecht der Zeitungsausschnitte). -->
+  <xsl:template match="h:span[contains(@style, 'color: red')]">
+    <Span Foreground="Red"><xsl:apply-templates /></Span>
+  </xsl:template>
+
   <xsl:template match="h:strong | h:b">
     <Bold><xsl:apply-templates /></Bold>
   </xsl:template>
