@@ -81,6 +81,7 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal("SanTrainingPage::TopicsBasicTraining.EH 1", GetUniformDocumentIdentifier("Module", "EH 1 (Seminar)"));
             Assert.Equal("SanTrainingPage::Presentations.0100", GetUniformDocumentIdentifier("Präsentationen", "Erste Hilfe"));
             Assert.Equal("Information.List.Bibliography::Leitlinien Reanimation", GetUniformDocumentIdentifier("Literatur", "Leitlinien Reanimation"));
+            Assert.Equal("ExaminationSkill::Sanitätsdienstliche Grundlagen", GetUniformDocumentIdentifier("Fragebögen der Fähigkeiten", "Sanitätsdienstliche Grundlagen"));
             Assert.Equal("Information.List.Illustrations::Stabile Seitenlage", GetUniformDocumentIdentifier("Abbildungen", "Stabile Seitenlage"));
             Assert.Equal(@"XmlTree::Data\Documents\DocumentsTree.xml", GetUniformDocumentIdentifier("Datendateien", "Dokumentenbaum"));
             Assert.Equal("Information.List.Supplement-Glossary::Fraktur", GetUniformDocumentIdentifier("Glossar", "Fraktur"));
@@ -201,6 +202,20 @@ namespace TorneNex.SymeLix.Tests
             XElement aLocation = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Notfallorte", "Radweg"));
             Assert.Equal("Notfallort: Radweg", GetTitle(aLocation));
             Assert.Equal(new[] { "StudyScriptByTitleChain::Sturz vom Fahrrad.Radweg.Sanitätsdienst (San).rechts" }, GetLinks(aLocation));
+        }
+
+        [Fact]
+        public void ExaminationAndInformationPagesThroughTheTree()
+        {
+            // The heading (first paragraph) of each page the examination and information topics lead to.
+            Assert.Equal(new[] { "Fragenkatalog: Einsatzorganisation", "Selbsttest: Sanitätsdienstliche Grundlagen", "Prüfungsfrage A-01", "Leitlinien Reanimation" },
+                new[]
+                {
+                    GetUniformDocumentIdentifier("Fragebögen der Fähigkeiten", "Einsatzorganisation"),
+                    GetUniformDocumentIdentifier("Selbststudium", "Sanitätsdienstliche Grundlagen"),
+                    GetUniformDocumentIdentifier("Prüfungsfragen", "A-01: Atemfrequenz"),
+                    GetUniformDocumentIdentifier("Literatur", "Leitlinien Reanimation")
+                }.Select(aIdentifier => DocumentServer.GetDocument(aIdentifier).Descendants(Wpf + "Paragraph").First().Value));
         }
 
         [Fact]
