@@ -117,6 +117,14 @@ namespace TorneNex.SymeLix.Tests
                 Assert.Contains("Weiterführende Literatur", aText);
             }
 
+            using (new WindowsFileNames(mySuite, @"Data\Procedures\Text\OberkoerperHochLagern.xhtml"))
+            {
+                // A position procedure (Procedure::<title>) gets the drawing of its position.
+                XElement aPosition = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Lagerungen", "Oberkörper hoch lagern"));
+                Assert.Equal("Oberkörper hoch lagern", GetTitle(aPosition));
+                Assert.Single(aPosition.Descendants(Wpf + "BlockUIContainer").Elements(Wpf + "Canvas"));
+            }
+
             using (new WindowsFileNames(mySuite, @"Data\NewsCuttings\Text\Zeitung--Fahrradunfall.xhtml"))
             {
                 // A news cutting gets the publisher's copyright notice, in red.
