@@ -56,7 +56,8 @@ namespace TorneNex.SymeLix
 
         private void myBrowser_ExternalLinkClicked(object sender, RoutedPropertyChangedEventArgs<string> theEventArguments)
         {
-            ExternalLinkProvider.Navigate(theEventArguments.NewValue);
+            // The browser hands on the link as "/ExternalLink/<address>".
+            ExternalLinkProvider.Navigate(theEventArguments.NewValue.Substring("/ExternalLink/".Length));
         }
 
         private void myBrowser_PresentationLinkClicked(object sender, RoutedPropertyChangedEventArgs<string> theEventArguments)
