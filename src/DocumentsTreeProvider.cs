@@ -57,6 +57,9 @@ namespace TorneNex.SymeLix
                     if (aTopicProducer.HasTopicDataGenerator) aItem.ReplaceWith(GetGeneratedTopics(aItem, aTopicProducer));
                 }
 
+                // Every topic starts unticked; the tree view's ticks mark the topics of a book (IsSelected).
+                foreach (XElement aTopic in aDocuments.Descendants("Topic")) aTopic.SetAttributeValue("IsSelected", "False");
+
                 XmlDocument aScreenTree = new XmlDocument();
                 aScreenTree.LoadXml(aDocuments.ToString());
                 return aScreenTree;
