@@ -74,6 +74,14 @@
     <xsl:apply-templates select="*" />
   </xsl:template>
 
+  <!-- Der Notfallort einer Mime trägt den Anzeigetitel der Übung (DisplayTitle mit Zusatz), keinen Titel aus Notfallorte.xml: ohne Link. -->
+  <xsl:template match="Scene/Location">
+    <Paragraph Style="{{StaticResource HeadLine3}}">
+      <Span><xsl:value-of select="concat('Notfallort: ', @Title)" /></Span>
+    </Paragraph>
+    <xsl:apply-templates select="*" />
+  </xsl:template>
+
   <!-- Bilder des Notfallortes liegen bei der Übung (LocationSceneImageFilePath). -->
   <xsl:template match="Message[@LocationSceneImageFilePath]">
     <xsl:call-template name="Text">
