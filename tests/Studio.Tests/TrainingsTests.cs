@@ -161,6 +161,23 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void ExerciseScriptShowsTheActorLocationByItsDisplayTitleWithoutLocationLink()
+        {
+            // The exercise factory gives the actor's Scene/Location the exercise's display title,
+            // which names no location of Notfallorte.xml; the study's own location stays a link.
+            XElement aRecord = XElement.Parse(
+                "<Exercise><ExerciseSpecification><ExerciseTitle>Radtour</ExerciseTitle><ExerciseType>Drehbuch</ExerciseType></ExerciseSpecification>" +
+                "<MedicalRecords><MedicalRecord Class='Drehbuch'><SequenceSpecification><Location Title='Notfallort'><Statement Reference='Location::Radweg'>Radweg</Statement></Location></SequenceSpecification>" +
+                "<Scene><Location Title='Radweg am Stadtpark (am Wegrand)'><Message>Ein Schüler sitzt am Wegrand.</Message></Location></Scene></MedicalRecord></MedicalRecords></Exercise>");
+
+            XElement aDocument = XElement.Parse(DocumentTransformer.GetExerciseXamlStringWriter(aRecord).ToString());
+
+            Assert.Equal(new[] { "Location::Radweg" }, aDocument.Descendants().Attributes("Tag").Select(aTag => aTag.Value));
+            Assert.Contains("Notfallort: Radweg am Stadtpark (am Wegrand)", aDocument.Value);
+            Assert.Contains("Ein Schüler sitzt am Wegrand.", aDocument.Value);
+        }
+
+        [Fact]
         public void ArchivePoolAndUsedItems()
         {
             Assert.Equal(new[] { "Fallbeispiel--Sturz-von-der-Leiter.xml", "Fallsammlung--Grundlagen-Sanitaetsdienst.xml" },
