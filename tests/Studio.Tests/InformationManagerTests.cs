@@ -58,7 +58,8 @@ namespace TorneNex.SymeLix.Tests
         {
             XElement aDocument = DocumentServer.GetDocument(string.Format("Information.List.{0}::{1}", theId, theItemTitle));
 
-            Assert.Equal(theDocumentTitle, aDocument.Descendants(Wpf + "Paragraph").First().Value.Trim());
+            // The title as ValleVanDocument and ArtefactUidManagerDictionary read it: the Span of the HeadLine1 paragraph.
+            Assert.Equal(theDocumentTitle, aDocument.Descendants(Wpf + "Paragraph").First(aParagraph => ((string)aParagraph.Attribute("Style") ?? "").Contains("HeadLine1")).Element(Wpf + "Span").Value);
             Assert.Equal(theId == "Positions", aDocument.Descendants(Wpf + "Canvas").Any());
         }
 

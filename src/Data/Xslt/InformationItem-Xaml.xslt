@@ -11,10 +11,13 @@
 
   <xsl:template match="/">
     <FlowDocument FontFamily="Verdana" FontSize="12" PagePadding="40" ColumnWidth="10000">
-      <Section Name="InformationItem">
-        <Paragraph Background="Red" Foreground="White" FontSize="24">
-          <xsl:apply-templates select="/*" mode="Title" />
-        </Paragraph>
+      <xsl:call-template name="Styles" />
+      <Section>
+        <xsl:call-template name="HeadLine1">
+          <xsl:with-param name="theTitle">
+            <xsl:apply-templates select="/*" mode="Title" />
+          </xsl:with-param>
+        </xsl:call-template>
         <xsl:apply-templates select="/*" mode="Details" />
         <xsl:for-each select="/*/@FilePath">
           <BlockUIContainer>

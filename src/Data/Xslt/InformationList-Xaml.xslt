@@ -6,6 +6,8 @@
 <xsl:stylesheet version="1.0"
                 xmlns:xsl="http://www.w3.org/1999/XSL/Transform"
                 xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation">
+  <xsl:include href="Styles-Xaml.xslt" />
+
   <xsl:output method="xml" indent="no" encoding="utf-8" />
 
   <xsl:variable name="theTitle">Informationen</xsl:variable>
@@ -14,10 +16,11 @@
 
   <xsl:template match="/">
     <FlowDocument FontFamily="Verdana" FontSize="12" PagePadding="40" ColumnWidth="10000">
-      <Section Name="InformationList">
-        <Paragraph Background="Red" Foreground="White" FontSize="24">
-          <xsl:value-of select="$theTitle" />
-        </Paragraph>
+      <xsl:call-template name="Styles" />
+      <Section>
+        <xsl:call-template name="HeadLine1">
+          <xsl:with-param name="theTitle" select="$theTitle" />
+        </xsl:call-template>
         <xsl:apply-templates select="/*" mode="Entries" />
       </Section>
     </FlowDocument>

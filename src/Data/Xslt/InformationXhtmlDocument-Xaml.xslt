@@ -5,14 +5,17 @@
                 xmlns:xhtml="http://www.w3.org/1999/xhtml"
                 xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation"
                 exclude-result-prefixes="xhtml">
+  <xsl:include href="Styles-Xaml.xslt" />
+
   <xsl:output method="xml" indent="no" encoding="utf-8" />
 
   <xsl:template match="/">
     <FlowDocument FontFamily="Verdana" FontSize="12" PagePadding="40" ColumnWidth="10000">
-      <Section Name="InformationDocument">
-        <Paragraph Background="Red" Foreground="White" FontSize="24">
-          <xsl:value-of select="//xhtml:h1" />
-        </Paragraph>
+      <xsl:call-template name="Styles" />
+      <Section>
+        <xsl:call-template name="HeadLine1">
+          <xsl:with-param name="theTitle" select="normalize-space(//xhtml:h1)" />
+        </xsl:call-template>
         <xsl:for-each select="//xhtml:p">
           <Paragraph>
             <xsl:value-of select="." />
