@@ -1017,7 +1017,7 @@ namespace TorneNex.SymeLix
         /// </summary>
         private void ShowPosition(Canvas thePositionCanvas, string thePositionTitle, string theQualificationId)
         {
-            XElement drawing = new PositionXamlEngine().GetDrawing(thePositionTitle, theQualificationId);
+            XElement drawing = new PositionXamlEngine().GetCanvas(thePositionTitle, theQualificationId);
             Size size = PositionProvider.Instance.GetPositionSize(thePositionTitle, theQualificationId);
 
             thePositionCanvas.Children.Clear();
