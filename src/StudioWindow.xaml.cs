@@ -39,7 +39,9 @@ namespace TorneNex.SymeLix
         /// </summary>
         public void HandleException(Exception theException)
         {
-            myBrowserGroupBox.Visibility = Visibility.Visible;
+            // Also ends an open field editor (e.g. one that failed to start), which would leave the
+            // browser hidden and the selection and the menu disabled.
+            EditApplicationController.FinishEditing();
             myBrowser.Navigate("Exception", theException);
         }
 
