@@ -177,6 +177,19 @@ namespace TorneNex.SymeLix.Tests
 
         #endregion
 
+        #region the shipped catalogues, as the forms open them
+
+        [Fact]
+        public void ShippedCatalogueRecordsAreValidAndClean()
+        {
+            foreach (XElement aEmergency in XElement.Load(mySuite.ApplicationPath("Data\\MedicalCases\\Notfallarten.xml")).Elements("Notfallart"))
+                Assert.Equal(new string[0], GetErrors(Emergency.Validate(aEmergency)).Concat(GetErrors(Emergency.Inspect(aEmergency, null))));
+            foreach (XElement aStudy in XElement.Load(mySuite.ApplicationPath("Data\\MedicalCases\\Fallbeispiele.xml")).Elements("Fallbeispiel"))
+                Assert.Equal(new string[0], GetErrors(Study.Validate(aStudy)).Concat(GetErrors(Study.Inspect(aStudy, null))));
+        }
+
+        #endregion
+
         #region J7 study
 
         [Fact]
