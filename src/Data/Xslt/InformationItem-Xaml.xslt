@@ -7,14 +7,18 @@
                 xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation"
                 exclude-result-prefixes="wpf">
   <xsl:import href="InformationList-Xaml.xslt" />
+  <xsl:include href="Styles-Xaml.xslt" />
   <xsl:output method="xml" indent="no" encoding="utf-8" />
 
   <xsl:template match="/">
     <FlowDocument FontFamily="Verdana" FontSize="12" PagePadding="40" ColumnWidth="10000">
+      <xsl:call-template name="Styles" />
       <Section Name="InformationItem">
-        <Paragraph Background="Red" Foreground="White" FontSize="24">
-          <xsl:apply-templates select="/*" mode="Title" />
-        </Paragraph>
+        <xsl:call-template name="HeadLine1">
+          <xsl:with-param name="theTitle">
+            <xsl:apply-templates select="/*" mode="Title" />
+          </xsl:with-param>
+        </xsl:call-template>
         <xsl:apply-templates select="/*" mode="Details" />
         <xsl:for-each select="/*/@FilePath">
           <BlockUIContainer>
