@@ -183,7 +183,7 @@ namespace TorneNex.SymeLix.Tests
                 // The references are replaced by the modules, hours, goals, program, equipment and themes.
                 XElement aPage = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Grundausbildung", "Sanitätsgrundausbildung"));
                 Assert.Equal("Sanitätsgrundausbildung", GetTitle(aPage));
-                Assert.Equal(new[] { "SanTrainingPage::TopicsBasicTraining.EH 1" }, GetLinks(aPage));
+                Assert.Equal(new[] { "SanTrainingPage::TopicsBasicTraining.EH 1", "SanTrainingPage::TopicsBasicTraining.EH 2" }, GetLinks(aPage));
                 Assert.Contains("EH 2", aPage.Value);
                 Assert.Contains("5 Unterrichtsstunden", aPage.Value);
                 Assert.Contains("Einen Notruf absetzen.", aPage.Value);

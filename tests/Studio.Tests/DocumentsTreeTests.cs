@@ -26,6 +26,11 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal("Bedienung des Studios", aTopic.Attribute("Title").Value);
             Assert.Equal("Bedienung", aTopic.Attribute("DisplayTitle").Value);
 
+            // Information items and examination pages carry the shared head line too.
+            Assert.Equal("Glossar: Fraktur", aDictionary.GetDocumentIdentifier("Information.List.Supplement-Glossary::Fraktur").Attribute("Title").Value);
+            Assert.Equal("Fragenkatalog: Einsatzorganisation", aDictionary.GetDocumentIdentifier("ExaminationSkill::Einsatzorganisation").Attribute("Title").Value);
+            Assert.Equal("Prüfungsfrage A-01", aDictionary.GetDocumentIdentifier("TestItem::A-01").Attribute("Title").Value);
+
             // A section has no document: its key and title come from its display title.
             XElement aSection = aDictionary.GetDocumentIdentifier("Section - Studio");
             Assert.Equal("Section5b0e9d0c6a2f4a7e9c1d2e3f4a5b6c7d", aSection.Attribute("UniformArtefactIdentifier").Value);
