@@ -7,7 +7,6 @@
                 xmlns="http://schemas.microsoft.com/winfx/2006/xaml/presentation"
                 exclude-result-prefixes="wpf">
   <xsl:import href="InformationList-Xaml.xslt" />
-  <xsl:include href="Styles-Xaml.xslt" />
   <xsl:output method="xml" indent="no" encoding="utf-8" />
 
   <xsl:template match="/">
