@@ -27,7 +27,7 @@ namespace TorneNex.SymeLix.Tests
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StudyService.dll.config"), mySuite.ApplicationPath("StudyService.dll.config"), true);
 
             mySourceRootDirectoryPath = Path.Combine(Path.GetTempPath(), "Studio-Source-" + Guid.NewGuid().ToString("N"));
-            foreach (string aFilePath in new[] { "Studio.exe", "Studio.exe.config", @"Data\Xslt\Test.xslt", @"Data\MedicalCases\Fallbeispiele.xml", @"Data\MedicalCases\Bilder\Test.png" })
+            foreach (string aFilePath in new[] { "Studio.exe", "Studio.exe.config", @"Data\Xslt\Test.xslt", @"Data\MedicalCases\Fallbeispiele.xml", @"Data\MedicalCases\Bilder\Test.png", @"Data-Pool\Trainings\Test.xml", @"Archive\Trainings\Test.xml" })
             {
                 string aSourceFilePath = Path.Combine(mySourceRootDirectoryPath, aFilePath.Replace('\\', Path.DirectorySeparatorChar));
                 Directory.CreateDirectory(Path.GetDirectoryName(aSourceFilePath));
@@ -59,7 +59,7 @@ namespace TorneNex.SymeLix.Tests
             Assert.True(new RootDirectoryCreator(aController).Create(aTargetRootDirectoryPath));
             Assert.True(new ApplicationsEditionDataCreator(aController).Create(mySourceRootDirectoryPath, aTargetRootDirectoryPath));
 
-            foreach (string aFilePath in new[] { "Studio.exe", "Studio.exe.config", @"Data\Xslt\Test.xslt", @"Data\MedicalCases\Bilder\Test.png" })
+            foreach (string aFilePath in new[] { "Studio.exe", "Studio.exe.config", @"Data\Xslt\Test.xslt", @"Data\MedicalCases\Bilder\Test.png", @"Data-Pool\Trainings\Test.xml", @"Archive\Trainings\Test.xml" })
                 Assert.Equal(aFilePath, File.ReadAllText(TargetPath(aTargetRootDirectoryPath, aFilePath)));
             Assert.True(Directory.Exists(TargetPath(aTargetRootDirectoryPath, "Data-User")));
 
