@@ -11,7 +11,7 @@
 
   <xsl:template match="/">
     <FlowDocument FontFamily="Verdana" FontSize="12" PagePadding="40" ColumnWidth="10000">
-      <Section Name="InformationItem">
+      <Section>
         <Paragraph Background="Red" Foreground="White" FontSize="24">
           <xsl:apply-templates select="/*" mode="Title" />
         </Paragraph>
