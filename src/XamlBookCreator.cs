@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Markup;
@@ -139,8 +140,19 @@ namespace TorneNex.SymeLix
       ProtocolNormalAction( "- add topic '" + theTopic.Attribute( "UniformDocumentIdentifier" ).Value + "'" );
 
       // The topic's FlowDocument gives its blocks, not its property elements (FlowDocument.Resources):
-      // the container holds the styles.
-      XElement aTopicDocument = DocumentServer.GetDocument( theTopic.Attribute( "UniformDocumentIdentifier" ).Value );
+      // the container holds the styles. Some documents are made through WPF elements (an XML tree's
+      // TextBlocks), which need an STA thread: the document is got on its own one, as ImageFactory renders.
+      XElement aTopicDocument = null;
+      Exception aTopicException = null;
+      Thread aThread = new Thread( () =>
+      {
+        try { aTopicDocument = DocumentServer.GetDocument( theTopic.Attribute( "UniformDocumentIdentifier" ).Value ); }
+        catch( Exception anException ) { aTopicException = anException; }
+      } );
+      aThread.SetApartmentState( ApartmentState.STA );
+      aThread.Start();
+      aThread.Join();
+      if( aTopicException != null ) throw aTopicException;
 
       return GetNewPageTopic( new XElement( XamlEngine.WpfNamespace + "Section",
         new XAttribute( XamlEngine.XNamespace + "Name", theTopic.Attribute( "UniformArtefactIdentifier" ).Value ),
