@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows;
 using System.Xml.Linq;
@@ -143,11 +144,9 @@ namespace TorneNex.SymeLix
         {
             XElement canvasTransform = new XElement(XamlEngine.WpfNamespace + "Canvas.RenderTransform");
 
-            // "F1" formatting is culture dependent; under a comma-decimal culture this writes
-            // "0,1", which XAML may not parse.
             canvasTransform.Add(new XElement(XamlEngine.WpfNamespace + "ScaleTransform", new XAttribute("CenterX", "0"),
-            new XAttribute("CenterY", "0"), new XAttribute("ScaleX", ScaleFactor.ToString("F1")),
-            new XAttribute("ScaleY", ScaleFactor.ToString("F1"))));
+            new XAttribute("CenterY", "0"), new XAttribute("ScaleX", ScaleFactor.ToString("F1", CultureInfo.InvariantCulture)),
+            new XAttribute("ScaleY", ScaleFactor.ToString("F1", CultureInfo.InvariantCulture))));
 
             return canvasTransform;
         }
@@ -185,7 +184,7 @@ namespace TorneNex.SymeLix
             PositionProvider.Instance.GetPositionTitleById(thePositionId),
             theQualificationId) : PositionProvider.Instance.GetPositionTitleById(thePositionId);
 
-            string dataTreeCategory = string.Format("Position{0}::{1}::{2}", ScaleFactor.ToString("F1"),
+            string dataTreeCategory = string.Format("Position{0}::{1}::{2}", ScaleFactor.ToString("F1", CultureInfo.InvariantCulture),
             PositionProvider.Instance.GetPositionTitleById(thePositionId), QualificationProvider.Instance.
             GetQualificationTitle( theQualificationId != null ? theQualificationId : "San"));
 
