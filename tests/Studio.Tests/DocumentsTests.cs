@@ -25,33 +25,6 @@ namespace TorneNex.SymeLix.Tests
             MedicalRecordProvider.Instance.LoadData();
         }
 
-        /// <summary>
-        /// File.Exists under Mono does not map backslashes (opening a file does): for the checks
-        /// DocumentServer makes, the file is also linked under its Windows name while the test runs
-        /// (by libc, which Mono's path mapping leaves alone).
-        /// </summary>
-        private sealed class WindowsFileNames : IDisposable
-        {
-            [System.Runtime.InteropServices.DllImport("libc")]
-            private static extern int symlink(string theTargetPath, string theLinkPath);
-
-            [System.Runtime.InteropServices.DllImport("libc")]
-            private static extern int unlink(string theLinkPath);
-
-            private readonly string[] myLinkPaths;
-
-            public WindowsFileNames(SuiteFixture theSuite, params string[] theRelativePaths)
-            {
-                myLinkPaths = theRelativePaths.Select(aPath => Path.Combine(theSuite.ApplicationDirectoryPath, aPath)).ToArray();
-                for (int i = 0; i < theRelativePaths.Length; i++) symlink(theSuite.ApplicationPath(theRelativePaths[i]), myLinkPaths[i]);
-            }
-
-            public void Dispose()
-            {
-                foreach (string aLinkPath in myLinkPaths) unlink(aLinkPath);
-            }
-        }
-
         private static string GetTitle(XElement theDocument)
         {
             return theDocument.Descendants(Wpf + "Paragraph").First(aParagraph => ((string)aParagraph.Attribute("Style") ?? "").Contains("HeadLine1")).Value;
@@ -96,7 +69,7 @@ namespace TorneNex.SymeLix.Tests
         [Fact]
         public void XhtmlDocumentsAreUpgradedWithBibliographyLinksAndCopyright()
         {
-            using (new WindowsFileNames(mySuite, @"Data\Procedures\Text\Hlw.xhtml"))
+            using (mySuite.LinkWindowsNames(@"Data\Procedures\Text\Hlw.xhtml"))
             {
                 XElement aDocument = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Erste Hilfe", "Herz-Lungen-Wiederbelebung"));
 
@@ -117,7 +90,7 @@ namespace TorneNex.SymeLix.Tests
                 Assert.Contains("Weiterführende Literatur", aText);
             }
 
-            using (new WindowsFileNames(mySuite, @"Data\Procedures\Text\OberkoerperHochLagern.xhtml"))
+            using (mySuite.LinkWindowsNames(@"Data\Procedures\Text\OberkoerperHochLagern.xhtml"))
             {
                 // A position procedure (Procedure::<title>) gets the drawing of its position.
                 XElement aPosition = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Lagerungen", "Oberkörper hoch lagern"));
@@ -125,7 +98,7 @@ namespace TorneNex.SymeLix.Tests
                 Assert.Single(aPosition.Descendants(Wpf + "BlockUIContainer").Elements(Wpf + "Canvas"));
             }
 
-            using (new WindowsFileNames(mySuite, @"Data\NewsCuttings\Text\Zeitung--Fahrradunfall.xhtml"))
+            using (mySuite.LinkWindowsNames(@"Data\NewsCuttings\Text\Zeitung--Fahrradunfall.xhtml"))
             {
                 // A news cutting gets the publisher's copyright notice, in red.
                 XElement aNewsCutting = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Zeitungsausschnitte", "Radfahrer stürzt am Stadtpark"));
@@ -178,7 +151,7 @@ namespace TorneNex.SymeLix.Tests
 
             Assert.Contains("HLW 1FallbeispieleHLW2", DocumentServer.GetDocument(GetUniformDocumentIdentifier("Grundausbildung", "Ablaufplan")).Value);
 
-            using (new WindowsFileNames(mySuite, @"Data\SanTraining\Text\Grundausbildung.xhtml"))
+            using (mySuite.LinkWindowsNames(@"Data\SanTraining\Text\Grundausbildung.xhtml"))
             {
                 // The references are replaced by the modules, hours, goals, program, equipment and themes.
                 XElement aPage = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Grundausbildung", "Sanitätsgrundausbildung"));

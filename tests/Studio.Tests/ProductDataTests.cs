@@ -35,30 +35,9 @@ namespace TorneNex.SymeLix.Tests
             return Path.Combine(mySuite.SuiteDirectoryPath, theRelativePath.Replace('\\', Path.DirectorySeparatorChar));
         }
 
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int symlink(string theTargetPath, string theLinkPath);
-
-        [System.Runtime.InteropServices.DllImport("libc")]
-        private static extern int unlink(string thePath);
-
-        /// <summary>
-        /// Mono maps the code's backslash paths when they are absolute, but File.Exists and
-        /// Directory.GetFiles take a relative one such as Data\Procedures\Text literally: a link of
-        /// that literal name in the application folder stands in for Windows during theRun.
-        /// </summary>
         private void WithBackslashLinks(Action theRun, params string[] theRelativePaths)
         {
-            foreach (string aRelativePath in theRelativePaths)
-                symlink(mySuite.ApplicationPath(aRelativePath), Path.Combine(mySuite.ApplicationDirectoryPath, aRelativePath));
-            try
-            {
-                theRun();
-            }
-            finally
-            {
-                foreach (string aRelativePath in theRelativePaths)
-                    unlink(Path.Combine(mySuite.ApplicationDirectoryPath, aRelativePath));
-            }
+            using (mySuite.LinkWindowsNames(theRelativePaths)) theRun();
         }
 
         private static void DrawPng(string theFilePath)

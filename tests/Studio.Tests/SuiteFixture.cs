@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace TorneNex.SymeLix.Tests
@@ -28,6 +29,7 @@ namespace TorneNex.SymeLix.Tests
 
             File.Copy(Path.Combine(aOutputDirectoryPath, "Configuration.xml"), Path.Combine(ApplicationDirectoryPath, "Configuration.xml"));
             CopyDirectory(Path.Combine(aOutputDirectoryPath, "Data"), Path.Combine(ApplicationDirectoryPath, "Data"));
+            CopyDirectory(Path.Combine(aOutputDirectoryPath, "Data-Pool"), Path.Combine(ApplicationDirectoryPath, "Data-Pool"));
             CopyDirectory(Path.Combine(aOutputDirectoryPath, "Archive"), Path.Combine(ApplicationDirectoryPath, "Archive"));
             if (Directory.Exists(Path.Combine(aOutputDirectoryPath, "TestData")))
                 CopyDirectory(Path.Combine(aOutputDirectoryPath, "TestData"), SuiteDirectoryPath);
@@ -41,6 +43,40 @@ namespace TorneNex.SymeLix.Tests
         public string ApplicationPath(string theRelativePath)
         {
             return Path.Combine(ApplicationDirectoryPath, theRelativePath.Replace('\\', Path.DirectorySeparatorChar));
+        }
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int symlink(string theTargetPath, string theLinkPath);
+
+        [System.Runtime.InteropServices.DllImport("libc")]
+        private static extern int unlink(string theLinkPath);
+
+        /// <summary>
+        /// Mono maps the code's backslash paths when they are absolute, but File.Exists and
+        /// Directory.GetFiles take a relative one such as Data\Procedures\Text literally: while the
+        /// returned object lives, a link of that literal name in the application folder (made by
+        /// libc, which Mono's path mapping leaves alone) stands in for Windows.
+        /// </summary>
+        public IDisposable LinkWindowsNames(params string[] theRelativePaths)
+        {
+            string[] aLinkPaths = theRelativePaths.Select(aPath => Path.Combine(ApplicationDirectoryPath, aPath)).ToArray();
+            for (int i = 0; i < theRelativePaths.Length; i++) symlink(ApplicationPath(theRelativePaths[i]), aLinkPaths[i]);
+            return new Links(aLinkPaths);
+        }
+
+        private sealed class Links : IDisposable
+        {
+            private readonly string[] myLinkPaths;
+
+            public Links(string[] theLinkPaths)
+            {
+                myLinkPaths = theLinkPaths;
+            }
+
+            public void Dispose()
+            {
+                foreach (string aLinkPath in myLinkPaths) unlink(aLinkPath);
+            }
         }
 
         public static void CopyDirectory(string theSourceDirectoryPath, string theTargetDirectoryPath)

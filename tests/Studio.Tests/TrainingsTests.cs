@@ -20,23 +20,16 @@ namespace TorneNex.SymeLix.Tests
         private readonly SuiteFixture myFixture;
 
         [DllImport("libc")]
-        private static extern int symlink(string theTargetPath, string theLinkPath);
-
-        [DllImport("libc")]
         private static extern int rmdir(string thePath);
 
         public TrainingsTests(SuiteFixture theFixture)
         {
             myFixture = theFixture;
-            // Data-Pool and Archive ship beside Data in the application folder.
-            foreach (string aName in new[] { "Data-Pool", "Archive" })
-                if (!Directory.Exists(theFixture.ApplicationPath(aName)))
-                    SuiteFixture.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, aName), theFixture.ApplicationPath(aName));
             // The providers name these folders relative to the current directory, with backslashes:
             // Mono reads such a path as one name, so each gets a link of that name, as on Windows.
             foreach (string aPath in new[] { @"Data-Pool\Trainings", @"Data-Pool\Übungen", @"Archive\Übungen" })
                 if (!Directory.Exists(aPath))
-                    symlink(theFixture.ApplicationPath(aPath), aPath);
+                    theFixture.LinkWindowsNames(aPath);
             // As the window does: the catalogues first, then the providers add their case studies.
             MedicalRecordProvider.Instance.LoadData();
             TrainingsProvider.Instance.ReloadData();
