@@ -109,6 +109,9 @@ namespace TorneNex.SymeLix
                 Emergency.Save(aRecord, aDataFilePath);
 
             MedicalRecordProvider.Instance.ReloadData();
+            // The reload drops the case studies of the trainings and exercises: their providers add them again.
+            TrainingsProvider.Instance.ReloadData();
+            ExercisesProvider.Instance.ReloadData();
 
             myEditView = null;
             myEditViewContentControl.Content = null;
