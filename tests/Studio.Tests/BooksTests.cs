@@ -82,7 +82,7 @@ namespace TorneNex.SymeLix.Tests
                     "<FlowDocument.Resources><Style x:Key='Own' TargetType='Paragraph' /></FlowDocument.Resources>" +
                     "<Paragraph Style='{StaticResource HeadLine1}'><Span>Thema " + aName + "</Span></Paragraph>" +
                     "<Paragraph Style='{StaticResource Text}'>Siehe <Span Style='{StaticResource Link}' Tag='StressFactor::Hitze'>Hitze</Span> und " +
-                    "<Span Style='{StaticResource Link}' Tag='/ExternalLink/https://www.drk.de'>DRK</Span>.</Paragraph></FlowDocument>");
+                    "<Span Style='{StaticResource Link}' Tag='/ExternalLink/https://www.example.org/hilfe'>Hilfsorganisation</Span>.</Paragraph></FlowDocument>");
             string aTreeText = string.Format(@"<Documents>
                 <Chapter DisplayTitle='Einführung'><Section DisplayTitle='Studio'>
                   <Topic DisplayTitle='A' UniformDocumentIdentifier='XamlFilePath::{0}' IsSelected='True' />
@@ -100,7 +100,7 @@ namespace TorneNex.SymeLix.Tests
             string aHtml4DirectoryPath = NewDirectoryPath();
             Assert.True(new XamlBookCreator(NewController()).CreateHtml4WebsitePages(aScreenTree, aUidTree, aHtml4DirectoryPath));
             string aHtml4Topic = File.ReadAllText(Path.Combine(aHtml4DirectoryPath, "TopicA.html"));
-            Assert.Contains("<a href=\"https://www.drk.de\">DRK</a>", aHtml4Topic);
+            Assert.Contains("<a href=\"https://www.example.org/hilfe\">Hilfsorganisation</a>", aHtml4Topic);
             Assert.Contains("Siehe Hitze und", aHtml4Topic);
             Assert.True(File.Exists(Path.Combine(aHtml4DirectoryPath, "TopicC.html")) && !File.Exists(Path.Combine(aHtml4DirectoryPath, "TopicB.html")));
 

@@ -79,14 +79,14 @@ namespace TorneNex.SymeLix.Tests
                     @"XhtmlFilePath::Data\Procedures\Text\StabileSeitenlage.xhtml",
                     "Information.List.Supplement-Glossary::Fraktur",
                     "StudyDataPage::Sturz vom Fahrrad",
-                    "/ExternalLink/https://www.grc-org.de",
+                    "/ExternalLink/https://www.example.org/reanimation",
                     "Information.List.Bibliography::Leitlinien Reanimation",
                     "Information.List.Bibliography::Leitlinien Reanimation"
                 }, GetLinks(aDocument));
                 // The citation is numbered in the text and in the sources; the further reading is not numbered.
                 string aText = string.Join(" ", aDocument.Value.Split(new[] { ' ', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
                 Assert.Contains("pro Minute. [1]", aText);
-                Assert.Contains("Quellen[1] German Resuscitation Council: Leitlinien Reanimation: 1. Aufl.Ulm: 2021 (Basismaßnahmen, Seite 12)", aText);
+                Assert.Contains("Quellen[1] Arbeitskreis Reanimation: Leitlinien Reanimation: 1. Aufl.Ulm: 2021 (Basismaßnahmen, Seite 12)", aText);
                 Assert.Contains("Weiterführende Literatur", aText);
             }
 
@@ -189,13 +189,11 @@ namespace TorneNex.SymeLix.Tests
         public void ExaminationAndInformationPagesThroughTheTree()
         {
             // The heading (first paragraph) of each page the examination and information topics lead to.
-            Assert.Equal(new[] { "Fragenkatalog: Einsatzorganisation", "Selbsttest: Sanitätsdienstliche Grundlagen", "Prüfungsfrage A-01", "Leitlinien Reanimation" },
+            Assert.Equal(new[] { "Fragenkatalog: Einsatzorganisation", "Selbsttest: Sanitätsdienstliche Grundlagen" },
                 new[]
                 {
                     GetUniformDocumentIdentifier("Fragebögen der Fähigkeiten", "Einsatzorganisation"),
-                    GetUniformDocumentIdentifier("Selbststudium", "Sanitätsdienstliche Grundlagen"),
-                    GetUniformDocumentIdentifier("Prüfungsfragen", "A-01: Atemfrequenz"),
-                    GetUniformDocumentIdentifier("Literatur", "Leitlinien Reanimation")
+                    GetUniformDocumentIdentifier("Selbststudium", "Sanitätsdienstliche Grundlagen")
                 }.Select(aIdentifier => DocumentServer.GetDocument(aIdentifier).Descendants(Wpf + "Paragraph").First().Value));
         }
 

@@ -100,6 +100,7 @@ namespace TorneNex.SymeLix.Tests
             Assert.Contains("Kenndaten - Notfallart ID fehlt. Bitte ID definieren.", anErrors);
             Assert.Contains("Hilfeleistungen fehlen. Bitte definieren Sie die notwendigen Hilfeleistungen.", anErrors);
             Assert.NotNull(Emergency.Validate(aEmergency));
+            Assert.False(Emergency.IsValid(aEmergency));
         }
 
         [Fact]
@@ -142,15 +143,6 @@ namespace TorneNex.SymeLix.Tests
             // Without a mode the position's picture is required instead.
             aEmergency.Descendants("Lagerung").Single().Attribute("Bild").Remove();
             Assert.Equal("Lagerung - Bild fehlt. Bitte Bild definieren.", Assert.Single(GetErrors(Emergency.Inspect(aEmergency, null))));
-        }
-
-        [Fact]
-        public void Emergency_ValidateAgainstTheShippedSchema()
-        {
-            XElement aEmergency = GetCleanEmergency();
-            aEmergency.Descendants("Mime").Single().Attribute("Geschlecht").Value = "x";
-            Assert.NotNull(Emergency.Validate(aEmergency));
-            Assert.False(Emergency.IsValid(aEmergency));
         }
 
         [Fact]

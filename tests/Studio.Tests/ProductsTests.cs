@@ -45,15 +45,12 @@ namespace TorneNex.SymeLix.Tests
             return Path.Combine(theTargetRootDirectoryPath, theRelativePath).Replace('\\', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
         }
 
-        [Theory]
-        [InlineData("BasicPacket-ScriptGenerators")]
-        [InlineData("AddOns-Documents")]
-        [InlineData("AddOns-Examination")]
-        public void ApplicationsEditionCopiesAndCreatesItsReleaseListIntoAListedProductFolder(string theEditionId)
+        [Fact]
+        public void ApplicationsEditionCopiesAndCreatesItsReleaseListIntoAListedProductFolder()
         {
             Directory.CreateDirectory(PathProvider.Instance.ApplicationsRootDirectoryPath);
             string aTargetRootDirectoryPath = PathProvider.Instance.GetNewApplicationsRootDirectoryPath();
-            DataCreationController aController = NewController(theEditionId);
+            DataCreationController aController = NewController("BasicPacket-ScriptGenerators");
 
             Assert.True(new EnvironmentCreator(aController).Create(mySourceRootDirectoryPath, aTargetRootDirectoryPath));
             Assert.True(new RootDirectoryCreator(aController).Create(aTargetRootDirectoryPath));

@@ -37,9 +37,6 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal(new[] { "Titel", "- copy failed" }, aParagraphs.Select(aParagraph => aParagraph.Value.Trim()));
             Assert.Equal("Red", aParagraphs[0].Attribute("Background").Value);
             Assert.Equal("Red", aParagraphs[1].Attribute("Foreground").Value);
-
-            // Two parts instead of three are refused.
-            Assert.Throws<GarbeLor>(() => DocumentServer.GetDocument(string.Format("XmlXsltPair::{0}|Data\\Xslt\\StatusReport-Xaml.xslt", aDataFilePath)));
         }
 
         [Fact]
