@@ -40,7 +40,7 @@ namespace TorneNex.SymeLix
       string aXsltFilePath = Path.IsPathRooted( theXsltFilePath ) ? theXsltFilePath : Path.Combine( PathProvider.Instance.ApplicationRootDirectoryPath, theXsltFilePath );
 
       XslCompiledTransform aTransform = new XslCompiledTransform();
-      aTransform.Load( aXsltFilePath, new XsltSettings( true, false ), new XmlUrlResolver() );
+      aTransform.Load( aXsltFilePath, XsltSettings.Default, new XmlUrlResolver() );
 
       return aTransform;
     }
