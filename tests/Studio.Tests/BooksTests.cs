@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -18,11 +17,6 @@ namespace TorneNex.SymeLix.Tests
         public BooksTests(SuiteFixture theFixture)
         {
             myFixture = theFixture;
-        }
-
-        private static DataCreationController NewController()
-        {
-            return new DataCreationController(new BackgroundWorker { WorkerReportsProgress = true }, new DoWorkEventArgs(null));
         }
 
         private string NewDirectoryPath()
@@ -57,7 +51,7 @@ namespace TorneNex.SymeLix.Tests
                 <Topic UniformDocumentIdentifier='StressFactor::Hitze' UniformArtefactIdentifier='TopicB' IsSelected='False' />
               </Section></Chapter></Documents>");
 
-            Assert.True(new ProductDataLinkCreator(NewController()).Create(aBook, aTree.SelectNodes("//Topic"), Path.GetTempPath()));
+            Assert.True(new ProductDataLinkCreator(SuiteFixture.CreateController()).Create(aBook, aTree.SelectNodes("//Topic"), Path.GetTempPath()));
 
             XElement[] aParagraphs = aBook.Elements().ToArray();
             Assert.Equal("TopicA.html", aParagraphs[0].Attribute("Tag").Value);
@@ -98,14 +92,14 @@ namespace TorneNex.SymeLix.Tests
                 aTopic.SetAttribute("UniformArtefactIdentifier", "Topic" + aTopic.GetAttribute("DisplayTitle"));
 
             string aHtml4DirectoryPath = NewDirectoryPath();
-            Assert.True(new XamlBookCreator(NewController()).CreateHtml4WebsitePages(aScreenTree, aUidTree, aHtml4DirectoryPath));
+            Assert.True(new XamlBookCreator(SuiteFixture.CreateController()).CreateHtml4WebsitePages(aScreenTree, aUidTree, aHtml4DirectoryPath));
             string aHtml4Topic = File.ReadAllText(Path.Combine(aHtml4DirectoryPath, "TopicA.html"));
             Assert.Contains("<a href=\"https://www.example.org/hilfe\">Hilfsorganisation</a>", aHtml4Topic);
             Assert.Contains("Siehe Hitze und", aHtml4Topic);
             Assert.True(File.Exists(Path.Combine(aHtml4DirectoryPath, "TopicC.html")) && !File.Exists(Path.Combine(aHtml4DirectoryPath, "TopicB.html")));
 
             string aHtml5DirectoryPath = NewDirectoryPath();
-            Assert.True(new XamlBookCreator(NewController()).CreateHtml5WebsitePages(aScreenTree, aUidTree, aHtml5DirectoryPath));
+            Assert.True(new XamlBookCreator(SuiteFixture.CreateController()).CreateHtml5WebsitePages(aScreenTree, aUidTree, aHtml5DirectoryPath));
             Assert.StartsWith("<!DOCTYPE html>", File.ReadAllText(Path.Combine(aHtml5DirectoryPath, "TopicC.html")));
             foreach (string aPage in new[] { "index.html", "ControlPanel.html" })
             {
@@ -114,7 +108,7 @@ namespace TorneNex.SymeLix.Tests
             }
 
             string aEBookDirectoryPath = NewDirectoryPath();
-            Assert.True(new XamlBookCreator(NewController()).CreateEBookPages(aScreenTree, aUidTree, aEBookDirectoryPath));
+            Assert.True(new XamlBookCreator(SuiteFixture.CreateController()).CreateEBookPages(aScreenTree, aUidTree, aEBookDirectoryPath));
             XNamespace aXhtml = "http://www.w3.org/1999/xhtml";
             Assert.Equal("Kapitel 1 - Einführung", XElement.Load(Path.Combine(aEBookDirectoryPath, "Chapter-01.html")).Descendants(aXhtml + "h1").Single().Value);
             Assert.Equal("Anhang", XElement.Load(Path.Combine(aEBookDirectoryPath, "Chapter-02.html")).Descendants(aXhtml + "h1").Single().Value);

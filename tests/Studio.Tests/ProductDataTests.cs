@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -23,11 +22,6 @@ namespace TorneNex.SymeLix.Tests
         public ProductDataTests(SuiteFixture theSuite)
         {
             mySuite = theSuite;
-        }
-
-        private static DataCreationController NewController(object theArgument = null)
-        {
-            return new DataCreationController(new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true }, new DoWorkEventArgs(theArgument), "Test");
         }
 
         private string SuitePath(string theRelativePath)
@@ -93,7 +87,7 @@ namespace TorneNex.SymeLix.Tests
             KeepFiles(() =>
             {
                 foreach (Func<DataCreationController, bool> aCreator in aCreators)
-                    Assert.True(aCreator(NewController()));
+                    Assert.True(aCreator(SuiteFixture.CreateController(null, "Test")));
 
                 XElement aRegister = XElement.Load(mySuite.ApplicationPath(@"Data\Images\Icons.xml"));
                 foreach (string aFamily in aFamilies)
@@ -131,9 +125,9 @@ namespace TorneNex.SymeLix.Tests
 
                 WithBackslashLinks(() =>
                 {
-                    Assert.True(new AcronymsDataCreator(NewController()).Create());
-                    Assert.True(new ScoresDataCreator(NewController()).Create());
-                    Assert.True(new PageColorCodesCreator(NewController()).Create());
+                    Assert.True(new AcronymsDataCreator(SuiteFixture.CreateController(null, "Test")).Create());
+                    Assert.True(new ScoresDataCreator(SuiteFixture.CreateController(null, "Test")).Create());
+                    Assert.True(new PageColorCodesCreator(SuiteFixture.CreateController(null, "Test")).Create());
                 }, @"Data\Procedures\Text");
 
                 XElement aAcronym = XElement.Load(mySuite.ApplicationPath(@"Data\Documents\Overviews\Acronyms.xml")).Elements("Acronym").Single(aItem => aItem.Element("AcronymCode").Value == "GCS");
@@ -155,7 +149,7 @@ namespace TorneNex.SymeLix.Tests
             Directory.CreateDirectory(mySuite.ApplicationPath(@"Data\Procedures\Text"));
             KeepFiles(() =>
             {
-                Assert.True(new ProcedureSpecialDocumentFilesCreator(NewController()).Create());
+                Assert.True(new ProcedureSpecialDocumentFilesCreator(SuiteFixture.CreateController(null, "Test")).Create());
 
                 XElement[] aInfections = XElement.Load(mySuite.ApplicationPath(@"Data\Supplements\Infections.xml")).Elements("Infection").ToArray();
                 XElement aPlan = XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\Text\HygieneplanAnwenden-Orientierung.xhtml"));
@@ -180,7 +174,7 @@ namespace TorneNex.SymeLix.Tests
             {
                 WriteXhtml(@"Data\NewsCuttings\Text\Zeitung--Testunfall.xhtml", "Unfall auf der Teststraße", "<p><span>Quelle: Testblatt</span></p>");
 
-                Assert.True(new NewsCuttingTitlesDataFileCreator(NewController()).Create());
+                Assert.True(new NewsCuttingTitlesDataFileCreator(SuiteFixture.CreateController(null, "Test")).Create());
 
                 XElement aCutting = XElement.Load(mySuite.ApplicationPath(@"Data\NewsCuttings\NewsCuttings.xml")).Elements("NewsCutting").Single(aItem => aItem.Attribute("Reference").Value == "Zeitung--Testunfall.xhtml");
                 Assert.Equal("Unfall auf der Teststraße", aCutting.Attribute("Title").Value);
@@ -201,12 +195,12 @@ namespace TorneNex.SymeLix.Tests
 
                 WithBackslashLinks(() =>
                 {
-                    Assert.True(new ProcedureTitlesDataFileCreator(NewController()).Create("Developement"));
+                    Assert.True(new ProcedureTitlesDataFileCreator(SuiteFixture.CreateController(null, "Test")).Create("Developement"));
                     XElement aDevelopement = XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDevelopement.xml"));
                     Assert.Equal(new[] { "created", "ready", "finished", "in work" }, aDevelopement.Elements("Procedure").Select(aItem => aItem.Attribute("State").Value));
                     Assert.Equal(aDevelopement.ToString(), XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDocuments.xml")).ToString());
 
-                    Assert.True(new ProcedureTitlesDataFileCreator(NewController()).Create("Release"));
+                    Assert.True(new ProcedureTitlesDataFileCreator(SuiteFixture.CreateController(null, "Test")).Create("Release"));
                 }, @"Data\Procedures\Text\Test-Fertig.xhtml", @"Data\Procedures\Text\Test-Entwurf.xhtml");
                 XElement aRelease = XElement.Load(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDocuments.xml"));
                 XElement aReleased = aRelease.Elements("Procedure").Single();
@@ -226,7 +220,7 @@ namespace TorneNex.SymeLix.Tests
             string aRegister = File.ReadAllText(mySuite.ApplicationPath(@"Data\Images\Icons.xml"));
             try
             {
-                DataCreationController aController = NewController();
+                DataCreationController aController = SuiteFixture.CreateController(null, "Test");
                 var aLines = new System.Collections.Generic.List<string>();
                 aController.Worker.ProgressChanged += (aSender, theArguments) => aLines.Add(((CreatorProgressData)theArguments.UserState).ProgressInformation.Element("Text").Value);
 
@@ -255,7 +249,7 @@ namespace TorneNex.SymeLix.Tests
 
             KeepFiles(() =>
             {
-                Assert.True(new StressFactorIconsCreator(NewController()).Create());
+                Assert.True(new StressFactorIconsCreator(SuiteFixture.CreateController(null, "Test")).Create());
 
                 string[] aIds = StressFactorsProvider.Instance.StressFactorsData.Elements("StressFactor").Select(aItem => "Stressfaktor-" + aItem.Attribute("Id").Value).ToArray();
                 string[] aRegistered = XElement.Load(mySuite.ApplicationPath(@"Data\Images\Icons.xml")).Element("Stressfaktor").Elements("Icon").Select(aIcon => aIcon.Attribute("UniformIconIdentifier").Value).ToArray();
@@ -273,7 +267,7 @@ namespace TorneNex.SymeLix.Tests
             string aDirectoryPath = mySuite.ApplicationPath(@"Data\SanTraining\TimeTable");
             KeepFiles(() =>
             {
-                Assert.True(new SanProgramsDataCreator(NewController()).Create());
+                Assert.True(new SanProgramsDataCreator(SuiteFixture.CreateController(null, "Test")).Create());
 
                 XElement aTemplate = XElement.Load(Path.Combine(aDirectoryPath, "TemplateProgram--Sanitaetsausbildung.xml"));
                 XElement aProgram = XElement.Load(Path.Combine(aDirectoryPath, aTemplate.Attribute("TargetProgramFileName").Value));
@@ -295,7 +289,7 @@ namespace TorneNex.SymeLix.Tests
             Directory.CreateDirectory(mySuite.ApplicationPath(@"Data\SanTraining\Tests"));
             KeepFiles(() =>
             {
-                Assert.True(new ExaminationScriptTemplateCreator(NewController()).Create());
+                Assert.True(new ExaminationScriptTemplateCreator(SuiteFixture.CreateController(null, "Test")).Create());
 
                 XElement aTemplate = XElement.Load(mySuite.ApplicationPath(@"Data\SanTraining\Tests\Test--Template.xml"));
                 Assert.Equal("Template", aTemplate.Element("MetaData").Element("DisplayTitle").Value);
@@ -313,7 +307,7 @@ namespace TorneNex.SymeLix.Tests
                     "<div data-citation='www;https://www.example.org/a;Testanbieter;Seite A;abgerufen 2026-12-01' />" +
                     "<div data-further-reading='www;https://www.example.org/b;Testanbieter;Seite B;abgerufen 2026-12-01' />");
 
-                Assert.True(new ReferencesListDataFilesCreator(NewController()).Create());
+                Assert.True(new ReferencesListDataFilesCreator(SuiteFixture.CreateController(null, "Test")).Create());
 
                 Func<string, string[]> aTitles = theType => XElement.Load(mySuite.ApplicationPath(string.Format(@"Data\Documents\References\{0}ListData.xml", theType)))
                     .Elements("Reference").Where(aItem => aItem.Descendants("SourceTitle").Any(aTitle => aTitle.Value == "Testdokument Quellen")).Select(aItem => aItem.Element("DisplayTitle").Value).ToArray();

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -35,11 +34,6 @@ namespace TorneNex.SymeLix.Tests
             }
         }
 
-        private static DataCreationController NewController(string theEditionId)
-        {
-            return new DataCreationController(new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true }, new DoWorkEventArgs(theEditionId));
-        }
-
         private static string TargetPath(string theTargetRootDirectoryPath, string theRelativePath)
         {
             return Path.Combine(theTargetRootDirectoryPath, theRelativePath).Replace('\\', Path.DirectorySeparatorChar).TrimEnd(Path.DirectorySeparatorChar);
@@ -50,7 +44,7 @@ namespace TorneNex.SymeLix.Tests
         {
             Directory.CreateDirectory(PathProvider.Instance.ApplicationsRootDirectoryPath);
             string aTargetRootDirectoryPath = PathProvider.Instance.GetNewApplicationsRootDirectoryPath();
-            DataCreationController aController = NewController("BasicPacket-ScriptGenerators");
+            DataCreationController aController = SuiteFixture.CreateController("BasicPacket-ScriptGenerators");
 
             Assert.True(new EnvironmentCreator(aController).Create(mySourceRootDirectoryPath, aTargetRootDirectoryPath));
             Assert.True(new RootDirectoryCreator(aController).Create(aTargetRootDirectoryPath));
@@ -71,7 +65,7 @@ namespace TorneNex.SymeLix.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(aIconFilePath));
             File.WriteAllText(aIconFilePath, "ico");
             string aTargetRootDirectoryPath = PathProvider.Instance.GetNewStudyServiceRootDirectoryPath();
-            DataCreationController aController = NewController("StudyService");
+            DataCreationController aController = SuiteFixture.CreateController("StudyService");
 
             Assert.True(new EnvironmentCreator(aController).Create(mySourceRootDirectoryPath, aTargetRootDirectoryPath));
             Assert.True(new StudyServiceEditionDataCreator(aController).Create(mySourceRootDirectoryPath, aTargetRootDirectoryPath, @"ReleaseManager\ReleaseList--StudyService.xml"));

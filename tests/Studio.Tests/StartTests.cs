@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -14,11 +13,6 @@ namespace TorneNex.SymeLix.Tests
         public StartTests(SuiteFixture theSuite)
         {
             mySuite = theSuite;
-        }
-
-        internal static DataCreationController CreateController(object theArgument)
-        {
-            return new DataCreationController(new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true }, new DoWorkEventArgs(theArgument));
         }
 
         [Fact]
@@ -53,7 +47,7 @@ namespace TorneNex.SymeLix.Tests
                 new XElement("Item", new XAttribute("Action", "Create"), new XAttribute("Type", "File"), new XAttribute("TargetPath", "Data-User\\Notes.txt")))
                 .Save(mySuite.ApplicationPath("ReleaseManager\\ReleaseList--GapTest.xml"));
 
-            DataCreationController aController = CreateController("GapTest");
+            DataCreationController aController = SuiteFixture.CreateController("GapTest");
             Assert.True(new ApplicationsEditionDataCreator(aController).Create(aSource, aTarget));
 
             Assert.True(Directory.Exists(Path.Combine(aTarget, "Logs")));
@@ -62,7 +56,7 @@ namespace TorneNex.SymeLix.Tests
             Assert.Equal(0, aController.LogBook.NumberOfErrorLogs);
 
             // A release list that is missing fails the run.
-            DataCreationController aFailing = CreateController("Missing");
+            DataCreationController aFailing = SuiteFixture.CreateController("Missing");
             Assert.False(new ApplicationsEditionDataCreator(aFailing).Create(aSource, aTarget));
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -43,6 +44,15 @@ namespace TorneNex.SymeLix.Tests
         public string ApplicationPath(string theRelativePath)
         {
             return Path.Combine(ApplicationDirectoryPath, theRelativePath.Replace('\\', Path.DirectorySeparatorChar));
+        }
+
+        /// <summary>
+        /// A creator run's controller as the window's run host makes it, without running a worker: the
+        /// creators' progress reports go straight to the worker's (unhandled) ProgressChanged.
+        /// </summary>
+        public static DataCreationController CreateController(object theArgument = null, string theCreatorDisplayTitle = null)
+        {
+            return new DataCreationController(new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true }, new DoWorkEventArgs(theArgument), theCreatorDisplayTitle);
         }
 
         [System.Runtime.InteropServices.DllImport("libc")]
