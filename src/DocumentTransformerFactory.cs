@@ -11,11 +11,11 @@ namespace TorneNex.SymeLix
   /// </summary>
   public static class DocumentTransformerFactory
   {
-    public static StringWriter TransformToWriter( TextReader theXmlReader, string theXsltFilePath, XsltArgumentList theArguments, StringWriter theWriter )
+    public static StringWriter TransformToWriter(TextReader theXmlReader, string theXsltFilePath, XsltArgumentList theArguments, StringWriter theWriter)
     {
-      using ( XmlReader aXmlReader = XmlReader.Create( theXmlReader ) )
+      using (XmlReader aXmlReader = XmlReader.Create(theXmlReader))
       {
-        CreateTransform( theXsltFilePath ).Transform( aXmlReader, theArguments, theWriter );
+        CreateTransform(theXsltFilePath).Transform(aXmlReader, theArguments, theWriter);
       }
 
       return theWriter;
@@ -24,23 +24,23 @@ namespace TorneNex.SymeLix
     /// <summary>
     /// Writes the transform result to the output file and returns the file's path.
     /// </summary>
-    public static string TransformToFile( TextReader theXmlReader, string theXsltFilePath, XsltArgumentList theArguments, string theOutputFilePath )
+    public static string TransformToFile(TextReader theXmlReader, string theXsltFilePath, XsltArgumentList theArguments, string theOutputFilePath)
     {
-      using ( XmlReader aXmlReader = XmlReader.Create( theXmlReader ) )
-      using ( StreamWriter aWriter = new StreamWriter( theOutputFilePath, false, new System.Text.UTF8Encoding( false ) ) )
+      using (XmlReader aXmlReader = XmlReader.Create(theXmlReader))
+      using (StreamWriter aWriter = new StreamWriter(theOutputFilePath, false, new System.Text.UTF8Encoding(false)))
       {
-        CreateTransform( theXsltFilePath ).Transform( aXmlReader, theArguments, aWriter );
+        CreateTransform(theXsltFilePath).Transform(aXmlReader, theArguments, aWriter);
       }
 
       return theOutputFilePath;
     }
 
-    private static XslCompiledTransform CreateTransform( string theXsltFilePath )
+    private static XslCompiledTransform CreateTransform(string theXsltFilePath)
     {
-      string aXsltFilePath = Path.IsPathRooted( theXsltFilePath ) ? theXsltFilePath : Path.Combine( PathProvider.Instance.ApplicationRootDirectoryPath, theXsltFilePath );
+      string aXsltFilePath = Path.IsPathRooted(theXsltFilePath) ? theXsltFilePath : Path.Combine(PathProvider.Instance.ApplicationRootDirectoryPath, theXsltFilePath);
 
       XslCompiledTransform aTransform = new XslCompiledTransform();
-      aTransform.Load( aXsltFilePath, XsltSettings.Default, new XmlUrlResolver() );
+      aTransform.Load(aXsltFilePath, XsltSettings.Default, new XmlUrlResolver());
 
       return aTransform;
     }

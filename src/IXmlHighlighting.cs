@@ -1,5 +1,3 @@
-using System;
-
 namespace TorneNex.SymeLix
 {
     #region Xml Highlighting Interface

@@ -10,7 +10,7 @@ namespace TorneNex.SymeLix
 {
     public partial class StudioWindow
     {
-        #region information manager (J9): list, table and view titles
+        #region information manager: list, table and view titles
 
         /// <summary>
         /// The tab's content is loaded again each time the tab is selected; the lists are filled once,
@@ -76,7 +76,7 @@ namespace TorneNex.SymeLix
 
         #endregion
 
-        #region XML artefacts (J10): categories, title items and their XML trees
+        #region XML artefacts: categories, title items and their XML trees
 
         private void myXmlArtefactCategoryComboBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
         {

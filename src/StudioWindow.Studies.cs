@@ -23,7 +23,7 @@ namespace TorneNex.SymeLix
         /// The study list is read each time the tab is shown, so studies added meanwhile (trainings,
         /// exercises, the editor) are listed; the other lists are filled once.
         /// </summary>
-        private void myStudiesPanel_Loaded(object theSender, RoutedEventArgs e)
+        private void myStudiesPanel_Loaded(object sender, RoutedEventArgs theEventArguments)
         {
             myStudiesListBox.ItemsSource = StudyListProvider.TitleItems;
             if (myStudyQualificationComboBox.ItemsSource != null) return;
@@ -39,33 +39,33 @@ namespace TorneNex.SymeLix
         /// Lists the locations of the selected study: "allgemein" first (a location of every study),
         /// then its own. A study file that could not be read (Error) has none.
         /// </summary>
-        private void myStudiesListBox_SelectionChanged(object theSender, SelectionChangedEventArgs e)
+        private void myStudiesListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
         {
-            string myStudyTitle = SelectedStudyTitle;
-            if (myStudyTitle == null)
+            string aStudyTitle = SelectedStudyTitle;
+            if (aStudyTitle == null)
             {
                 myStudyLocationComboBox.ItemsSource = null;
                 return;
             }
 
-            List<string> myLocationTitles = new List<string> { "allgemein" };
-            IEnumerable<XAttribute> myStudyLocationTitles = MedicalRecordProvider.Instance.GetLocationTitles(myStudyTitle);
-            if (myStudyLocationTitles != null) myLocationTitles.AddRange(myStudyLocationTitles.Select(aTitle => aTitle.Value));
-            myStudyLocationComboBox.ItemsSource = myLocationTitles;
+            List<string> aLocationTitles = new List<string> { "allgemein" };
+            IEnumerable<XAttribute> aStudyLocationTitles = MedicalRecordProvider.Instance.GetLocationTitles(aStudyTitle);
+            if (aStudyLocationTitles != null) aLocationTitles.AddRange(aStudyLocationTitles.Select(aTitle => aTitle.Value));
+            myStudyLocationComboBox.ItemsSource = aLocationTitles;
             myStudyLocationComboBox.SelectedIndex = 0;
         }
 
         /// <summary>
         /// The button's Tag names the document: StudyScript, StudyCallSheet or StudyProcessing.
         /// </summary>
-        private void myStudyDocumentButton_Click(object theSender, RoutedEventArgs e)
+        private void myStudyDocumentButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             if (SelectedStudyTitle == null) return;
 
-            myBrowser.Navigate(string.Format("{0}::{1}", (string)(theSender as Button).Tag, SelectedStudyTitle), SelectedLocationTitle, SelectedQualificationTitle, SelectedLateralityTitle, SelectedStressFactorsTitles);
+            myBrowser.Navigate(string.Format("{0}::{1}", (string)(sender as Button).Tag, SelectedStudyTitle), SelectedLocationTitle, SelectedQualificationTitle, SelectedLateralityTitle, SelectedStressFactorsTitles);
         }
 
-        private void myStudyDataPageButton_Click(object theSender, RoutedEventArgs e)
+        private void myStudyDataPageButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             if (SelectedStudyTitle == null) return;
 
@@ -76,7 +76,7 @@ namespace TorneNex.SymeLix
         /// The slides show the study's script record for the selection; it is kept for the slides'
         /// links (myBrowser_PresentationLinkClicked).
         /// </summary>
-        private void myStudyPresentationButton_Click(object theSender, RoutedEventArgs e)
+        private void myStudyPresentationButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             if (SelectedStudyTitle == null) return;
 
@@ -89,8 +89,8 @@ namespace TorneNex.SymeLix
         {
             get
             {
-                XElement myTitleItem = myStudiesListBox.SelectedItem as XElement;
-                return myTitleItem == null || myTitleItem.Element("Error") != null ? null : myTitleItem.Element("Title").Value;
+                XElement aTitleItem = myStudiesListBox.SelectedItem as XElement;
+                return aTitleItem == null || aTitleItem.Element("Error") != null ? null : aTitleItem.Element("Title").Value;
             }
         }
 
@@ -110,7 +110,7 @@ namespace TorneNex.SymeLix
         /// Searches the index the product data's query run writes (Data\Query\StudyQueryData.xml):
         /// a regular expression, "&amp;" for AND, with or without the found texts.
         /// </summary>
-        private void myStudySearchButton_Click(object theSender, RoutedEventArgs e)
+        private void myStudySearchButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             myBrowser.Navigate("FlowDocument", XElement.Parse(StudyQueryXamlEngine.GetQueryXamlDocument(myStudySearchTextBox.Text, myStudySearchDetailsCheckBox.IsChecked == true)), null);
         }

@@ -15,8 +15,14 @@ namespace TorneNex.SymeLix
         private XmlDocument myTestScriptScopeTree = null;
         private SubjectViewManager mySubjectViewManager = null;
 
-        private void myTestScriptsTabItem_Loaded(object sender, RoutedEventArgs theEventArguments)
+        /// <summary>
+        /// The tree and the grid are made when the tab is first shown, so the ticks stay when it is
+        /// shown again.
+        /// </summary>
+        private void myTestScriptsPanel_Loaded(object sender, RoutedEventArgs theEventArguments)
         {
+            if (myTestScriptScopeTree != null) return;
+
             myTestScriptScopeTree = ExaminationProvider.Instance.ScopeTree;
             myTestScriptScopeTreeView.ItemsSource = myTestScriptScopeTree.ChildNodes;
             mySubjectViewManager = SubjectViewFactory.Create(myTestScriptBasicsGrid, myTestScriptOrganizationGrid);

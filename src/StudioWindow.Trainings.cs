@@ -22,7 +22,7 @@ namespace TorneNex.SymeLix
         /// case studies: reading the trainings list loads TrainingsProvider, which adds the case
         /// studies of each training to MedicalRecordProvider.
         /// </summary>
-        private void myTrainingsPanel_Loaded(object theSender, RoutedEventArgs e)
+        private void myTrainingsPanel_Loaded(object sender, RoutedEventArgs theEventArguments)
         {
             if (myTrainingsListBox.ItemsSource != null) return;
 
@@ -32,21 +32,21 @@ namespace TorneNex.SymeLix
             myTrainingsListBox.ItemsSource = TrainingsListProvider.TitleItems;
             myUserTrainingsListBox.ItemsSource = TrainingsListProvider.UserTitleItems;
 
-            TrainingsArchiveListProvider myArchiveListProvider = new TrainingsArchiveListProvider();
-            myTrainingsArchivePoolListBox.ItemsSource = myArchiveListProvider.PoolItems;
-            myTrainingsArchiveUsedListBox.ItemsSource = myArchiveListProvider.UsedItems;
+            TrainingsArchiveListProvider aArchiveListProvider = new TrainingsArchiveListProvider();
+            myTrainingsArchivePoolListBox.ItemsSource = aArchiveListProvider.PoolItems;
+            myTrainingsArchiveUsedListBox.ItemsSource = aArchiveListProvider.UsedItems;
         }
 
         /// <summary>
         /// Opens the selected training and lists its sequences, faulty ones marked; a training file
         /// that could not be read (Error) opens nothing.
         /// </summary>
-        private void myTrainingsListBox_SelectionChanged(object theSender, SelectionChangedEventArgs e)
+        private void myTrainingsListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
         {
-            XElement myTitleItem = (theSender as ListBox).SelectedItem as XElement;
-            if (myTitleItem == null) return;
+            XElement aTitleItem = (sender as ListBox).SelectedItem as XElement;
+            if (aTitleItem == null) return;
 
-            myTraining = myTitleItem.Element("Error") == null ? new Training(myTitleItem.Element("DataFilePath").Value) : null;
+            myTraining = aTitleItem.Element("Error") == null ? new Training(aTitleItem.Element("DataFilePath").Value) : null;
             myTrainingSequencesListBox.ItemsSource = myTraining == null ? null : new TrainingSequenceListProvider(myTraining).TitleItems;
         }
 
@@ -54,11 +54,11 @@ namespace TorneNex.SymeLix
         /// The button's Tag names the document: TrainingScripts, TrainingDataPages, TrainingCallSheets
         /// or TrainingProcessings.
         /// </summary>
-        private void myTrainingDocumentButton_Click(object theSender, RoutedEventArgs e)
+        private void myTrainingDocumentButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             if (myTraining == null) return;
 
-            myBrowser.Navigate((string)(theSender as Button).Tag, myTraining, (myTrainingQualificationComboBox.SelectedItem as XElement).Element("Title").Value);
+            myBrowser.Navigate((string)(sender as Button).Tag, myTraining, (myTrainingQualificationComboBox.SelectedItem as XElement).Element("Title").Value);
         }
 
         #endregion
@@ -69,7 +69,7 @@ namespace TorneNex.SymeLix
         /// As for trainings: reading the exercises list loads ExercisesProvider, which adds the case
         /// studies of each exercise to MedicalRecordProvider.
         /// </summary>
-        private void myExercisesPanel_Loaded(object theSender, RoutedEventArgs e)
+        private void myExercisesPanel_Loaded(object sender, RoutedEventArgs theEventArguments)
         {
             if (myExercisesListBox.ItemsSource != null) return;
 
@@ -79,17 +79,17 @@ namespace TorneNex.SymeLix
             myExercisesListBox.ItemsSource = ExercisesListProvider.TitleItems;
             myUserExercisesListBox.ItemsSource = ExercisesListProvider.UserTitleItems;
 
-            ExercisesArchiveListProvider myArchiveListProvider = new ExercisesArchiveListProvider();
-            myExercisesArchivePoolListBox.ItemsSource = myArchiveListProvider.PoolItems;
-            myExercisesArchiveUsedListBox.ItemsSource = myArchiveListProvider.UsedItems;
+            ExercisesArchiveListProvider aArchiveListProvider = new ExercisesArchiveListProvider();
+            myExercisesArchivePoolListBox.ItemsSource = aArchiveListProvider.PoolItems;
+            myExercisesArchiveUsedListBox.ItemsSource = aArchiveListProvider.UsedItems;
         }
 
-        private void myExercisesListBox_SelectionChanged(object theSender, SelectionChangedEventArgs e)
+        private void myExercisesListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
         {
-            XElement myTitleItem = (theSender as ListBox).SelectedItem as XElement;
-            if (myTitleItem == null) return;
+            XElement aTitleItem = (sender as ListBox).SelectedItem as XElement;
+            if (aTitleItem == null) return;
 
-            myExercise = myTitleItem.Element("Error") == null ? new Exercise(myTitleItem.Element("DataFilePath").Value) : null;
+            myExercise = aTitleItem.Element("Error") == null ? new Exercise(aTitleItem.Element("DataFilePath").Value) : null;
             myExerciseSequencesListBox.ItemsSource = myExercise == null ? null : new ExerciseSequenceListProvider(myExercise).TitleItems;
         }
 
@@ -97,11 +97,11 @@ namespace TorneNex.SymeLix
         /// The button's Tag names the document: ExerciseScripts, ExerciseDataPages, ExerciseCallSheets
         /// or ExerciseProcessings.
         /// </summary>
-        private void myExerciseDocumentButton_Click(object theSender, RoutedEventArgs e)
+        private void myExerciseDocumentButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             if (myExercise == null) return;
 
-            myBrowser.Navigate((string)(theSender as Button).Tag, myExercise, (myExerciseQualificationComboBox.SelectedItem as XElement).Element("Title").Value);
+            myBrowser.Navigate((string)(sender as Button).Tag, myExercise, (myExerciseQualificationComboBox.SelectedItem as XElement).Element("Title").Value);
         }
 
         #endregion

@@ -11,10 +11,11 @@ using System.Xml.Linq;
 namespace TorneNex.SymeLix
 {
   /// <summary>
-  /// The book of the ticked topics of the documents tree: the document container with one page topic
-  /// a topic (a Section named by the topic's UniformArtefactIdentifier), its links rewritten against
-  /// the tree's items. The XPS book is saved from it; the website and eBook pages are written from its
-  /// page topics, each to "&lt;UniformArtefactIdentifier&gt;.html" as the rewritten links name them.
+  /// Makes a book of the topics ticked in the documents tree. Each topic becomes one page topic of the
+  /// document container, a Section named by the topic's UniformArtefactIdentifier, and its links are
+  /// rewritten against the items of the tree. The XPS book is saved from this container. The website
+  /// and eBook pages are written from its page topics, each to "&lt;UniformArtefactIdentifier&gt;.html",
+  /// the name the rewritten links use.
   /// </summary>
   public class XamlBookCreator : XamlDocumentCreator
   {
@@ -61,8 +62,8 @@ namespace TorneNex.SymeLix
     }
 
     /// <summary>
-    /// One chapter page a chapter of the tree with ticked topics, titled by GetChapterTitle with
-    /// the chapter's place in the tree, then the topic pages.
+    /// Writes one chapter page for each chapter of the tree that has ticked topics, titled by
+    /// GetChapterTitle with the chapter's place in the tree, and then the topic pages.
     /// </summary>
     public bool CreateEBookPages( XmlDocument theDocumentsTree, XmlNode theArtefactUidManagerTree, string theTargetDirectoryPath )
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace TorneNex.SymeLix.Tests
 {
     /// <summary>
-    /// J2, browse the documents: the documents of every kind DocumentServer serves, reached through
+    /// Browse the documents: the documents of every kind DocumentServer serves, reached through
     /// the shipped documents tree.
     /// </summary>
     [Collection("Suite")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace TorneNex.SymeLix.Tests
 {
     /// <summary>
-    /// J7 and J8: what the edit tab does with a form's record (StudyEditView.GetStudy,
+    /// Edit a study or an emergency: what the edit tab does with a form's record (StudyEditView.GetStudy,
     /// EmergencyEditView.GetEmergency): inspect, validate against the shipped schemas, save into the
     /// user folder and reload the catalogues. The forms and field editors are WPF and are followed by
     /// reading.
@@ -66,7 +66,7 @@ namespace TorneNex.SymeLix.Tests
 
         #endregion
 
-        #region J8 emergency
+        #region emergency
 
         [Fact]
         public void Emergency_CleanRecordIsSavedIntoTheUserFolderAndReloaded()
@@ -182,7 +182,7 @@ namespace TorneNex.SymeLix.Tests
 
         #endregion
 
-        #region J7 study
+        #region study
 
         [Fact]
         public void Study_CleanRecordIsSavedIntoTheUserFolderAndReloaded()

@@ -8,7 +8,7 @@ using Xunit;
 namespace TorneNex.SymeLix.Tests
 {
     /// <summary>
-    /// J4 and J5: the trainings and exercises of the shipped Data-Pool and Archive, their lists,
+    /// The trainings and exercises of the shipped Data-Pool and Archive, their lists,
     /// sequence checks, tables of content and remarks, as the StudioWindow reads them.
     /// </summary>
     [Collection("Suite")]
