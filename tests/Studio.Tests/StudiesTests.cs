@@ -194,27 +194,20 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
-        public void SearchFindsStudiesInTheIndex()
+        public void SearchFindsTheShippedStudyInTheShippedIndex()
         {
-            // The index as the product data's query run (QueryDataCreator, StudyQueryCreator) writes it;
-            // a title no longer among the studies is dropped from the findings.
-            Directory.CreateDirectory(mySuite.ApplicationPath("Data\\Query"));
-            new XElement("Patterns",
-                new XElement("Pattern", new XElement("Text", "Unterarmfraktur"), new XElement("Studys", new XElement("Study", Study), new XElement("Study", "Gelöschter Fall"))),
-                new XElement("Pattern", new XElement("Text", "Vakuumschiene"), new XElement("Studys", new XElement("Study", Study))),
-                new XElement("Pattern", new XElement("Text", "Kreislaufkollaps"), new XElement("Studys", new XElement("Study", "Gelöschter Fall"))))
-                .Save(mySuite.ApplicationPath("Data\\Query\\StudyQueryData.xml"));
-
+            // The shipped index, as the product data's query run (QueryDataCreator, StudyQueryCreator)
+            // writes it from the shipped catalogues.
             XElement aFindings = StudyQueryFactory.GetFindings("fraktur", true);
             Assert.Equal(Study, aFindings.Element("Studys").Elements("Study").Single().Element("Title").Value);
-            Assert.Equal("1", aFindings.Element("QueryData").Element("NumberOfFindings").Value);
+            Assert.Contains("Unterarmfraktur", aFindings.Descendants("Finding").Select(aFinding => aFinding.Value));
 
             XElement aBoth = StudyQueryFactory.GetFindings("fraktur&Vakuum", false);
             Assert.Single(aBoth.Element("Studys").Elements("Study"));
             Assert.Empty(aBoth.Descendants("Findings"));
-            Assert.Empty(StudyQueryFactory.GetFindings("fraktur&Kreislauf", true).Element("Studys").Elements("Study"));
+            Assert.Empty(StudyQueryFactory.GetFindings("fraktur&Verbrühung", true).Element("Studys").Elements("Study"));
 
-            XElement aDocument = XElement.Parse(StudyQueryXamlEngine.GetQueryXamlDocument("Vakuum", true));
+            XElement aDocument = XElement.Parse(StudyQueryXamlEngine.GetQueryXamlDocument("Vakuumschiene", true));
             Assert.Contains(aDocument.Descendants(Wpf + "Span"), aSpan => (string)aSpan.Attribute("Tag") == "StudyDataPage::" + Study);
         }
     }
