@@ -789,7 +789,7 @@ namespace TorneNex.SymeLix
          // pool and user entries with the same title get the numbered suffixes.
          if(WithArchiveData && Directory.Exists(String.Format("{0}\\Data-Archive", PathProvider.Instance.ApplicationRootDirectoryPath))) AddArchiveData();
          if(WithPoolData && Directory.Exists(String.Format("{0}\\Data-Pool", PathProvider.Instance.ApplicationRootDirectoryPath))) AddPoolData();
-         if(WithUserData && Directory.Exists(String.Format("{0}\\Data-User", PathProvider.Instance.ApplicationRootDirectoryPath))) AddUserData();
+         if(WithUserData && Directory.Exists(String.Format("{0}\\Data-User\\Fallbeispiele", PathProvider.Instance.ApplicationRootDirectoryPath))) AddUserData();
         }
        catch(Exception anError) { throw new GarbeLor(String.Format("Load customer data files failed using application root directory '{0}'. {1}", PathProvider.Instance.ApplicationRootDirectoryPath, anError.Message), anError); }
       }

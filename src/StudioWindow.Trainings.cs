@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
@@ -102,6 +104,137 @@ namespace TorneNex.SymeLix
             if (myExercise == null) return;
 
             myBrowser.Navigate((string)(theSender as Button).Tag, myExercise, (myExerciseQualificationComboBox.SelectedItem as XElement).Element("Title").Value);
+        }
+
+        #endregion
+
+        #region trainings: compose from the Fallbeispiele selection, save into the user trainings
+
+        /// <summary>
+        /// The training the fields and the descriptions show. They are filled anew only for another
+        /// training, so text typed meanwhile stays while the Fallbeispiele tab is used.
+        /// </summary>
+        private Training myComposedTraining = null;
+
+        /// <summary>
+        /// Composes the training opened from a list or made new: the fields show its title, author and
+        /// information file, the list its sequences as their descriptions.
+        /// </summary>
+        private void myTrainingComposePanel_Loaded(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTraining == null || myTraining == myComposedTraining) return;
+
+            myComposedTraining = myTraining;
+            myTrainingTitleTextBox.Text = myTraining.Title;
+            myTrainingCreatorTextBox.Text = myTraining.Creator;
+            myTrainingInformationFileNameTextBox.Text = myTraining.InformationFileName;
+            ShowTrainingSequences(-1);
+        }
+
+        private void myNewTrainingButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            myTraining = myComposedTraining = new Training();
+            ShowTrainingSequences(-1);
+        }
+
+        private void myAddTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTraining == null || SelectedStudyTitle == null) return;
+
+            myTraining.AddSequence(Training.CreateScene(SelectedStudyTitle, SelectedLocationTitle, SelectedLateralityTitle, SelectedSequenceStressFactorsTitles));
+            ShowTrainingSequences(myTraining.Sequences.Count() - 1);
+        }
+
+        private void myReplaceTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myTrainingDescriptionsListBox.SelectedIndex;
+            if (anIndex < 0 || SelectedStudyTitle == null) return;
+
+            myTraining.ReplaceSequence(anIndex, Training.CreateScene(SelectedStudyTitle, SelectedLocationTitle, SelectedLateralityTitle, SelectedSequenceStressFactorsTitles));
+            ShowTrainingSequences(anIndex);
+        }
+
+        private void myRemoveTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTrainingDescriptionsListBox.SelectedIndex < 0) return;
+
+            myTraining.RemoveSequence(myTrainingDescriptionsListBox.SelectedIndex);
+            ShowTrainingSequences(-1);
+        }
+
+        private void myMoveUpTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myTrainingDescriptionsListBox.SelectedIndex;
+            if (anIndex < 1) return;
+
+            myTraining.ToggleSequences(anIndex - 1, anIndex);
+            ShowTrainingSequences(anIndex - 1);
+        }
+
+        private void myTrainingDescriptionsListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
+        {
+            if (myTrainingDescriptionsListBox.SelectedItem == null) return;
+
+            ShowSequenceDescription(myTrainingDescriptionsListBox.SelectedItem as XElement);
+        }
+
+        /// <summary>
+        /// Saved as TrainingsProvider reads the user trainings: Data-User\Trainings\&lt;Name&gt;\Fallsammlung--&lt;Name&gt;.xml,
+        /// the name made of the title; the Benutzer list then shows it, faulty or not.
+        /// </summary>
+        private void mySaveTrainingButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTraining == null || myTrainingTitleTextBox.Text == "") return;
+
+            myTraining.Title = myTrainingTitleTextBox.Text;
+            myTraining.Creator = myTrainingCreatorTextBox.Text == "" ? null : myTrainingCreatorTextBox.Text;
+            myTraining.InformationFileName = myTrainingInformationFileNameTextBox.Text == "" ? null : myTrainingInformationFileNameTextBox.Text;
+            string aName = NameGenerator.GetName(myTraining.Title);
+            string aDirectoryPath = string.Format("{0}\\{1}", TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath, aName);
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = myTraining.CreateDocument();
+            myTraining.WriteDocument(aDocument);
+            myTraining.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
+
+            TrainingsProvider.Instance.ReloadUserData();
+            ShowTrainingsLists();
+        }
+
+        /// <summary>
+        /// Both sequence lists of the training: the one of the documents (faulty sequences marked) and the
+        /// descriptions of the composition, of which the given one is selected (-1: none).
+        /// </summary>
+        private void ShowTrainingSequences(int theSelectedIndex)
+        {
+            myTrainingSequencesListBox.ItemsSource = new TrainingSequenceListProvider(myTraining).TitleItems;
+            myTrainingDescriptionsListBox.ItemsSource = myTraining.Sequences == null ? null : Enumerable.Range(0, myTraining.Sequences.Count()).Select(aIndex => myTraining.CreateSceneSequenceDescription(aIndex)).ToList();
+            myTrainingDescriptionsListBox.SelectedIndex = theSelectedIndex;
+        }
+
+        /// <summary>
+        /// The lists are read anew once the tab has filled them (myTrainingsPanel_Loaded).
+        /// </summary>
+        private void ShowTrainingsLists()
+        {
+            if (myTrainingsListBox.ItemsSource == null) return;
+
+            myTrainingsListBox.ItemsSource = TrainingsListProvider.TitleItems;
+            myUserTrainingsListBox.ItemsSource = TrainingsListProvider.UserTitleItems;
+        }
+
+        #endregion
+
+        #region sequences of a composition: the selection's stress factors, the description in the browser
+
+        /// <summary>
+        /// Without a selected stress factor the sequence gets no StressFactors element, which the
+        /// schemas want with one at least.
+        /// </summary>
+        private string[] SelectedSequenceStressFactorsTitles { get { return SelectedStressFactorsTitles.Length == 0 ? null : SelectedStressFactorsTitles; } }
+
+        private void ShowSequenceDescription(XElement theSequenceDescription)
+        {
+            myBrowser.Navigate("FlowDocument", XElement.Parse(DocumentTransformer.GetSequenceDescriptionXamlStringWriter(theSequenceDescription).ToString()), null);
         }
 
         #endregion

@@ -171,6 +171,47 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void ComposedTrainingIsSavedListedAndReopened()
+        {
+            // As the Trainings tab composes and saves it, from two shipped case studies of the
+            // Fallbeispiele selection, into a fresh user folder (no case studies of its own yet).
+            string aUserDirectoryPath = myFixture.ApplicationPath("Data-User");
+            if (Directory.Exists(aUserDirectoryPath)) Directory.Delete(aUserDirectoryPath, true);
+            Training aTraining = new Training { Title = "Stürze im Alltag", Creator = "Test" };
+            aTraining.AddSequence(Training.CreateScene("Sturz von der Leiter", "allgemein", "links", null));
+            aTraining.AddSequence(Training.CreateScene("Sturz vom Fahrrad", "Radweg", "rechts", new[] { "Regen" }));
+            aTraining.ToggleSequences(0, 1);
+            string aDirectoryPath = string.Format("{0}\\{1}", TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath, NameGenerator.GetName(aTraining.Title));
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = aTraining.CreateDocument();
+            aTraining.WriteDocument(aDocument);
+            aTraining.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, NameGenerator.GetName(aTraining.Title)));
+            using (myFixture.LinkWindowsNames(@"Data-User\Trainings"))
+                try
+                {
+                    TrainingsProvider.Instance.ReloadUserData();
+                    // The next start: the catalogues first, then the trainings.
+                    MedicalRecordProvider.Instance.ReloadData();
+                    TrainingsProvider.Instance.ReloadData();
+
+                    XElement anItem = TrainingsListProvider.UserTitleItems.Single();
+                    Assert.Null(anItem.Element("Error"));
+                    // Its Drehbuch lists both sequences (the case studies themselves draw the body figure through WPF).
+                    Training aReopened = new Training(anItem.Element("DataFilePath").Value);
+                    Assert.Equal(new[] { "Sequenz 1: Sturz vom Fahrrad / Radweg", "Sequenz 2: Sturz von der Leiter / allgemein" },
+                                 aReopened.GetTableOfContent("Scripts").Elements().Select(anEntry => anEntry.Value));
+                    XElement aDescription = XElement.Parse(DocumentTransformer.GetSequenceDescriptionXamlStringWriter(aReopened.CreateSceneSequenceDescription(0)).ToString());
+                    Assert.Equal("Sequenz 1: Sturz vom Fahrrad", aDescription.Descendants(XamlEngine.WpfNamespace + "Span").First().Value);
+                    Assert.Contains("Regen", aDescription.Value);
+                }
+                finally
+                {
+                    Directory.Delete(aUserDirectoryPath, true);
+                    TrainingsProvider.Instance.ReloadData();
+                }
+        }
+
+        [Fact]
         public void ArchivePoolAndUsedItems()
         {
             Assert.Equal(new[] { "Fallbeispiel--Sturz-von-der-Leiter.xml", "Fallsammlung--Grundlagen-Sanitaetsdienst.xml" },
