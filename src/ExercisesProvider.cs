@@ -54,7 +54,7 @@ namespace TorneNex.SymeLix
 		/// </summary>
 		public	string	UserExercisesDataRootDirectoryPath
 		{
-			get																			{	DirectoryInfo	aUserExercisesDataRootDirectoryInfo			= new DirectoryInfo		(string.Format("{0}\\Data-User\\Exercises", PathProvider.Instance.ApplicationRootDirectoryPath));
+			get																			{	DirectoryInfo	aUserExercisesDataRootDirectoryInfo			= new DirectoryInfo		(string.Format("{0}\\Data-User\\Übungen", PathProvider.Instance.ApplicationRootDirectoryPath));
 																							return				aUserExercisesDataRootDirectoryInfo.FullName;			}
 		}
 

@@ -224,6 +224,130 @@ namespace TorneNex.SymeLix
 
         #endregion
 
+        #region exercises: compose from the Fallbeispiele selection, save into the user exercises
+
+        private Exercise myComposedExercise = null;
+
+        /// <summary>
+        /// As for trainings; the scene of an opened exercise stays as it was read.
+        /// </summary>
+        private void myExerciseComposePanel_Loaded(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExercise == null || myExercise == myComposedExercise) return;
+
+            myComposedExercise = myExercise;
+            myExerciseTitleTextBox.Text = myExercise.Title;
+            myExerciseCreatorTextBox.Text = myExercise.Creator;
+            myExerciseInformationFileNameTextBox.Text = myExercise.InformationFileName;
+            ShowExerciseActors(-1);
+        }
+
+        /// <summary>
+        /// The scene of a new exercise is the location chosen in the Fallbeispiele tab, shown by the
+        /// Schauplatz title.
+        /// </summary>
+        private void myNewExerciseButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            myExercise = myComposedExercise = new Exercise();
+            myExercise.SetLocationSceneAttribute("Id", SelectedLocationTitle);
+            myExercise.SetLocationSceneAttribute("DisplayTitle", myExerciseSceneTextBox.Text);
+            ShowExerciseActors(-1);
+        }
+
+        private void myAddExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExercise == null || SelectedStudyTitle == null) return;
+
+            myExercise.AddSequence(CreateSelectedActor());
+            ShowExerciseActors(myExercise.Sequences.Count() - 1);
+        }
+
+        private void myReplaceExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myExerciseDescriptionsListBox.SelectedIndex;
+            if (anIndex < 0 || SelectedStudyTitle == null) return;
+
+            myExercise.ReplaceSequence(anIndex, CreateSelectedActor());
+            ShowExerciseActors(anIndex);
+        }
+
+        private void myRemoveExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExerciseDescriptionsListBox.SelectedIndex < 0) return;
+
+            myExercise.RemoveSequence(myExerciseDescriptionsListBox.SelectedIndex);
+            ShowExerciseActors(-1);
+        }
+
+        private void myMoveUpExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myExerciseDescriptionsListBox.SelectedIndex;
+            if (anIndex < 1) return;
+
+            myExercise.ToggleSequences(anIndex - 1, anIndex);
+            ShowExerciseActors(anIndex - 1);
+        }
+
+        /// <summary>
+        /// Shows the actor's description and puts its patient situation into the field, for a replace.
+        /// </summary>
+        private void myExerciseDescriptionsListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
+        {
+            if (myExerciseDescriptionsListBox.SelectedIndex < 0) return;
+
+            ShowSequenceDescription(myExerciseDescriptionsListBox.SelectedItem as XElement);
+            myActorLocationPatientTextBox.Text = myExercise.CreateActorLocationPatient(myExerciseDescriptionsListBox.SelectedIndex);
+        }
+
+        /// <summary>
+        /// Saved as ExercisesProvider reads the user exercises: Data-User\Übungen\&lt;Name&gt;\Fallsammlung--&lt;Name&gt;.xml.
+        /// </summary>
+        private void mySaveExerciseButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExercise == null || myExerciseTitleTextBox.Text == "") return;
+
+            myExercise.Title = myExerciseTitleTextBox.Text;
+            myExercise.Creator = myExerciseCreatorTextBox.Text == "" ? null : myExerciseCreatorTextBox.Text;
+            myExercise.InformationFileName = myExerciseInformationFileNameTextBox.Text == "" ? null : myExerciseInformationFileNameTextBox.Text;
+            string aName = NameGenerator.GetName(myExercise.Title);
+            string aDirectoryPath = string.Format("{0}\\{1}", ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath, aName);
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = myExercise.CreateDocument();
+            myExercise.WriteDocument(aDocument);
+            myExercise.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
+
+            ExercisesProvider.Instance.ReloadUserData();
+            ShowExercisesLists();
+        }
+
+        /// <summary>
+        /// An actor of the Fallbeispiele selection, with the patient situation of the field: one
+        /// message a line, none without text.
+        /// </summary>
+        private XElement CreateSelectedActor()
+        {
+            string[] aMessages = myActorLocationPatientTextBox.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            XElement aLocationPatient = aMessages.Length == 0 ? null : new XElement("LocationPatient", aMessages.Select(aMessage => new XElement("Message", aMessage)));
+            return Exercise.CreateActor(SelectedStudyTitle, aLocationPatient, SelectedLateralityTitle, SelectedSequenceStressFactorsTitles);
+        }
+
+        private void ShowExerciseActors(int theSelectedIndex)
+        {
+            myExerciseSequencesListBox.ItemsSource = new ExerciseSequenceListProvider(myExercise).TitleItems;
+            myExerciseDescriptionsListBox.ItemsSource = myExercise.Sequences == null ? null : Enumerable.Range(0, myExercise.Sequences.Count()).Select(aIndex => myExercise.CreateActorSequenceDescription(aIndex)).ToList();
+            myExerciseDescriptionsListBox.SelectedIndex = theSelectedIndex;
+        }
+
+        private void ShowExercisesLists()
+        {
+            if (myExercisesListBox.ItemsSource == null) return;
+
+            myExercisesListBox.ItemsSource = ExercisesListProvider.TitleItems;
+            myUserExercisesListBox.ItemsSource = ExercisesListProvider.UserTitleItems;
+        }
+
+        #endregion
+
         #region sequences of a composition: the selection's stress factors, the description in the browser
 
         /// <summary>

@@ -212,6 +212,39 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void ComposedExerciseIsSavedListedAndReopened()
+        {
+            // As the Übungen tab composes and saves it: the scene at the selection's location, two actors.
+            Exercise anExercise = new Exercise { Title = "Unfälle am Radweg" };
+            anExercise.SetLocationSceneAttribute("Id", "Radweg");
+            anExercise.SetLocationSceneAttribute("DisplayTitle", "Radweg am See");
+            anExercise.AddSequence(Exercise.CreateActor("Sturz vom Fahrrad", null, "links", null));
+            anExercise.AddSequence(Exercise.CreateActor("Sturz bei der Radtour", new XElement("LocationPatient", new XElement("Message", "Ein Kind sitzt im Gras.")), "rechts", new[] { "Regen" }));
+            string aDirectoryPath = string.Format("{0}\\{1}", ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath, NameGenerator.GetName(anExercise.Title));
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = anExercise.CreateDocument();
+            anExercise.WriteDocument(aDocument);
+            anExercise.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, NameGenerator.GetName(anExercise.Title)));
+            using (myFixture.LinkWindowsNames(@"Data-User\Übungen"))
+                try
+                {
+                    ExercisesProvider.Instance.ReloadUserData();
+
+                    XElement anItem = ExercisesListProvider.UserTitleItems.Single();
+                    Assert.Null(anItem.Element("Error"));
+                    Exercise aReopened = new Exercise(anItem.Element("DataFilePath").Value);
+                    Assert.Equal(new[] { "Mime 1: Sturz vom Fahrrad", "Mime 2: Sturz bei der Radtour" },
+                                 aReopened.GetTableOfContent("Script").Elements().Select(anEntry => anEntry.Value));
+                    Assert.Equal("Ein Kind sitzt im Gras." + Environment.NewLine, aReopened.CreateActorLocationPatient(1));
+                }
+                finally
+                {
+                    Directory.Delete(myFixture.ApplicationPath(@"Data-User\Übungen"), true);
+                    ExercisesProvider.Instance.ReloadData();
+                }
+        }
+
+        [Fact]
         public void ArchivePoolAndUsedItems()
         {
             Assert.Equal(new[] { "Fallbeispiel--Sturz-von-der-Leiter.xml", "Fallsammlung--Grundlagen-Sanitaetsdienst.xml" },
