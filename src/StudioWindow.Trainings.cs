@@ -362,5 +362,28 @@ namespace TorneNex.SymeLix
         }
 
         #endregion
+
+        #region data sources: archive, pool and user data (menu)
+
+        /// <summary>
+        /// The switches take effect on a full load, so all three are reloaded: the case studies
+        /// first, then the trainings and exercises add theirs again (ReloadData of each; the single
+        /// Reload…Data methods add their source whatever its switch says).
+        /// </summary>
+        private void myDataSourceMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            MedicalRecordProvider.Instance.WithArchiveData = TrainingsProvider.Instance.WithArchiveData = ExercisesProvider.Instance.WithArchiveData = myArchiveDataMenuItem.IsChecked;
+            MedicalRecordProvider.Instance.WithPoolData = TrainingsProvider.Instance.WithPoolData = ExercisesProvider.Instance.WithPoolData = myPoolDataMenuItem.IsChecked;
+            MedicalRecordProvider.Instance.WithUserData = TrainingsProvider.Instance.WithUserData = ExercisesProvider.Instance.WithUserData = myUserDataMenuItem.IsChecked;
+            MedicalRecordProvider.Instance.ReloadData();
+            TrainingsProvider.Instance.ReloadData();
+            ExercisesProvider.Instance.ReloadData();
+
+            myStudiesListBox.ItemsSource = StudyListProvider.TitleItems;
+            ShowTrainingsLists();
+            ShowExercisesLists();
+        }
+
+        #endregion
     }
 }

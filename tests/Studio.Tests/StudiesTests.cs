@@ -105,6 +105,37 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void SwitchingTheUserDataOffDropsAUserStudy()
+        {
+            // A user case study; the Daten menu sets the switch of the three providers and reloads them.
+            XElement aStudy = XElement.Load(mySuite.ApplicationPath(@"Data-Pool\Trainings\Grundlagen-Sanitaetsdienst\Fallbeispiel--Sturz-von-der-Leiter.xml"));
+            aStudy.Attribute("Name").Value = aStudy.Attribute("Titel").Value = "Leitersturz";
+            string aFilePath = mySuite.ApplicationPath(@"Data-User\Fallbeispiele\Fallbeispiel--Leitersturz.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(aFilePath));
+            aStudy.Save(aFilePath);
+            try
+            {
+                SetUserData(true);
+                Assert.Contains(StudyListProvider.TitleItems, aItem => aItem.Element("Title").Value == "Leitersturz");
+                SetUserData(false);
+                Assert.DoesNotContain(StudyListProvider.TitleItems, aItem => aItem.Element("Title").Value == "Leitersturz");
+            }
+            finally
+            {
+                File.Delete(aFilePath);
+                SetUserData(true);
+            }
+        }
+
+        private static void SetUserData(bool theFlag)
+        {
+            MedicalRecordProvider.Instance.WithUserData = TrainingsProvider.Instance.WithUserData = ExercisesProvider.Instance.WithUserData = theFlag;
+            MedicalRecordProvider.Instance.ReloadData();
+            TrainingsProvider.Instance.ReloadData();
+            ExercisesProvider.Instance.ReloadData();
+        }
+
+        [Fact]
         public void StressFactorsChangeTheRecord()
         {
             XElement aRecord = CreateRecord();
