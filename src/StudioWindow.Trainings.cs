@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
@@ -102,6 +104,284 @@ namespace TorneNex.SymeLix
             if (myExercise == null) return;
 
             myBrowser.Navigate((string)(sender as Button).Tag, myExercise, (myExerciseQualificationComboBox.SelectedItem as XElement).Element("Title").Value);
+        }
+
+        #endregion
+
+        #region trainings: compose from the Fallbeispiele selection, save into the user trainings
+
+        /// <summary>
+        /// The training the fields and the descriptions show. They are filled anew only for another
+        /// training, so text typed meanwhile stays while the Fallbeispiele tab is used.
+        /// </summary>
+        private Training myComposedTraining = null;
+
+        /// <summary>
+        /// Composes the training opened from a list or made new: the fields show its title, author and
+        /// information file, the list its sequences as their descriptions.
+        /// </summary>
+        private void myTrainingComposePanel_Loaded(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTraining == null || myTraining == myComposedTraining) return;
+
+            myComposedTraining = myTraining;
+            myTrainingTitleTextBox.Text = myTraining.Title;
+            myTrainingCreatorTextBox.Text = myTraining.Creator;
+            myTrainingInformationFileNameTextBox.Text = myTraining.InformationFileName;
+            ShowTrainingSequences(-1);
+        }
+
+        private void myNewTrainingButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            myTraining = myComposedTraining = new Training();
+            ShowTrainingSequences(-1);
+        }
+
+        private void myAddTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTraining == null || SelectedStudyTitle == null) return;
+
+            myTraining.AddSequence(Training.CreateScene(SelectedStudyTitle, SelectedLocationTitle, SelectedLateralityTitle, SelectedSequenceStressFactorsTitles));
+            ShowTrainingSequences(myTraining.Sequences.Count() - 1);
+        }
+
+        private void myReplaceTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myTrainingDescriptionsListBox.SelectedIndex;
+            if (anIndex < 0 || SelectedStudyTitle == null) return;
+
+            myTraining.ReplaceSequence(anIndex, Training.CreateScene(SelectedStudyTitle, SelectedLocationTitle, SelectedLateralityTitle, SelectedSequenceStressFactorsTitles));
+            ShowTrainingSequences(anIndex);
+        }
+
+        private void myRemoveTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTrainingDescriptionsListBox.SelectedIndex < 0) return;
+
+            myTraining.RemoveSequence(myTrainingDescriptionsListBox.SelectedIndex);
+            ShowTrainingSequences(-1);
+        }
+
+        private void myMoveUpTrainingSequenceButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myTrainingDescriptionsListBox.SelectedIndex;
+            if (anIndex < 1) return;
+
+            myTraining.ToggleSequences(anIndex - 1, anIndex);
+            ShowTrainingSequences(anIndex - 1);
+        }
+
+        private void myTrainingDescriptionsListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
+        {
+            if (myTrainingDescriptionsListBox.SelectedItem == null) return;
+
+            ShowSequenceDescription(myTrainingDescriptionsListBox.SelectedItem as XElement);
+        }
+
+        /// <summary>
+        /// Saved as TrainingsProvider reads the user trainings: Data-User\Trainings\&lt;Name&gt;\Fallsammlung--&lt;Name&gt;.xml,
+        /// the name made of the title; the Benutzer list then shows it, faulty or not.
+        /// </summary>
+        private void mySaveTrainingButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myTraining == null || myTrainingTitleTextBox.Text == "") return;
+
+            myTraining.Title = myTrainingTitleTextBox.Text;
+            myTraining.Creator = myTrainingCreatorTextBox.Text == "" ? null : myTrainingCreatorTextBox.Text;
+            myTraining.InformationFileName = myTrainingInformationFileNameTextBox.Text == "" ? null : myTrainingInformationFileNameTextBox.Text;
+            string aName = NameGenerator.GetName(myTraining.Title);
+            string aDirectoryPath = string.Format("{0}\\{1}", TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath, aName);
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = myTraining.CreateDocument();
+            myTraining.WriteDocument(aDocument);
+            myTraining.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
+
+            TrainingsProvider.Instance.ReloadUserData();
+            ShowTrainingsLists();
+        }
+
+        /// <summary>
+        /// Both sequence lists of the training: the one of the documents (faulty sequences marked) and the
+        /// descriptions of the composition, of which the given one is selected (-1: none).
+        /// </summary>
+        private void ShowTrainingSequences(int theSelectedIndex)
+        {
+            myTrainingSequencesListBox.ItemsSource = new TrainingSequenceListProvider(myTraining).TitleItems;
+            myTrainingDescriptionsListBox.ItemsSource = myTraining.Sequences == null ? null : Enumerable.Range(0, myTraining.Sequences.Count()).Select(aIndex => myTraining.CreateSceneSequenceDescription(aIndex)).ToList();
+            myTrainingDescriptionsListBox.SelectedIndex = theSelectedIndex;
+        }
+
+        /// <summary>
+        /// The lists are read anew once the tab has filled them (myTrainingsPanel_Loaded).
+        /// </summary>
+        private void ShowTrainingsLists()
+        {
+            if (myTrainingsListBox.ItemsSource == null) return;
+
+            myTrainingsListBox.ItemsSource = TrainingsListProvider.TitleItems;
+            myUserTrainingsListBox.ItemsSource = TrainingsListProvider.UserTitleItems;
+        }
+
+        #endregion
+
+        #region exercises: compose from the Fallbeispiele selection, save into the user exercises
+
+        private Exercise myComposedExercise = null;
+
+        /// <summary>
+        /// As for trainings; the scene of an opened exercise stays as it was read.
+        /// </summary>
+        private void myExerciseComposePanel_Loaded(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExercise == null || myExercise == myComposedExercise) return;
+
+            myComposedExercise = myExercise;
+            myExerciseTitleTextBox.Text = myExercise.Title;
+            myExerciseCreatorTextBox.Text = myExercise.Creator;
+            myExerciseInformationFileNameTextBox.Text = myExercise.InformationFileName;
+            ShowExerciseActors(-1);
+        }
+
+        /// <summary>
+        /// The scene of a new exercise is the location chosen in the Fallbeispiele tab, shown by the
+        /// Schauplatz title.
+        /// </summary>
+        private void myNewExerciseButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            myExercise = myComposedExercise = new Exercise();
+            myExercise.SetLocationSceneAttribute("Id", SelectedLocationTitle);
+            myExercise.SetLocationSceneAttribute("DisplayTitle", myExerciseSceneTextBox.Text);
+            ShowExerciseActors(-1);
+        }
+
+        private void myAddExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExercise == null || SelectedStudyTitle == null) return;
+
+            myExercise.AddSequence(CreateSelectedActor());
+            ShowExerciseActors(myExercise.Sequences.Count() - 1);
+        }
+
+        private void myReplaceExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myExerciseDescriptionsListBox.SelectedIndex;
+            if (anIndex < 0 || SelectedStudyTitle == null) return;
+
+            myExercise.ReplaceSequence(anIndex, CreateSelectedActor());
+            ShowExerciseActors(anIndex);
+        }
+
+        private void myRemoveExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExerciseDescriptionsListBox.SelectedIndex < 0) return;
+
+            myExercise.RemoveSequence(myExerciseDescriptionsListBox.SelectedIndex);
+            ShowExerciseActors(-1);
+        }
+
+        private void myMoveUpExerciseActorButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            int anIndex = myExerciseDescriptionsListBox.SelectedIndex;
+            if (anIndex < 1) return;
+
+            myExercise.ToggleSequences(anIndex - 1, anIndex);
+            ShowExerciseActors(anIndex - 1);
+        }
+
+        /// <summary>
+        /// Shows the actor's description and puts its patient situation into the field, for a replace.
+        /// </summary>
+        private void myExerciseDescriptionsListBox_SelectionChanged(object sender, SelectionChangedEventArgs theEventArguments)
+        {
+            if (myExerciseDescriptionsListBox.SelectedIndex < 0) return;
+
+            ShowSequenceDescription(myExerciseDescriptionsListBox.SelectedItem as XElement);
+            myActorLocationPatientTextBox.Text = myExercise.CreateActorLocationPatient(myExerciseDescriptionsListBox.SelectedIndex);
+        }
+
+        /// <summary>
+        /// Saved as ExercisesProvider reads the user exercises: Data-User\Übungen\&lt;Name&gt;\Fallsammlung--&lt;Name&gt;.xml.
+        /// </summary>
+        private void mySaveExerciseButton_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            if (myExercise == null || myExerciseTitleTextBox.Text == "") return;
+
+            myExercise.Title = myExerciseTitleTextBox.Text;
+            myExercise.Creator = myExerciseCreatorTextBox.Text == "" ? null : myExerciseCreatorTextBox.Text;
+            myExercise.InformationFileName = myExerciseInformationFileNameTextBox.Text == "" ? null : myExerciseInformationFileNameTextBox.Text;
+            string aName = NameGenerator.GetName(myExercise.Title);
+            string aDirectoryPath = string.Format("{0}\\{1}", ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath, aName);
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = myExercise.CreateDocument();
+            myExercise.WriteDocument(aDocument);
+            myExercise.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
+
+            ExercisesProvider.Instance.ReloadUserData();
+            ShowExercisesLists();
+        }
+
+        /// <summary>
+        /// An actor of the Fallbeispiele selection, with the patient situation of the field: one
+        /// message a line, none without text.
+        /// </summary>
+        private XElement CreateSelectedActor()
+        {
+            string[] aMessages = myActorLocationPatientTextBox.Text.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            XElement aLocationPatient = aMessages.Length == 0 ? null : new XElement("LocationPatient", aMessages.Select(aMessage => new XElement("Message", aMessage)));
+            return Exercise.CreateActor(SelectedStudyTitle, aLocationPatient, SelectedLateralityTitle, SelectedSequenceStressFactorsTitles);
+        }
+
+        private void ShowExerciseActors(int theSelectedIndex)
+        {
+            myExerciseSequencesListBox.ItemsSource = new ExerciseSequenceListProvider(myExercise).TitleItems;
+            myExerciseDescriptionsListBox.ItemsSource = myExercise.Sequences == null ? null : Enumerable.Range(0, myExercise.Sequences.Count()).Select(aIndex => myExercise.CreateActorSequenceDescription(aIndex)).ToList();
+            myExerciseDescriptionsListBox.SelectedIndex = theSelectedIndex;
+        }
+
+        private void ShowExercisesLists()
+        {
+            if (myExercisesListBox.ItemsSource == null) return;
+
+            myExercisesListBox.ItemsSource = ExercisesListProvider.TitleItems;
+            myUserExercisesListBox.ItemsSource = ExercisesListProvider.UserTitleItems;
+        }
+
+        #endregion
+
+        #region sequences of a composition: the selection's stress factors, the description in the browser
+
+        /// <summary>
+        /// Without a selected stress factor the sequence gets no StressFactors element, which the
+        /// schemas want with one at least.
+        /// </summary>
+        private string[] SelectedSequenceStressFactorsTitles { get { return SelectedStressFactorsTitles.Length == 0 ? null : SelectedStressFactorsTitles; } }
+
+        private void ShowSequenceDescription(XElement theSequenceDescription)
+        {
+            myBrowser.Navigate("FlowDocument", XElement.Parse(DocumentTransformer.GetSequenceDescriptionXamlStringWriter(theSequenceDescription).ToString()), null);
+        }
+
+        #endregion
+
+        #region data sources: archive, pool and user data (menu)
+
+        /// <summary>
+        /// The switches take effect on a full load, so all three are reloaded: the case studies
+        /// first, then the trainings and exercises add theirs again (ReloadData of each; the single
+        /// Reload…Data methods add their source whatever its switch says).
+        /// </summary>
+        private void myDataSourceMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            MedicalRecordProvider.Instance.WithArchiveData = TrainingsProvider.Instance.WithArchiveData = ExercisesProvider.Instance.WithArchiveData = myArchiveDataMenuItem.IsChecked;
+            MedicalRecordProvider.Instance.WithPoolData = TrainingsProvider.Instance.WithPoolData = ExercisesProvider.Instance.WithPoolData = myPoolDataMenuItem.IsChecked;
+            MedicalRecordProvider.Instance.WithUserData = TrainingsProvider.Instance.WithUserData = ExercisesProvider.Instance.WithUserData = myUserDataMenuItem.IsChecked;
+            MedicalRecordProvider.Instance.ReloadData();
+            TrainingsProvider.Instance.ReloadData();
+            ExercisesProvider.Instance.ReloadData();
+
+            myStudiesListBox.ItemsSource = StudyListProvider.TitleItems;
+            ShowTrainingsLists();
+            ShowExercisesLists();
         }
 
         #endregion
