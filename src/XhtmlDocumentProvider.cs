@@ -83,8 +83,6 @@ namespace TorneNex.SymeLix
                 if (HasSequence(theDocument)) ReformateProcedureSequence(theDocument);
                 if (HasTwoAidmanSequence(theDocument)) ReformateTwoAidmanProcedureSequence(theDocument);
                 if (HasPositionProcedure(theDocument)) AddPositionDrawing(theDocument);
-                // Anchors are transformed only when at least one href equals "Study"; documents
-                // with only Procedure, Glossary or external links keep their hrefs unchanged.
                 if (HasAnchorTags(theDocument)) TransformAnchorTags(theDocument);
                 return theDocument;
             }
@@ -96,7 +94,7 @@ namespace TorneNex.SymeLix
         private static bool HasAnchorTags(XElement theDocument)
         {
             return (from aAnchor in theDocument.Descendants(XhtmlNamespace + "a")
-                where aAnchor.Attribute("href") != null && aAnchor.Attribute("href").Value == "Study"
+                where aAnchor.Attribute("href") != null
                 select aAnchor).Any();
         }
         private static XElement TransformAnchorTags(XElement theDocument)

@@ -142,6 +142,17 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void LinksOfAPageWithoutStudyLinksAreLinks()
+        {
+            string aFilePath = Path.Combine(mySuite.SuiteDirectoryPath, "Links.xhtml");
+            File.WriteAllText(aFilePath,
+                "<html xmlns='http://www.w3.org/1999/xhtml'><head><title>Links</title></head><body>" +
+                "<h1><span>Links</span></h1><p><a href='Glossary::Fraktur'><span>Fraktur</span></a></p></body></html>");
+
+            Assert.Equal(new[] { "Information.List.Supplement-Glossary::Fraktur" }, GetLinks(DocumentServer.GetDocument("XhtmlFilePath::" + aFilePath)));
+        }
+
+        [Fact]
         public void SanTrainingIndexAndPagesShowTheTrainingData()
         {
             XElement aIndex = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Übersichten", "BasicTraining.SectionTopics"));
