@@ -325,11 +325,10 @@ namespace TorneNex.SymeLix
             {
                 if (ExistsDefinedTwoAidmanProcedureSequenceImgTags(aTwoAidmanProcedure))
                 {
-                    // Unlike single-helper sequences, these headings and tables are appended to
-                    // the root element rather than to body, each table gets its own heading, and
-                    // the source table stays in place.
-                    theDocument.Add(new XElement(XhtmlNamespace + "h2", new XElement(XhtmlNamespace + "span", GetSequenceStepByStepTitle(aTwoAidmanProcedure))));
-                    theDocument.Add(ReformateTwoAidmanProcedureSequenceTable(aTwoAidmanProcedure));
+                    // Unlike single-helper sequences, each table gets its own heading, and the
+                    // source table stays in place.
+                    theDocument.Descendants(XhtmlNamespace + "body").Single().Add(new XElement(XhtmlNamespace + "h2", new XElement(XhtmlNamespace + "span", GetSequenceStepByStepTitle(aTwoAidmanProcedure))));
+                    theDocument.Descendants(XhtmlNamespace + "body").Single().Add(ReformateTwoAidmanProcedureSequenceTable(aTwoAidmanProcedure));
                 }
             }
             return theDocument;

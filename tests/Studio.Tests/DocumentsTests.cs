@@ -142,6 +142,22 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void TwoAidmanStepPicturesGoIntoTheBody()
+        {
+            string aFilePath = Path.Combine(mySuite.SuiteDirectoryPath, "TwoAidman.xhtml");
+            File.WriteAllText(aFilePath,
+                "<html xmlns='http://www.w3.org/1999/xhtml'><head><title>Tragen</title></head><body>" +
+                "<table class='TwoAidmanSequence' title='Tragen'><tr><td><p><span>Anheben</span></p></td><td><p><span>Stützen</span></p></td>" +
+                "<td><div><img src='..\\..\\..\\..\\..\\Sf-Images\\Data\\Procedures\\Images\\b.png' alt='Foto, SymeLix' /></div></td></tr></table></body></html>");
+
+            XNamespace aXhtml = XhtmlDocumentProvider.XhtmlNamespace;
+            XElement aBody = XhtmlDocumentProvider.GetDocument(aFilePath).Element(aXhtml + "body");
+
+            Assert.Equal("Arbeitstechnik in Bildern - Tragen", aBody.Elements(aXhtml + "h2").Single().Value);
+            Assert.Single(aBody.Elements(aXhtml + "table").Last().Descendants(aXhtml + "img"), aImage => aImage.Attribute("class").Value == "WithProcedureSequencePhotography");
+        }
+
+        [Fact]
         public void LinksOfAPageWithoutStudyLinksAreLinks()
         {
             string aFilePath = Path.Combine(mySuite.SuiteDirectoryPath, "Links.xhtml");
