@@ -457,8 +457,11 @@ namespace TorneNex.SymeLix
         public static bool IsSequenceApplicable(XElement theSequence)
         {
             // StoryBook is required; if it is missing, Element returns null and .Value throws.
-            // Laterality and StressFactors are optional and are checked only when present.
+            // Location, Laterality and StressFactors are optional and are checked only when present.
             if (!IsStudyTitleApplicable(theSequence.Element("StoryBook").Value)) return false;
+
+            if (theSequence.Element("Location") != null)
+                if (!IsLocationTitleApplicable(theSequence.Element("Location").Value, theSequence.Element("StoryBook").Value)) return false;
 
             if (theSequence.Element("Laterality") != null)
                 if (!IsLateralityTitleApplicable(theSequence.Element("Laterality").Value)) return false;

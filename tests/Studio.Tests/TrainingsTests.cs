@@ -126,6 +126,12 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void ASequenceAtALocationItsStudyLacksIsNotApplicable()
+        {
+            Assert.False(Study.IsSequenceApplicable(Training.CreateScene("Sturz von der Leiter", "Radweg", null, null)));
+        }
+
+        [Fact]
         public void TableOfContentKeepsSequenceNumbersAndRemarksFillTheirSection()
         {
             Training aTraining = new Training(myFixture.ApplicationPath(TrainingFilePath));
