@@ -32,7 +32,7 @@ namespace TorneNex.SymeLix
     #region public...
     public static string TrainingsArchiveRootDirectoryPath
     {
-      // Resolved against the application root, unlike the relative user-data path checked in
+      // Resolved against the application root, unlike the relative data-archive path checked in
       // UsedItems.
       get { return PathProvider.Instance.ApplicationRootDirectoryPath + "\\Archive\\Trainings"; }
     }
@@ -56,7 +56,7 @@ namespace TorneNex.SymeLix
     }
 
     /// <summary>
-    /// A directory counts as used when a folder of the same name exists under Data-User\Trainings,
+    /// A directory counts as used when a folder of the same name exists under Data-Archive\Trainings,
     /// resolved against the current working directory.
     /// </summary>
     public IList<XElement> UsedItems
@@ -66,7 +66,7 @@ namespace TorneNex.SymeLix
         List<XElement> myUsedItems = new List<XElement>();
         foreach (XElement anArchiveItem in myArchiveItems)
         {
-          if (Directory.Exists(String.Format("Data-User\\Trainings\\{0}", anArchiveItem.Attribute("Name").Value)))
+          if (Directory.Exists(String.Format("Data-Archive\\Trainings\\{0}", anArchiveItem.Attribute("Name").Value)))
             myUsedItems.Add(anArchiveItem);
         }
         return myUsedItems;

@@ -185,10 +185,10 @@ namespace TorneNex.SymeLix.Tests
             Assert.Single(new ExercisesArchiveListProvider().PoolItems, aItem => aItem.Attribute("Name").Value == "Radtour");
             Assert.Empty(new ExercisesArchiveListProvider().UsedItems);
 
-            // A training is used once it is in the user's trainings, an exercise once it is in the
-            // data archive; the trainings pool keeps listing it, the exercises pool does not.
+            // A training or an exercise is used once it is in the data archive; the trainings pool
+            // keeps listing it, the exercises pool does not.
             // Both are looked up relative to the current directory (one name under Mono, as above).
-            Directory.CreateDirectory(@"Data-User\Trainings\Grundlagen-Sanitaetsdienst");
+            Directory.CreateDirectory(@"Data-Archive\Trainings\Grundlagen-Sanitaetsdienst");
             Directory.CreateDirectory(@"Data-Archive\Übungen\Radtour");
             try
             {
@@ -201,7 +201,7 @@ namespace TorneNex.SymeLix.Tests
             }
             finally
             {
-                rmdir(@"Data-User\Trainings\Grundlagen-Sanitaetsdienst");
+                rmdir(@"Data-Archive\Trainings\Grundlagen-Sanitaetsdienst");
                 rmdir(@"Data-Archive\Übungen\Radtour");
             }
         }
