@@ -788,8 +788,8 @@ namespace TorneNex.SymeLix
          // Order matters for renaming: archive entries load first and keep their titles, and later
          // pool and user entries with the same title get the numbered suffixes.
          if(WithArchiveData && Directory.Exists(String.Format("{0}\\Data-Archive", PathProvider.Instance.ApplicationRootDirectoryPath))) AddArchiveData();
-         if(WithPoolData && Directory.Exists(String.Format("{0}\\Data-Pool", PathProvider.Instance.ApplicationRootDirectoryPath))) AddPoolData();
-         if(WithUserData && Directory.Exists(String.Format("{0}\\Data-User", PathProvider.Instance.ApplicationRootDirectoryPath))) AddUserData();
+         if(WithPoolData && Directory.Exists(String.Format("{0}\\Data-Pool\\Fallbeispiele", PathProvider.Instance.ApplicationRootDirectoryPath))) AddPoolData();
+         if(WithUserData && Directory.Exists(String.Format("{0}\\Data-User\\Fallbeispiele", PathProvider.Instance.ApplicationRootDirectoryPath))) AddUserData();
         }
        catch(Exception anError) { throw new GarbeLor(String.Format("Load customer data files failed using application root directory '{0}'. {1}", PathProvider.Instance.ApplicationRootDirectoryPath, anError.Message), anError); }
       }

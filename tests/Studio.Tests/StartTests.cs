@@ -34,6 +34,25 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void AUserFolderWithoutCaseStudiesDoesNotStopTheStart()
+        {
+            // As an Applications edition leaves it: an empty Data-User (the edit tests leave an
+            // empty Fallbeispiele folder there).
+            string aUserDirectoryPath = mySuite.ApplicationPath("Data-User");
+            if (Directory.Exists(aUserDirectoryPath)) Directory.Delete(aUserDirectoryPath, true);
+            Directory.CreateDirectory(aUserDirectoryPath);
+            try
+            {
+                MedicalRecordProvider.Instance.LoadData();
+                Assert.True(MedicalRecordProvider.Instance.IsStudyTitle("Sturz vom Fahrrad"));
+            }
+            finally
+            {
+                Directory.Delete(aUserDirectoryPath, true);
+            }
+        }
+
+        [Fact]
         public void ReleaseListCreatesCopiesAndCreatesFiles()
         {
             string aSource = Path.Combine(mySuite.SuiteDirectoryPath, "EditionSource");
