@@ -130,11 +130,11 @@ namespace TorneNex.SymeLix
             try
             {
                 XElement aPatient = new XElement("LocationPatient");
-                // Walks backwards and then adds copies, so messages end up in LocationPatient in
-                // reverse order.
+                // Walks backwards and puts each copy first, so messages keep their order in
+                // LocationPatient.
                 for (int index = Location.Elements("Message").Count(); index > 0; index--)
                 {
-                    aPatient.Add(new XElement(Location.Elements("Message").ElementAt(index-1)));
+                    aPatient.AddFirst(new XElement(Location.Elements("Message").ElementAt(index-1)));
                     Location.Elements("Message").ElementAt(index-1).Remove();
                 }
                 Location.Add(aPatient);

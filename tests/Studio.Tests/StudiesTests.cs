@@ -162,6 +162,17 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void LocationSplitKeepsThePatientLinesInTheirOrder()
+        {
+            XElement aRecord = CreateRecord();
+            aRecord.Element("Scene").Element("Location").Add(new XElement("Message", "Ein Hund bellt."));
+
+            XElement aLocation = new MedicalRecordFactory().RecreateLocationData(aRecord).Element("Scene").Element("Location");
+
+            Assert.Equal(new[] { "Eine Passantin wartet.", "Ein Hund bellt." }, aLocation.Element("LocationPatient").Elements("Message").Select(aMessage => aMessage.Value));
+        }
+
+        [Fact]
         public void CallSheetAndProcessingRewriteTheScript()
         {
             MedicalRecordFactory aFactory = new MedicalRecordFactory();
