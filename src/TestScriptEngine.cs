@@ -149,14 +149,14 @@ namespace TorneNex.SymeLix
                                                         GetGradeValueRatio(theGradSpecification[aKey][1], aGradeRatio)});
             }
             // Where rounding makes a grade's upper bound equal the lower bound of the grade above,
-            // it is lowered by one so the ranges do not overlap. In the example, grade 2 then
-            // starts at 18. The checks run in order, and each one uses the bound adjusted before
-            // it.
-            if (aGradeTable[2][0] == aGradeTable[1][1]) aGradeTable[2][0] = aGradeTable[2][0] - 1;
-            if (aGradeTable[3][0] == aGradeTable[2][1]) aGradeTable[3][0] = aGradeTable[3][0] - 1;
-            if (aGradeTable[4][0] == aGradeTable[3][1]) aGradeTable[4][0] = aGradeTable[4][0] - 1;
-            if (aGradeTable[5][0] == aGradeTable[4][1]) aGradeTable[5][0] = aGradeTable[5][0] - 1;
-            if (aGradeTable[6][0] == aGradeTable[5][1]) aGradeTable[6][0] = aGradeTable[6][0] - 1;
+            // it is lowered by one so the ranges do not overlap, unless that would take it below
+            // its own lower bound (never below 0). In the example, grade 2 then starts at 18. The
+            // checks run in order, and each one uses the bound adjusted before it.
+            if (aGradeTable[2][0] == aGradeTable[1][1] && aGradeTable[2][0] > aGradeTable[2][1]) aGradeTable[2][0] = aGradeTable[2][0] - 1;
+            if (aGradeTable[3][0] == aGradeTable[2][1] && aGradeTable[3][0] > aGradeTable[3][1]) aGradeTable[3][0] = aGradeTable[3][0] - 1;
+            if (aGradeTable[4][0] == aGradeTable[3][1] && aGradeTable[4][0] > aGradeTable[4][1]) aGradeTable[4][0] = aGradeTable[4][0] - 1;
+            if (aGradeTable[5][0] == aGradeTable[4][1] && aGradeTable[5][0] > aGradeTable[5][1]) aGradeTable[5][0] = aGradeTable[5][0] - 1;
+            if (aGradeTable[6][0] == aGradeTable[5][1] && aGradeTable[6][0] > aGradeTable[6][1]) aGradeTable[6][0] = aGradeTable[6][0] - 1;
             return aGradeTable;
         }
 

@@ -48,6 +48,15 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void GradeBoundsStayInOrderWithFewPoints()
+        {
+            // The ticked skills give 5 and 2 points: no grade ends above the points it starts at.
+            XElement aData = TestScriptEngine.GetTestScriptData(GetTickedScopeTree().DocumentElement);
+
+            Assert.All(aData.Descendants("Grade"), aGrade => Assert.True((int)aGrade.Attribute("StartValue") >= (int)aGrade.Attribute("EndValue"), aGrade.ToString()));
+        }
+
+        [Fact]
         public void SheetsAndTestItemPageAreFlowDocuments()
         {
             XElement aData = TestScriptEngine.GetTestScriptData(GetTickedScopeTree().DocumentElement);
