@@ -35,8 +35,8 @@ namespace TorneNex.SymeLix
         }
 
         /// <summary>
-        /// Created lazily on first access to Instance, with no locking, so first use from two
-        /// threads at once can build two instances.
+        /// Created lazily on first access to Instance, and again once DataUpToDate is false, with no
+        /// locking, so first use from two threads at once can build two instances.
         /// </summary>
         private static ProcedureProvider myInstance = null;
 
@@ -44,7 +44,7 @@ namespace TorneNex.SymeLix
         {
             get
             {
-                if (myInstance == null)
+                if (myInstance == null || !myInstance.DataUpToDate)
                     myInstance = new ProcedureProvider();
 
                 return myInstance;

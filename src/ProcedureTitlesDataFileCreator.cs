@@ -42,8 +42,8 @@ namespace TorneNex.SymeLix
         // run.
         SetProceduresDocuments( theScope );
         
-        // Marks the provider's cached procedure data as out of date so it is read again after the
-        // files change.
+        // Marks the provider's cached procedure data as out of date, so its next use reads the
+        // changed files again.
         ProcedureProvider.Instance.DataUpToDate = false;
         }
       catch ( Exception anException )

@@ -212,6 +212,22 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void TheProcedureListsRunRefreshesTheProcedureProvider()
+        {
+            Assert.DoesNotContain(ProcedureProvider.Instance.ProcedureTitles, aTitle => aTitle.Value == "Neu");
+            KeepFiles(() =>
+            {
+                File.WriteAllText(mySuite.ApplicationPath(@"Data\Procedures\Procedures.xml"), "<Procedures><Procedure Title='Neu' /></Procedures>");
+
+                Assert.True(new ProcedureTitlesDataFileCreator(SuiteFixture.CreateController(null, "Test")).Create("Developement"));
+
+                Assert.Equal(new[] { "Neu" }, ProcedureProvider.Instance.ProcedureTitles.Select(aTitle => aTitle.Value));
+            }, @"Data\Procedures\Procedures.xml", @"Data\Procedures\ProceduresDevelopement.xml", @"Data\Procedures\ProceduresRelease.xml", @"Data\Procedures\ProceduresDocuments.xml");
+            // The shipped lists are back: the provider reads them again on its next use.
+            ProcedureProvider.Instance.DataUpToDate = false;
+        }
+
+        [Fact]
         public void AFailingTemplateCancelsTheRunAndTheStatusReportSaysFailed()
         {
             string aBrokenTemplate = SuitePath(@"Sf-Pictures\Icons\Templates\Applikation-Kaputt.png");
