@@ -236,9 +236,9 @@ namespace TorneNex.SymeLix
         {
             XElement anchor = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "a");
 
-            // The link target is the source path exactly as returned by Directory.GetFiles,
-            // relative to the working directory.
-            anchor.Add(new XAttribute("href", theColorCode.Attribute("data.source-file-path").Value));
+            // The link target is the source path as returned by Directory.GetFiles, relative to
+            // the working directory, as a uniform document identifier.
+            anchor.Add(new XAttribute("class", "UniformDocumentIdentifier"), new XAttribute("href", "XhtmlFilePath::" + theColorCode.Attribute("data.source-file-path").Value));
 
             anchor.Add(new XElement(XhtmlDocumentProvider.XhtmlNamespace + "span",
                 theColorCode.Attribute("data.source-title").Value.Replace("Praxisanleitung: ", "")));

@@ -139,7 +139,10 @@ namespace TorneNex.SymeLix.Tests
                 // Below the template's h1 the colour code comes with an h2 and a link back to its procedure.
                 XElement aColorCode = XElement.Load(mySuite.ApplicationPath(@"Data\Equipment\Text\Farbcodes.xhtml")).Descendants(Xhtml + "div").Single(aItem => aItem.Attribute("data.color-code-title")?.Value == "Farbcode Grün");
                 Assert.Equal("Farbcode Grün", aColorCode.Element(Xhtml + "h2").Value);
-                Assert.Equal("Bewusstsein prüfen", aColorCode.Descendants(Xhtml + "a").Single().Value);
+                XElement aLink = aColorCode.Descendants(Xhtml + "a").Single();
+                Assert.Equal("Bewusstsein prüfen", aLink.Value);
+                Assert.Equal("UniformDocumentIdentifier", (string)aLink.Attribute("class"));
+                Assert.StartsWith(@"XhtmlFilePath::Data\Procedures\Text", aLink.Attribute("href").Value);
             }, @"Data\Procedures\Text\Test-Bewusstsein.xhtml", @"Data\Documents\Overviews\Acronyms.xml", @"Data\Documents\Overviews\Scores.xml", @"Data\Equipment\Text\Farbcodes.xhtml");
         }
 
