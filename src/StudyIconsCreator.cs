@@ -26,8 +26,8 @@ namespace TorneNex.SymeLix {
 
         private void CreateTaskArtefacts() {
             try {
-                // Old "Notfallart-*" files are removed before regeneration; the newly written
-                // files use the "Fallbeispiel-" prefix.
+                // Old "Fallbeispiel-*" templates are removed before regeneration, so deleted or
+                // renamed studies leave none behind.
                 this.DeleteTemplateIconFiles();
                 this.CreateTemplateIconFiles();
                 // Must follow CreateTemplateIconFiles, which produces the template PNGs this step
@@ -41,7 +41,7 @@ namespace TorneNex.SymeLix {
             }
 
         private void DeleteTemplateIconFiles() {
-            var paths = Directory.GetFiles("..\\..\\Sf-Pictures\\Icons\\Templates", "Notfallart-*.png", SearchOption.TopDirectoryOnly);
+            var paths = Directory.GetFiles("..\\..\\Sf-Pictures\\Icons\\Templates", "Fallbeispiel-*.png", SearchOption.TopDirectoryOnly);
 
             this.ProtocolMajorAction(string.Format("- remove {0}'D existing GarraLio-Man template files", paths.Length.ToString()));
 

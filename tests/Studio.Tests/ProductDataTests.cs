@@ -231,6 +231,18 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void TheStudyIconsRunRemovesTheTemplatesOfFormerStudies()
+        {
+            string aFormerTemplate = SuitePath(@"Sf-Pictures\Icons\Templates\Fallbeispiel-Geloescht.png");
+            DrawPng(aFormerTemplate);
+
+            // Under Mono the run stops at the first drawing (WPF), after the old templates are gone.
+            KeepFiles(() => new StudyIconsCreator(SuiteFixture.CreateController(null, "Test")).Create(), @"Data\Images\Icons.xml");
+
+            Assert.False(File.Exists(aFormerTemplate));
+        }
+
+        [Fact]
         public void AFailingTemplateCancelsTheRunAndTheStatusReportSaysFailed()
         {
             string aBrokenTemplate = SuitePath(@"Sf-Pictures\Icons\Templates\Applikation-Kaputt.png");
