@@ -1422,9 +1422,8 @@ namespace TorneNex.SymeLix
         }
 
         /// <summary>
-        /// Conflicting pain values resolve to the first match in this list, so "keine" beats every
-        /// other value. "sehr stark" is tested before "stark" so that each is matched as a whole
-        /// list entry. Unknown values give "??".
+        /// As for consciousness, conflicting pain values resolve to the most severe, checked from
+        /// unerträglich down to keine. Unknown values give "??".
         /// </summary>
         private string GetNormalizedPatientDiagnosticResultConsciousnessPainValue(IList<string> theValues)
         {
@@ -1433,12 +1432,12 @@ namespace TorneNex.SymeLix
             {
                 if (theValues.Contains("-")) theValues.Remove("-");
                 if (theValues.Count == 0) return "-";
-                else if (theValues.Contains("keine")) return "keine";
-                else if (theValues.Contains("leicht")) return "leicht";
-                else if (theValues.Contains("mäßig")) return "mäßig";
+                else if (theValues.Contains("unerträglich")) return "unerträglich";
                 else if (theValues.Contains("sehr stark")) return "sehr stark";
                 else if (theValues.Contains("stark")) return "stark";
-                else if (theValues.Contains("unerträglich")) return "unerträglich";
+                else if (theValues.Contains("mäßig")) return "mäßig";
+                else if (theValues.Contains("leicht")) return "leicht";
+                else if (theValues.Contains("keine")) return "keine";
                 else if (theValues.Contains("nicht beurteilbar")) return "nicht beurteilbar";
                 else return "??";
             }
