@@ -83,8 +83,6 @@ namespace TorneNex.SymeLix
                 if (HasSequence(theDocument)) ReformateProcedureSequence(theDocument);
                 if (HasTwoAidmanSequence(theDocument)) ReformateTwoAidmanProcedureSequence(theDocument);
                 if (HasPositionProcedure(theDocument)) AddPositionDrawing(theDocument);
-                // Anchors are transformed only when at least one href equals "Study"; documents
-                // with only Procedure, Glossary or external links keep their hrefs unchanged.
                 if (HasAnchorTags(theDocument)) TransformAnchorTags(theDocument);
                 return theDocument;
             }
@@ -96,7 +94,7 @@ namespace TorneNex.SymeLix
         private static bool HasAnchorTags(XElement theDocument)
         {
             return (from aAnchor in theDocument.Descendants(XhtmlNamespace + "a")
-                where aAnchor.Attribute("href") != null && aAnchor.Attribute("href").Value == "Study"
+                where aAnchor.Attribute("href") != null
                 select aAnchor).Any();
         }
         private static XElement TransformAnchorTags(XElement theDocument)
@@ -327,11 +325,10 @@ namespace TorneNex.SymeLix
             {
                 if (ExistsDefinedTwoAidmanProcedureSequenceImgTags(aTwoAidmanProcedure))
                 {
-                    // Unlike single-helper sequences, these headings and tables are appended to
-                    // the root element rather than to body, each table gets its own heading, and
-                    // the source table stays in place.
-                    theDocument.Add(new XElement(XhtmlNamespace + "h2", new XElement(XhtmlNamespace + "span", GetSequenceStepByStepTitle(aTwoAidmanProcedure))));
-                    theDocument.Add(ReformateTwoAidmanProcedureSequenceTable(aTwoAidmanProcedure));
+                    // Unlike single-helper sequences, each table gets its own heading, and the
+                    // source table stays in place.
+                    theDocument.Descendants(XhtmlNamespace + "body").Single().Add(new XElement(XhtmlNamespace + "h2", new XElement(XhtmlNamespace + "span", GetSequenceStepByStepTitle(aTwoAidmanProcedure))));
+                    theDocument.Descendants(XhtmlNamespace + "body").Single().Add(ReformateTwoAidmanProcedureSequenceTable(aTwoAidmanProcedure));
                 }
             }
             return theDocument;

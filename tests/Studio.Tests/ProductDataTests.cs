@@ -139,7 +139,10 @@ namespace TorneNex.SymeLix.Tests
                 // Below the template's h1 the colour code comes with an h2 and a link back to its procedure.
                 XElement aColorCode = XElement.Load(mySuite.ApplicationPath(@"Data\Equipment\Text\Farbcodes.xhtml")).Descendants(Xhtml + "div").Single(aItem => aItem.Attribute("data.color-code-title")?.Value == "Farbcode Grün");
                 Assert.Equal("Farbcode Grün", aColorCode.Element(Xhtml + "h2").Value);
-                Assert.Equal("Bewusstsein prüfen", aColorCode.Descendants(Xhtml + "a").Single().Value);
+                XElement aLink = aColorCode.Descendants(Xhtml + "a").Single();
+                Assert.Equal("Bewusstsein prüfen", aLink.Value);
+                Assert.Equal("UniformDocumentIdentifier", (string)aLink.Attribute("class"));
+                Assert.StartsWith(@"XhtmlFilePath::Data\Procedures\Text", aLink.Attribute("href").Value);
             }, @"Data\Procedures\Text\Test-Bewusstsein.xhtml", @"Data\Documents\Overviews\Acronyms.xml", @"Data\Documents\Overviews\Scores.xml", @"Data\Equipment\Text\Farbcodes.xhtml");
         }
 
@@ -209,6 +212,34 @@ namespace TorneNex.SymeLix.Tests
                 Assert.Equal("NotApplicable", aReleased.Attribute("IllustrationStatus").Value);
             }, @"Data\Procedures\Procedures.xml", @"Data\Procedures\Text\Test-Fertig.xhtml", @"Data\Procedures\Text\Test-Entwurf.xhtml",
                @"Data\Procedures\ProceduresDevelopement.xml", @"Data\Procedures\ProceduresRelease.xml", @"Data\Procedures\ProceduresDocuments.xml");
+        }
+
+        [Fact]
+        public void TheProcedureListsRunRefreshesTheProcedureProvider()
+        {
+            Assert.DoesNotContain(ProcedureProvider.Instance.ProcedureTitles, aTitle => aTitle.Value == "Neu");
+            KeepFiles(() =>
+            {
+                File.WriteAllText(mySuite.ApplicationPath(@"Data\Procedures\Procedures.xml"), "<Procedures><Procedure Title='Neu' /></Procedures>");
+
+                Assert.True(new ProcedureTitlesDataFileCreator(SuiteFixture.CreateController(null, "Test")).Create("Developement"));
+
+                Assert.Equal(new[] { "Neu" }, ProcedureProvider.Instance.ProcedureTitles.Select(aTitle => aTitle.Value));
+            }, @"Data\Procedures\Procedures.xml", @"Data\Procedures\ProceduresDevelopement.xml", @"Data\Procedures\ProceduresRelease.xml", @"Data\Procedures\ProceduresDocuments.xml");
+            // The shipped lists are back: the provider reads them again on its next use.
+            ProcedureProvider.Instance.DataUpToDate = false;
+        }
+
+        [Fact]
+        public void TheStudyIconsRunRemovesTheTemplatesOfFormerStudies()
+        {
+            string aFormerTemplate = SuitePath(@"Sf-Pictures\Icons\Templates\Fallbeispiel-Geloescht.png");
+            DrawPng(aFormerTemplate);
+
+            // Under Mono the run stops at the first drawing (WPF), after the old templates are gone.
+            KeepFiles(() => new StudyIconsCreator(SuiteFixture.CreateController(null, "Test")).Create(), @"Data\Images\Icons.xml");
+
+            Assert.False(File.Exists(aFormerTemplate));
         }
 
         [Fact]
