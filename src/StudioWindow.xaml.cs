@@ -72,6 +72,12 @@ namespace TorneNex.SymeLix
 
         #region menu
 
+        private void myPrintMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            // The browser's own button prints to the default printer; here the printer dialog chooses.
+            myBrowser.Print();
+        }
+
         private void myExitMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
         {
             Close();
