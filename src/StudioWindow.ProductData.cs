@@ -18,7 +18,9 @@ namespace TorneNex.SymeLix
         /// Runs one creation on a background worker: theCreate gets the run's controller (its worker
         /// argument is theArgument, the edition id where a creator reads it) and returns the creators'
         /// result. The progress lines are shown while it runs; at the end the status report is
-        /// added and the browser shows all lines as the status report document.
+        /// added and the browser shows all lines as the status report document. The two log items
+        /// of the Produktdaten menu apply to the run's controller: the full log reports every action,
+        /// debug writes the log book beside the program and the link pass's missing references.
         /// </summary>
         private void RunCreation(string theDisplayTitle, object theArgument, Func<DataCreationController, bool> theCreate)
         {
@@ -26,11 +28,16 @@ namespace TorneNex.SymeLix
             myProgressListBox.Items.Clear();
             myProgressStatusTextBlock.Text = "";
             SetCreationMode(true);
+            // Read here: the worker's thread cannot read the menu items.
+            bool aIsFullLog = myFullLogMenuItem.IsChecked;
+            bool aIsDebug = myDebugMenuItem.IsChecked;
 
             myCreationWorker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             myCreationWorker.DoWork += (aSender, theWorkerEventArguments) =>
             {
                 DataCreationController aController = new DataCreationController((BackgroundWorker)aSender, theWorkerEventArguments, theDisplayTitle);
+                if (aIsFullLog) aController.SetFullLog();
+                if (aIsDebug) aController.SetDebug();
                 aController.Worker.ReportProgress(1, CreatorProgressData.GetTitleProgressData(theDisplayTitle));
                 aController.Worker.ReportProgress(1, CreatorProgressData.GetCreationStartProgressData(theDisplayTitle));
 

@@ -241,6 +241,34 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void ARunWithTheLogItemsReportsEveryActionAndWritesItsLogBook()
+        {
+            // The two log items of the Produktdaten menu, as the window's run applies them: the full
+            // log reports the normal actions too, debug writes the log book beside the program.
+            DataCreationController aController = SuiteFixture.CreateController("Test", "Test");
+            aController.SetFullLog();
+            aController.SetDebug();
+            var aLines = new System.Collections.Generic.List<string>();
+            aController.Worker.ProgressChanged += (aSender, theArguments) => aLines.Add(((CreatorProgressData)theArguments.UserState).ProgressInformation.Element("Text").Value);
+            string aLogBookPath = mySuite.ApplicationPath("LogBook.txt");
+            try
+            {
+                Assert.True(new EnvironmentCreator(aController).Create(mySuite.ApplicationDirectoryPath, SuitePath(@"Sf-Test\Protokoll")));
+                Assert.True(new ProductDataCreator(aController).CreateStatusReport(PathProvider.Instance.ApplicationRootDirectoryPath));
+
+                Assert.Contains("[Test] - request:", aLines);
+                string[] aLogBook = File.ReadAllLines(aLogBookPath);
+                Assert.Equal(aController.LogBook.Logs.Take(aLogBook.Length), aLogBook);
+                Assert.Contains("- request:", aLogBook);
+                Assert.StartsWith("- write ", aLogBook.Last());
+            }
+            finally
+            {
+                File.Delete(aLogBookPath);
+            }
+        }
+
+        [Fact]
         public void StressFactorsWithoutTemplateGetPlaceholderIconsInTheRegister()
         {
             DrawPng(SuitePath(@"Sf-Pictures\Icons\Templates\Stressfaktor-Placeholder.png"));
