@@ -1,8 +1,11 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Xps.Packaging;
 using System.Xml.Linq;
 
 namespace TorneNex.SymeLix
@@ -281,6 +284,35 @@ namespace TorneNex.SymeLix
         {
             if (theEventArguments.OriginalSource == myProductsMenuItem)
                 myReleasedProductsMenuItem.ItemsSource = ReleaseObjectListProvider.TitleItems;
+        }
+
+        /// <summary>
+        /// A released product opens by the path its title item carries: an XPS book in the XPS
+        /// viewer (as the browser's "Ansicht" shows a document), a website's folder in the internet
+        /// browser, a PDF or ePUB book and a program collection's folder through the system.
+        /// </summary>
+        private void myReleasedProductsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            // Without released products the menu item itself is clicked: it carries no title item.
+            XElement aTitleItem = ((MenuItem)theEventArguments.OriginalSource).Header as XElement;
+            if (aTitleItem == null)
+                return;
+
+            if (aTitleItem.Element("XpsFilePath") != null)
+            {
+                new XpsViewer { Title = aTitleItem.Element("Title").Value, Document = new XpsDocument(aTitleItem.Element("XpsFilePath").Value, FileAccess.Read).GetFixedDocumentSequence(), ShowActivated = true }.Show();
+            }
+            else if (aTitleItem.Element("Title").Value.Contains(" Website "))
+            {
+                // The HTML4 website has no start page, so the browser shows the website's folder.
+                InternetBrowser aInternetBrowser = new InternetBrowser();
+                new Window { Title = aTitleItem.Element("Title").Value, Content = aInternetBrowser }.Show();
+                aInternetBrowser.Navigate(new Uri(aTitleItem.Element("DirectoryPath").Value));
+            }
+            else
+            {
+                Process.Start((aTitleItem.Element("PdfFilePath") ?? aTitleItem.Element("EpubFilePath") ?? aTitleItem.Element("DirectoryPath")).Value);
+            }
         }
 
         #endregion
