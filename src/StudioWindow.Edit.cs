@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Xml.Linq;
 
@@ -27,9 +28,14 @@ namespace TorneNex.SymeLix
             myEditStudyComboBox.ItemsSource = MedicalRecordProvider.Instance.StudyTitles.Select(aTitle => aTitle.Value).OrderBy(aTitle => aTitle).ToList();
         }
 
+        /// <summary>
+        /// An emergency file the catalogue could not read is listed as a study titled by its file
+        /// name, "Notfallart--*.xml" (a study file likewise as "Fallbeispiel--*.xml" in the study
+        /// list): opened by that title, the form loads the file again.
+        /// </summary>
         private void myEditEmergencyComboBox_DropDownOpened(object sender, EventArgs theEventArguments)
         {
-            myEditEmergencyComboBox.ItemsSource = MedicalRecordProvider.Instance.EmergencyTitles.Select(aTitle => aTitle.Value).OrderBy(aTitle => aTitle).ToList();
+            myEditEmergencyComboBox.ItemsSource = MedicalRecordProvider.Instance.EmergencyTitles.Concat(MedicalRecordProvider.Instance.StudyTitles.Where(aTitle => Regex.IsMatch(aTitle.Value, @"^Notfallart--.*[.]xml$"))).Select(aTitle => aTitle.Value).OrderBy(aTitle => aTitle).ToList();
         }
 
         private void myNewStudyButton_Click(object sender, RoutedEventArgs theEventArguments)
