@@ -82,5 +82,27 @@ namespace TorneNex.SymeLix.Tests
             Assert.Contains(XmlArtefactListProvider.GetStudysTitleItems(), aItem => aItem.Element("Title").Value == "Verbrühung in der Küche" && aItem.Element("QueryString").Value == "/");
             Assert.Contains(XmlArtefactListProvider.GetEmergencysTitleItems(), aItem => aItem.Element("Title").Value == "Verbrühung" && aItem.Element("QueryString").Value == "/");
         }
+
+        [Fact]
+        public void ATreatmentTitleMovedToTheGeneralOnesIsSavedAndReadAgainThere()
+        {
+            string aFilePath = Path.Combine(PathProvider.Instance.ApplicationRootDirectoryPath, "Data", "InformationManager", "GeneralTreatments.xml");
+            string aContent = File.ReadAllText(aFilePath);
+            try
+            {
+                MedicalAssistanceProvider aProvider = new MedicalAssistanceProvider();
+                string aTitle = aProvider.SpecialTreatments.First().Element("Title").Value;
+                aProvider.SaveGeneralTreatmentTitles(aProvider.GeneralTreatments.Concat(aProvider.SpecialTreatments.Take(1)).ToList());
+
+                // Read again as the processing reads it: a new provider over the cases and the saved file.
+                MedicalAssistanceProvider aReadAgain = new MedicalAssistanceProvider();
+                Assert.True(aReadAgain.IsGeneralTreatmentTitle(aTitle));
+                Assert.DoesNotContain(aReadAgain.SpecialTreatments, aItem => aItem.Element("Title").Value == aTitle);
+            }
+            finally
+            {
+                File.WriteAllText(aFilePath, aContent);
+            }
+        }
     }
 }
