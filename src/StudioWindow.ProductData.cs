@@ -1,8 +1,11 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Xps.Packaging;
 using System.Xml.Linq;
 
 namespace TorneNex.SymeLix
@@ -18,7 +21,9 @@ namespace TorneNex.SymeLix
         /// Runs one creation on a background worker: theCreate gets the run's controller (its worker
         /// argument is theArgument, the edition id where a creator reads it) and returns the creators'
         /// result. The progress lines are shown while it runs; at the end the status report is
-        /// added and the browser shows all lines as the status report document.
+        /// added and the browser shows all lines as the status report document. The two log items
+        /// of the Produktdaten menu apply to the run's controller: the full log reports every action,
+        /// debug writes the log book beside the program and the link pass's missing references.
         /// </summary>
         private void RunCreation(string theDisplayTitle, object theArgument, Func<DataCreationController, bool> theCreate)
         {
@@ -26,11 +31,16 @@ namespace TorneNex.SymeLix
             myProgressListBox.Items.Clear();
             myProgressStatusTextBlock.Text = "";
             SetCreationMode(true);
+            // Read here: the worker's thread cannot read the menu items.
+            bool aIsFullLog = myFullLogMenuItem.IsChecked;
+            bool aIsDebug = myDebugMenuItem.IsChecked;
 
             myCreationWorker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             myCreationWorker.DoWork += (aSender, theWorkerEventArguments) =>
             {
                 DataCreationController aController = new DataCreationController((BackgroundWorker)aSender, theWorkerEventArguments, theDisplayTitle);
+                if (aIsFullLog) aController.SetFullLog();
+                if (aIsDebug) aController.SetDebug();
                 aController.Worker.ReportProgress(1, CreatorProgressData.GetTitleProgressData(theDisplayTitle));
                 aController.Worker.ReportProgress(1, CreatorProgressData.GetCreationStartProgressData(theDisplayTitle));
 
@@ -274,6 +284,35 @@ namespace TorneNex.SymeLix
         {
             if (theEventArguments.OriginalSource == myProductsMenuItem)
                 myReleasedProductsMenuItem.ItemsSource = ReleaseObjectListProvider.TitleItems;
+        }
+
+        /// <summary>
+        /// A released product opens by the path its title item carries: an XPS book in the XPS
+        /// viewer (as the browser's "Ansicht" shows a document), a website's folder in the internet
+        /// browser, a PDF or ePUB book and a program collection's folder through the system.
+        /// </summary>
+        private void myReleasedProductsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
+        {
+            // Without released products the menu item itself is clicked: it carries no title item.
+            XElement aTitleItem = ((MenuItem)theEventArguments.OriginalSource).Header as XElement;
+            if (aTitleItem == null)
+                return;
+
+            if (aTitleItem.Element("XpsFilePath") != null)
+            {
+                new XpsViewer { Title = aTitleItem.Element("Title").Value, Document = new XpsDocument(aTitleItem.Element("XpsFilePath").Value, FileAccess.Read).GetFixedDocumentSequence(), ShowActivated = true }.Show();
+            }
+            else if (aTitleItem.Element("Title").Value.Contains(" Website "))
+            {
+                // The HTML4 website has no start page, so the browser shows the website's folder.
+                InternetBrowser aInternetBrowser = new InternetBrowser();
+                new Window { Title = aTitleItem.Element("Title").Value, Content = aInternetBrowser }.Show();
+                aInternetBrowser.Navigate(new Uri(aTitleItem.Element("DirectoryPath").Value));
+            }
+            else
+            {
+                Process.Start((aTitleItem.Element("PdfFilePath") ?? aTitleItem.Element("EpubFilePath") ?? aTitleItem.Element("DirectoryPath")).Value);
+            }
         }
 
         #endregion
