@@ -186,16 +186,7 @@ namespace TorneNex.SymeLix
         {
             if (myTraining == null || myTrainingTitleTextBox.Text == "") return;
 
-            myTraining.Title = myTrainingTitleTextBox.Text;
-            myTraining.Creator = myTrainingCreatorTextBox.Text == "" ? null : myTrainingCreatorTextBox.Text;
-            myTraining.InformationFileName = myTrainingInformationFileNameTextBox.Text == "" ? null : myTrainingInformationFileNameTextBox.Text;
-            string aName = NameGenerator.GetName(myTraining.Title);
-            string aDirectoryPath = string.Format("{0}\\{1}", TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath, aName);
-            Directory.CreateDirectory(aDirectoryPath);
-            XDocument aDocument = myTraining.CreateDocument();
-            myTraining.WriteDocument(aDocument);
-            myTraining.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
-
+            SaveComposition(myTraining, myTraining.WriteDocument, myTrainingTitleTextBox.Text, myTrainingCreatorTextBox.Text, myTrainingInformationFileNameTextBox.Text, TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath);
             TrainingsProvider.Instance.ReloadUserData();
             ShowTrainingsLists();
         }
@@ -306,16 +297,7 @@ namespace TorneNex.SymeLix
         {
             if (myExercise == null || myExerciseTitleTextBox.Text == "") return;
 
-            myExercise.Title = myExerciseTitleTextBox.Text;
-            myExercise.Creator = myExerciseCreatorTextBox.Text == "" ? null : myExerciseCreatorTextBox.Text;
-            myExercise.InformationFileName = myExerciseInformationFileNameTextBox.Text == "" ? null : myExerciseInformationFileNameTextBox.Text;
-            string aName = NameGenerator.GetName(myExercise.Title);
-            string aDirectoryPath = string.Format("{0}\\{1}", ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath, aName);
-            Directory.CreateDirectory(aDirectoryPath);
-            XDocument aDocument = myExercise.CreateDocument();
-            myExercise.WriteDocument(aDocument);
-            myExercise.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
-
+            SaveComposition(myExercise, myExercise.WriteDocument, myExerciseTitleTextBox.Text, myExerciseCreatorTextBox.Text, myExerciseInformationFileNameTextBox.Text, ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath);
             ExercisesProvider.Instance.ReloadUserData();
             ShowExercisesLists();
         }
@@ -348,13 +330,30 @@ namespace TorneNex.SymeLix
 
         #endregion
 
-        #region sequences of a composition: the selection's stress factors, the description in the browser
+        #region sequences of a composition: the selection's stress factors, saving, the description in the browser
 
         /// <summary>
         /// Without a selected stress factor the sequence gets no StressFactors element, which the
         /// schemas want with one at least.
         /// </summary>
         private string[] SelectedSequenceStressFactorsTitles { get { return SelectedStressFactorsTitles.Length == 0 ? null : SelectedStressFactorsTitles; } }
+
+        /// <summary>
+        /// Saves the training or exercise with the fields' texts (empty ones left out) into its own
+        /// folder below the user root, both named after the title.
+        /// </summary>
+        private void SaveComposition(Screenplay theScreenplay, Action<XDocument> theWriteDocument, string theTitle, string theCreator, string theInformationFileName, string theUserRootDirectoryPath)
+        {
+            theScreenplay.Title = theTitle;
+            theScreenplay.Creator = theCreator == "" ? null : theCreator;
+            theScreenplay.InformationFileName = theInformationFileName == "" ? null : theInformationFileName;
+            string aName = NameGenerator.GetName(theTitle);
+            string aDirectoryPath = string.Format("{0}\\{1}", theUserRootDirectoryPath, aName);
+            Directory.CreateDirectory(aDirectoryPath);
+            XDocument aDocument = theScreenplay.CreateDocument();
+            theWriteDocument(aDocument);
+            theScreenplay.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
+        }
 
         private void ShowSequenceDescription(XElement theSequenceDescription)
         {

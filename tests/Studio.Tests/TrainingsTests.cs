@@ -176,6 +176,18 @@ namespace TorneNex.SymeLix.Tests
             Assert.Contains("Ein Schüler sitzt am Wegrand.", aDocument.Value);
         }
 
+        /// <summary>
+        /// Saves a composition as the Trainings and Übungen tabs do: &lt;root&gt;\&lt;Name&gt;\Fallsammlung--&lt;Name&gt;.xml.
+        /// </summary>
+        private static void SaveAsTheTabDoes(Screenplay theScreenplay, Action<XDocument> theWriteDocument, string theUserRootDirectoryPath)
+        {
+            string aName = NameGenerator.GetName(theScreenplay.Title);
+            Directory.CreateDirectory(string.Format("{0}\\{1}", theUserRootDirectoryPath, aName));
+            XDocument aDocument = theScreenplay.CreateDocument();
+            theWriteDocument(aDocument);
+            theScreenplay.SaveDocument(aDocument, string.Format("{0}\\{1}\\Fallsammlung--{1}.xml", theUserRootDirectoryPath, aName));
+        }
+
         [Fact]
         public void ComposedTrainingIsSavedListedAndReopened()
         {
@@ -187,11 +199,7 @@ namespace TorneNex.SymeLix.Tests
             aTraining.AddSequence(Training.CreateScene("Sturz von der Leiter", "allgemein", "links", null));
             aTraining.AddSequence(Training.CreateScene("Sturz vom Fahrrad", "Radweg", "rechts", new[] { "Regen" }));
             aTraining.ToggleSequences(0, 1);
-            string aDirectoryPath = string.Format("{0}\\{1}", TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath, NameGenerator.GetName(aTraining.Title));
-            Directory.CreateDirectory(aDirectoryPath);
-            XDocument aDocument = aTraining.CreateDocument();
-            aTraining.WriteDocument(aDocument);
-            aTraining.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, NameGenerator.GetName(aTraining.Title)));
+            SaveAsTheTabDoes(aTraining, aTraining.WriteDocument, TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath);
             using (myFixture.LinkWindowsNames(@"Data-User\Trainings"))
                 try
                 {
@@ -226,11 +234,7 @@ namespace TorneNex.SymeLix.Tests
             anExercise.SetLocationSceneAttribute("DisplayTitle", "Radweg am See");
             anExercise.AddSequence(Exercise.CreateActor("Sturz vom Fahrrad", null, "links", null));
             anExercise.AddSequence(Exercise.CreateActor("Sturz bei der Radtour", new XElement("LocationPatient", new XElement("Message", "Ein Kind sitzt im Gras.")), "rechts", new[] { "Regen" }));
-            string aDirectoryPath = string.Format("{0}\\{1}", ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath, NameGenerator.GetName(anExercise.Title));
-            Directory.CreateDirectory(aDirectoryPath);
-            XDocument aDocument = anExercise.CreateDocument();
-            anExercise.WriteDocument(aDocument);
-            anExercise.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, NameGenerator.GetName(anExercise.Title)));
+            SaveAsTheTabDoes(anExercise, anExercise.WriteDocument, ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath);
             using (myFixture.LinkWindowsNames(@"Data-User\Übungen"))
                 try
                 {
