@@ -340,10 +340,12 @@ namespace TorneNex.SymeLix
 
         /// <summary>
         /// Saves the training or exercise with the fields' texts (empty ones left out) into its own
-        /// folder below the user root, both named after the title.
+        /// folder below the user root, both named after the title. The information file of an opened
+        /// one goes along, since its documents read it beside the saved file.
         /// </summary>
         private void SaveComposition(Screenplay theScreenplay, Action<XDocument> theWriteDocument, string theTitle, string theCreator, string theInformationFileName, string theUserRootDirectoryPath)
         {
+            string aInformationFilePath = theScreenplay.InformationFilePath;
             theScreenplay.Title = theTitle;
             theScreenplay.Creator = theCreator == "" ? null : theCreator;
             theScreenplay.InformationFileName = theInformationFileName == "" ? null : theInformationFileName;
@@ -353,6 +355,8 @@ namespace TorneNex.SymeLix
             XDocument aDocument = theScreenplay.CreateDocument();
             theWriteDocument(aDocument);
             theScreenplay.SaveDocument(aDocument, string.Format("{0}\\Fallsammlung--{1}.xml", aDirectoryPath, aName));
+            if (aInformationFilePath != null && theScreenplay.InformationFilePath != null && File.Exists(aInformationFilePath) && !File.Exists(theScreenplay.InformationFilePath))
+                File.Copy(aInformationFilePath, theScreenplay.InformationFilePath);
         }
 
         private void ShowSequenceDescription(XElement theSequenceDescription)
