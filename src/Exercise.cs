@@ -138,12 +138,13 @@ namespace TorneNex.SymeLix
 			tData.Add(new XElement("Section", new XAttribute("Title", "Stressfaktoren"), CreateStressFactorsDescription(theSequence)));
 			AddLocationPatient(tData, theSequence);
 
-			// The sequence is checked only when it is not applicable, so that an Errors element
-			// exists to be copied into the report section.
+			// A copy of the sequence is checked only when it is not applicable, so that an Errors element
+			// exists to be copied into the report section and the sequence itself stays unaltered.
 			if (Study.IsSequenceApplicable(theSequence) == false)
 			{
-				Study.CheckSequence(theSequence);
-				tData.Add(new XElement("Section", new XAttribute("Title", "Fehlerreport"), new XElement(theSequence.Element("Errors"))));
+				XElement tCheckedSequence = new XElement(theSequence);
+				Study.CheckSequence(tCheckedSequence);
+				tData.Add(new XElement("Section", new XAttribute("Title", "Fehlerreport"), new XElement(tCheckedSequence.Element("Errors"))));
 			}
 			return tData;
 		}

@@ -154,14 +154,15 @@ namespace TorneNex.SymeLix
         Screenplay.CreateStressFactorsDescription(theSequence)
         )
       );
-      // CheckSequence runs before the Errors element is read, since that element is then copied
+      // CheckSequence runs on a copy before its Errors element is read, since that element is then copied
       // into the error section; the copy keeps the sequence itself unaltered.
       if (!Study.IsSequenceApplicable(theSequence))
       {
-        Study.CheckSequence(theSequence);
+        XElement myCheckedSequence = new XElement(theSequence);
+        Study.CheckSequence(myCheckedSequence);
         mySequenceDescriptionElement.Add(new XElement("Section",
           new XAttribute("Title", "Fehlerreport"),
-            new XElement(theSequence.Element("Errors")
+            new XElement(myCheckedSequence.Element("Errors")
           )
         )
         );

@@ -199,6 +199,10 @@ namespace TorneNex.SymeLix.Tests
             aTraining.AddSequence(Training.CreateScene("Sturz von der Leiter", "allgemein", "links", null));
             aTraining.AddSequence(Training.CreateScene("Sturz vom Fahrrad", "Radweg", "rechts", new[] { "Regen" }));
             aTraining.ToggleSequences(0, 1);
+            // A faulty sequence, its description listed as the tab lists it, is saved as composed.
+            aTraining.AddSequence(Training.CreateScene("Sturz von der Leiter", "allgemein", "mitte", null));
+            XElement aFaultySequence = new XElement(aTraining.GetSequence(2));
+            Assert.Contains("'mitte'", aTraining.CreateSceneSequenceDescription(2).Value);
             SaveAsTheTabDoes(aTraining, aTraining.WriteDocument, TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath);
             using (myFixture.LinkWindowsNames(@"Data-User\Trainings"))
                 try
@@ -217,6 +221,7 @@ namespace TorneNex.SymeLix.Tests
                     XElement aDescription = XElement.Parse(DocumentTransformer.GetSequenceDescriptionXamlStringWriter(aReopened.CreateSceneSequenceDescription(0)).ToString());
                     Assert.Equal("Sequenz 1: Sturz vom Fahrrad", aDescription.Descendants(XamlEngine.WpfNamespace + "Span").First().Value);
                     Assert.Contains("Regen", aDescription.Value);
+                    Assert.True(XNode.DeepEquals(aFaultySequence, aReopened.GetSequence(2)));
                 }
                 finally
                 {
