@@ -134,6 +134,7 @@ namespace TorneNex.SymeLix
         private void myNewTrainingButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
             myTraining = myComposedTraining = new Training();
+            myTrainingTitleTextBox.Text = myTrainingCreatorTextBox.Text = myTrainingInformationFileNameTextBox.Text = "";
             ShowTrainingSequences(-1);
         }
 
@@ -180,14 +181,15 @@ namespace TorneNex.SymeLix
 
         /// <summary>
         /// Saved as TrainingsProvider reads the user trainings: Data-User\Trainings\&lt;Name&gt;\Fallsammlung--&lt;Name&gt;.xml,
-        /// the name made of the title; the Benutzer list then shows it, faulty or not.
+        /// the name made of the title (a title that makes no name is refused); the Benutzer list then shows it,
+        /// faulty or not, while the user data are switched on.
         /// </summary>
         private void mySaveTrainingButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
-            if (myTraining == null || myTrainingTitleTextBox.Text == "") return;
+            if (myTraining == null || NameGenerator.GetName(myTrainingTitleTextBox.Text) == "") return;
 
             SaveComposition(myTraining, myTraining.WriteDocument, myTrainingTitleTextBox.Text, myTrainingCreatorTextBox.Text, myTrainingInformationFileNameTextBox.Text, TrainingsProvider.Instance.UserTrainingsDataRootDirectoryPath);
-            TrainingsProvider.Instance.ReloadUserData();
+            if (TrainingsProvider.Instance.WithUserData) TrainingsProvider.Instance.ReloadUserData();
             ShowTrainingsLists();
         }
 
@@ -235,11 +237,14 @@ namespace TorneNex.SymeLix
 
         /// <summary>
         /// The scene of a new exercise is the location chosen in the Fallbeispiele tab, shown by the
-        /// Schauplatz title.
+        /// Schauplatz title: one of the study's own locations, which follow "allgemein" in that list.
         /// </summary>
         private void myNewExerciseButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
+            if (SelectedStudyTitle == null || SelectedLocationTitle == "allgemein") return;
+
             myExercise = myComposedExercise = new Exercise();
+            myExerciseTitleTextBox.Text = myExerciseCreatorTextBox.Text = myExerciseInformationFileNameTextBox.Text = "";
             myExercise.SetLocationSceneAttribute("Id", SelectedLocationTitle);
             myExercise.SetLocationSceneAttribute("DisplayTitle", myExerciseSceneTextBox.Text);
             ShowExerciseActors(-1);
@@ -295,10 +300,10 @@ namespace TorneNex.SymeLix
         /// </summary>
         private void mySaveExerciseButton_Click(object sender, RoutedEventArgs theEventArguments)
         {
-            if (myExercise == null || myExerciseTitleTextBox.Text == "") return;
+            if (myExercise == null || NameGenerator.GetName(myExerciseTitleTextBox.Text) == "") return;
 
             SaveComposition(myExercise, myExercise.WriteDocument, myExerciseTitleTextBox.Text, myExerciseCreatorTextBox.Text, myExerciseInformationFileNameTextBox.Text, ExercisesProvider.Instance.UserExercisesDataRootDirectoryPath);
-            ExercisesProvider.Instance.ReloadUserData();
+            if (ExercisesProvider.Instance.WithUserData) ExercisesProvider.Instance.ReloadUserData();
             ShowExercisesLists();
         }
 
