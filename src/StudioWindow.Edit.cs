@@ -19,13 +19,14 @@ namespace TorneNex.SymeLix
 
         /// <summary>
         /// The Inspect mode of the open form: "New" for a new record, "ChangeCopy" for a changed copy of
-        /// an opened one; both need a title and an ID not yet in use.
+        /// an opened one; both need a title and an ID not yet in use. A record of the user's own data opens
+        /// in "Change", so that it is saved again under its own title and replaces its file.
         /// </summary>
         private string myEditMode = null;
 
         private void myEditStudyComboBox_DropDownOpened(object sender, EventArgs theEventArguments)
         {
-            myEditStudyComboBox.ItemsSource = MedicalRecordProvider.Instance.StudyTitles.Select(aTitle => aTitle.Value).OrderBy(aTitle => aTitle).ToList();
+            myEditStudyComboBox.ItemsSource = MedicalRecordProvider.Instance.StudyTitles.Where(aTitle => !Regex.IsMatch(aTitle.Value, @"^Notfallart--.*[.]xml$")).Select(aTitle => aTitle.Value).OrderBy(aTitle => aTitle).ToList();
         }
 
         /// <summary>
@@ -50,7 +51,8 @@ namespace TorneNex.SymeLix
                 MessageBox.Show("Bitte wählen Sie ein Fallbeispiel aus der Liste.", "Fallbeispiel öffnen", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
-            ShowEditView(new StudyEditView(myEditStudyComboBox.SelectedItem as string), "ChangeCopy");
+            string aStudyTitle = myEditStudyComboBox.SelectedItem as string;
+            ShowEditView(new StudyEditView(aStudyTitle), MedicalRecordProvider.Instance.IsStudyUserDefined(aStudyTitle) ? "Change" : "ChangeCopy");
         }
 
         private void myNewEmergencyButton_Click(object sender, RoutedEventArgs theEventArguments)
@@ -65,7 +67,8 @@ namespace TorneNex.SymeLix
                 MessageBox.Show("Bitte wählen Sie eine Notfallart aus der Liste.", "Notfallart öffnen", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 return;
             }
-            ShowEditView(new EmergencyEditView(myEditEmergencyComboBox.SelectedItem as string), "ChangeCopy");
+            string anEmergencyTitle = myEditEmergencyComboBox.SelectedItem as string;
+            ShowEditView(new EmergencyEditView(anEmergencyTitle), MedicalRecordProvider.Instance.IsEmergencyTitle(anEmergencyTitle) && MedicalRecordProvider.Instance.IsEmergencyUserDefined(anEmergencyTitle) ? "Change" : "ChangeCopy");
         }
 
         private void ShowEditView(EditView theEditView, string theEditMode)
