@@ -288,8 +288,9 @@ namespace TorneNex.SymeLix
 
         /// <summary>
         /// A released product opens by the path its title item carries: an XPS book in the XPS
-        /// viewer (as the browser's "Ansicht" shows a document), a website's folder in the internet
-        /// browser, a PDF or ePUB book and a program collection's folder through the system.
+        /// viewer (as the browser's "Ansicht" shows a document), a PDF or ePUB book through the system,
+        /// whatever its title says, a website's folder in the internet browser and a program
+        /// collection's folder through the system.
         /// </summary>
         private void myReleasedProductsMenuItem_Click(object sender, RoutedEventArgs theEventArguments)
         {
@@ -302,7 +303,7 @@ namespace TorneNex.SymeLix
             {
                 new XpsViewer { Title = aTitleItem.Element("Title").Value, Document = new XpsDocument(aTitleItem.Element("XpsFilePath").Value, FileAccess.Read).GetFixedDocumentSequence(), ShowActivated = true }.Show();
             }
-            else if (aTitleItem.Element("Title").Value.Contains(" Website "))
+            else if (aTitleItem.Element("PdfFilePath") == null && aTitleItem.Element("EpubFilePath") == null && aTitleItem.Element("Title").Value.Contains(" Website "))
             {
                 // The HTML4 website has no start page, so the browser shows the website's folder.
                 InternetBrowser aInternetBrowser = new InternetBrowser();
