@@ -38,9 +38,10 @@ namespace TorneNex.SymeLix
         {
         ProtocolMajorAction( "- list scope '" + theScope + "' is set" );
         CreateProcedureItemsDocuments();
-        // Runs even if creating the lists failed, so it may copy a list file left from an earlier
-        // run.
-        SetProceduresDocuments( theScope );
+        // Skipped once creating the lists failed, so a list file left from an earlier run is never
+        // copied.
+        if ( !Controller.WorkerEventArguments.Cancel )
+          SetProceduresDocuments( theScope );
         
         // Marks the provider's cached procedure data as out of date, so its next use reads the
         // changed files again.

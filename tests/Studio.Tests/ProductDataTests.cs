@@ -215,6 +215,21 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void ACancelledProcedureListsRunLeavesTheDocumentsList()
+        {
+            KeepFiles(() =>
+            {
+                // A procedure without its title fails both lists; the list of an earlier run stays behind.
+                File.WriteAllText(mySuite.ApplicationPath(@"Data\Procedures\Procedures.xml"), "<Procedures><Procedure File='Test-Ohne-Titel' /></Procedures>");
+                File.WriteAllText(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDocuments.xml"), "<Procedures />");
+
+                Assert.False(new ProcedureTitlesDataFileCreator(SuiteFixture.CreateController(null, "Test")).Create("Developement"));
+
+                Assert.Equal("<Procedures />", File.ReadAllText(mySuite.ApplicationPath(@"Data\Procedures\ProceduresDocuments.xml")));
+            }, @"Data\Procedures\Procedures.xml", @"Data\Procedures\ProceduresDevelopement.xml", @"Data\Procedures\ProceduresRelease.xml", @"Data\Procedures\ProceduresDocuments.xml");
+        }
+
+        [Fact]
         public void TheProcedureListsRunRefreshesTheProcedureProvider()
         {
             Assert.DoesNotContain(ProcedureProvider.Instance.ProcedureTitles, aTitle => aTitle.Value == "Neu");
