@@ -44,9 +44,9 @@ namespace TorneNex.SymeLix.Tests
         public void TheShippedTreeHoldsTheTopicsOfEachTransformer()
         {
             Assert.Equal(@"XhtmlFilePath::Data\Documents\Text\Start.xhtml", GetUniformDocumentIdentifier("Studio", "Startseite"));
-            Assert.Equal(@"XhtmlFilePath::Data\Procedures\Text\Hlw.xhtml", GetUniformDocumentIdentifier("Erste Hilfe", "Herz-Lungen-Wiederbelebung"));
-            Assert.Equal("Stabile Seitenlage,Herz-Lungen-Wiederbelebung,Vitalfunktionen überwachen", string.Join(",", DocumentsTreeProvider.ScreenTree.SelectNodes("//Section[@DisplayTitle='Erste Hilfe']/Topic/@DisplayTitle").Cast<XmlNode>().Select(aTitle => aTitle.Value)));
-            Assert.Equal("NotApplicable", ((XmlElement)DocumentsTreeProvider.ScreenTree.SelectSingleNode("//Topic[@DisplayTitle='Herz-Lungen-Wiederbelebung']")).GetAttribute("IllustrationStatus"));
+            Assert.Equal(@"XhtmlFilePath::Data\Procedures\Text\Hlw.xhtml", GetUniformDocumentIdentifier("Erste Hilfe", "Praxisanleitung: Herz-Lungen-Wiederbelebung"));
+            Assert.Equal("Praxisanleitung: Stabile Seitenlage,Praxisanleitung: Herz-Lungen-Wiederbelebung,Praxisanleitung: Vitalfunktionen überwachen", string.Join(",", DocumentsTreeProvider.ScreenTree.SelectNodes("//Section[@DisplayTitle='Erste Hilfe']/Topic/@DisplayTitle").Cast<XmlNode>().Select(aTitle => aTitle.Value)));
+            Assert.Equal("NotApplicable", ((XmlElement)DocumentsTreeProvider.ScreenTree.SelectSingleNode("//Topic[@DisplayTitle='Praxisanleitung: Herz-Lungen-Wiederbelebung']")).GetAttribute("IllustrationStatus"));
             Assert.Equal("XhtmlFilePath::Procedure::Oberkörper hoch lagern", GetUniformDocumentIdentifier("Lagerungen", "Oberkörper hoch lagern"));
             Assert.Equal(@"XhtmlFilePath::Data\Equipment\Text\Sanitaetsrucksack.xhtml", GetUniformDocumentIdentifier("Ausrüstung", "Sanitätsrucksack"));
             Assert.Equal("SanTrainingIndex::Presentations.SectionTopics", GetUniformDocumentIdentifier("Übersichten", "Presentations.SectionTopics"));
@@ -71,7 +71,7 @@ namespace TorneNex.SymeLix.Tests
         {
             using (mySuite.LinkWindowsNames(@"Data\Procedures\Text\Hlw.xhtml"))
             {
-                XElement aDocument = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Erste Hilfe", "Herz-Lungen-Wiederbelebung"));
+                XElement aDocument = DocumentServer.GetDocument(GetUniformDocumentIdentifier("Erste Hilfe", "Praxisanleitung: Herz-Lungen-Wiederbelebung"));
 
                 Assert.Equal("Herz-Lungen-Wiederbelebung", GetTitle(aDocument));
                 Assert.Equal(new[]
