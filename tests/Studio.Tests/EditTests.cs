@@ -56,7 +56,7 @@ namespace TorneNex.SymeLix.Tests
                 new XElement("Mimen", new XElement("Mime", new XAttribute("Rolle", "Passant"), new XAttribute("Alter", "-"), new XAttribute("Geschlecht", "-"),
                     new XElement("Rolle", new XElement("Anweisung", new XAttribute("Titel", "ruft um Hilfe"))))),
                 new XElement("Kommentar", new XElement("Bemerkung", new XAttribute("Titel", "Hinweis"), "Text")),
-                new XElement("Historie", new XElement("Version", new XAttribute("Release", "0.1"), new XAttribute("Datum", "2026-01-01"))));
+                new XElement("Historie", new XElement("Version", new XAttribute("Release", "0.1"), new XAttribute("Autor", "Test"), new XAttribute("Datum", "2026-01-01"), new XAttribute("Bemerkung", "-"))));
         }
 
         private static string[] GetErrors(XElement theErrors)

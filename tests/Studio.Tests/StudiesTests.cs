@@ -105,6 +105,26 @@ namespace TorneNex.SymeLix.Tests
         }
 
         [Fact]
+        public void StudyListMarksAStudyWhoseVersionLacksItsRemark()
+        {
+            // The documents of a study read each Version's remark.
+            XElement aStudy = XElement.Load(mySuite.ApplicationPath(@"Data-Pool\Trainings\Grundlagen-Sanitaetsdienst\Fallbeispiel--Sturz-von-der-Leiter.xml"));
+            aStudy.Attribute("Name").Value = aStudy.Attribute("Titel").Value = "Ohne Bemerkung";
+            aStudy.Element("Historie").Element("Version").Attribute("Bemerkung").Remove();
+            string aFilePath = Path.Combine(mySuite.SuiteDirectoryPath, "Fallbeispiel--Ohne-Bemerkung.xml");
+            aStudy.Save(aFilePath);
+            MedicalRecordProvider.Instance.AddStudy(aFilePath, "User");
+            try
+            {
+                Assert.NotNull(StudyListProvider.TitleItems.Single(aTitleItem => aTitleItem.Element("Title").Value == "Ohne Bemerkung").Element("Error"));
+            }
+            finally
+            {
+                MedicalRecordProvider.Instance.RemoveStudy("Ohne Bemerkung");
+            }
+        }
+
+        [Fact]
         public void SwitchingTheUserDataOffDropsAUserStudy()
         {
             // A user case study; the Daten menu sets the switch of the three providers and reloads them.
