@@ -29,7 +29,7 @@ namespace TorneNex.SymeLix.Tests
         {
             XElement aContainer = XamlDocumentCreator.GetDocumentContainer();
 
-            XElement aRemark = aContainer.Element(Wpf + "FlowDocument.Resources").Elements(Wpf + "Style").Single(aStyle => aStyle.Attribute(XamlEngine.XNamespace + "Key").Value == "Remark");
+            XElement aRemark = aContainer.Element(Wpf + "FlowDocument.Resources").Elements(Wpf + "Style").Single(aStyle => (string)aStyle.Attribute(XamlEngine.XNamespace + "Key") == "Remark");
             Assert.Equal("Paragraph", aRemark.Attribute("TargetType").Value);
             Assert.Equal("{StaticResource Text}", aRemark.Attribute("BasedOn").Value);
             Assert.Empty(aContainer.Descendants(XName.Get("attribute", "http://www.w3.org/1999/XSL/Transform")));

@@ -7,6 +7,12 @@
 
   <xsl:template name="Styles">
     <FlowDocument.Resources>
+      <!-- Seiten- und Spaltenbreite wie ohne Format (Auto); das Popup einer Lagerungsmarke setzt sie auf seine Breite. -->
+      <Style>
+        <xsl:attribute name="TargetType">FlowDocument</xsl:attribute>
+        <Setter Property="PageWidth" Value="Auto" />
+        <Setter Property="ColumnWidth" Value="Auto" />
+      </Style>
       <Style x:Key="Text">
         <xsl:attribute name="TargetType">Paragraph</xsl:attribute>
         <Setter Property="FontSize" Value="14" />
