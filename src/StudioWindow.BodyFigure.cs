@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -37,7 +38,8 @@ namespace TorneNex.SymeLix
         /// On the 200 x 280 figure: the body (the region "allgemein") in the engine's grey, the
         /// picked regions and parts in the injury's area colour and the organs in its colour, each
         /// with its marker points as crosshairs; then the markers of the picked fractures (both
-        /// sides) and positions, which hover and click colour through their marker tag data.
+        /// sides) and positions, which hover and click colour through their marker tag data; a
+        /// click on a position marker also opens its popup.
         /// </summary>
         private void DrawBodyFigure()
         {
@@ -51,9 +53,28 @@ namespace TorneNex.SymeLix
             foreach (Rectangle aMarker in aEngine.GetFractureMarkerDrawings(myFracturesListBox.SelectedItems, null, true))
                 myBodyFigureCanvas.Children.Add(aMarker);
             foreach (Rectangle aMarker in aEngine.GetPositionMarkerDrawings(myPositionsListBox.SelectedItems, "Titles", QualificationProvider.Instance.DefaultQualificationId, true))
-                myBodyFigureCanvas.Children.Add(aMarker);
+                AddBodyFigurePositionMarker(aMarker);
             foreach (Rectangle aMarker in aEngine.GetPositionMarkerDrawings(myPositionDiagnosesListBox.SelectedItems, "Diagnoses", QualificationProvider.Instance.DefaultQualificationId, true))
-                myBodyFigureCanvas.Children.Add(aMarker);
+                AddBodyFigurePositionMarker(aMarker);
+        }
+
+        /// <summary>
+        /// The marker's popup gets the procedure of the position its ToolTip names, for the tab's
+        /// qualification, at scale 2 (403 x 560), so the text keeps a readable width.
+        /// </summary>
+        private void AddBodyFigurePositionMarker(Rectangle theMarker)
+        {
+            GarralioManPositionMarkerTagData aTagData = (GarralioManPositionMarkerTagData)theMarker.Tag;
+
+            aTagData.SetPopupDocument((string)theMarker.ToolTip, QualificationProvider.Instance.DefaultQualificationId, 2);
+            aTagData.MarkerPopup.PlacementTarget = theMarker;
+            theMarker.MouseLeftButtonUp += myBodyFigurePositionMarker_MouseLeftButtonUp;
+            myBodyFigureCanvas.Children.Add(theMarker);
+        }
+
+        private void myBodyFigurePositionMarker_MouseLeftButtonUp(object sender, MouseButtonEventArgs theEventArguments)
+        {
+            ((GarralioManPositionMarkerTagData)((Rectangle)sender).Tag).MarkerPopup.IsOpen = true;
         }
 
         private void AddBodyFigureDrawings(GarralioManXamlEngine theEngine, string theClass, IList theTitles, string theColor)
