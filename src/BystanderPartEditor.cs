@@ -28,7 +28,7 @@ namespace TorneNex.SymeLix
 
          // Duplicates are judged by attribute value, so two Mime elements with the same role give
          // one entry; the list is then sorted by that value.
-         var unique_items = from aPart in all_items.Distinct( new AttributeValueEqualityComparer() )
+         var unique_items = from aPart in all_items.Where( anItem => anItem != null ).Distinct( new AttributeValueEqualityComparer() )
                             orderby aPart.Value
                             select aPart;
          NumberOfSourceEnumerations = unique_items.Count();
