@@ -136,9 +136,11 @@ namespace TorneNex.SymeLix
             DataGridTemplate.SetColumn(theDataKeyTextBlock, 2);
             DataGridTemplate.SetRow(theDataKeyTextBlock, theRowIndex);
             theDataGrid.Children.Add(theDataKeyTextBlock);
-            DataGridTemplate.SetColumn(theEditPanel.Target, 3);
-            DataGridTemplate.SetRow(theEditPanel.Target, theRowIndex);
-            theDataGrid.Children.Add(theEditPanel.Target);
+            if (theEditPanel != null) {
+                DataGridTemplate.SetColumn(theEditPanel.Target, 3);
+                DataGridTemplate.SetRow(theEditPanel.Target, theRowIndex);
+                theDataGrid.Children.Add(theEditPanel.Target);
+            }
         }
 
         protected void AddDataGridDataRow(DataGridTemplate theDataGrid, int theRowIndex, string theDataKey, IEditPanel theEditPanel, TextBlock theDataValue) {
