@@ -25,7 +25,7 @@ namespace TorneNex.SymeLix
 
          // Repeated names collapse to one entry, so the list can be shorter than the emergency
          // count.
-         var unique_items = from aId in all_items.Distinct( new AttributeValueEqualityComparer() )
+         var unique_items = from aId in all_items.Where( aAttr => aAttr != null ).Distinct( new AttributeValueEqualityComparer() )
                             orderby aId.Value
                             select aId;
          NumberOfSourceEnumerations = unique_items.Count();
