@@ -48,6 +48,7 @@ namespace TorneNex.SymeLix
         /// </summary>
         string mySanExaminationFilePath = new FileInfo(@"Data\SanTraining\Examination\SanExamination.xml").FullName;
         string mySanExaminationDirectoryPath = new DirectoryInfo(@"Data\SanTraining\Examination").FullName;
+        string myLoadingDirectoryPath = null;
 
         #endregion
         #region public
@@ -89,6 +90,7 @@ namespace TorneNex.SymeLix
             {
                 // Metadata must load first: GetSpecification copies its skills and categories and
                 // looks up skill titles in it.
+                myLoadingDirectoryPath = theSanExaminationDirectoryPath;
                 GetMetaData(theSanExaminationFilePath);
                 GetSpecification(theSanExaminationDirectoryPath);
             }
@@ -215,7 +217,7 @@ namespace TorneNex.SymeLix
             {
                 // A category without a FileName attribute is always kept; one whose named file is
                 // missing is dropped.
-                if(aCategory.Attribute("FileName") != null && !File.Exists(string.Format(@"{0}\{1}", mySanExaminationDirectoryPath, aCategory.Attribute("FileName").Value))) { }
+                if(aCategory.Attribute("FileName") != null && !File.Exists(string.Format(@"{0}\{1}", myLoadingDirectoryPath, aCategory.Attribute("FileName").Value))) { }
                 else aCategorys.Add(new XElement(aCategory));
             }
             return aCategorys;
