@@ -172,9 +172,9 @@ namespace TorneNex.SymeLix
 
             foreach (XElement aElement in aEnumerable)
             {
-                // Coordinates are parsed as double under the current culture and truncated toward
+                // Coordinates are parsed as double under the invariant culture and truncated toward
                 // zero, so 3.9 becomes 3.
-                aList.Add(new System.Drawing.Point((int)double.Parse(aElement.Attribute("X").Value), (int)double.Parse(aElement.Attribute("Y").Value)));
+                aList.Add(new System.Drawing.Point((int)double.Parse(aElement.Attribute("X").Value, System.Globalization.CultureInfo.InvariantCulture), (int)double.Parse(aElement.Attribute("Y").Value, System.Globalization.CultureInfo.InvariantCulture)));
             }
             return aList;
         }

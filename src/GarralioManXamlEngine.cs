@@ -8,6 +8,7 @@ using System.Xml.XPath;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
@@ -717,8 +718,8 @@ namespace TorneNex.SymeLix
                                     (
                                     GetAnimatedFractureMarkerDrawing
                                             (
-                                            Double.Parse(myMarkerSpecification.Attribute("X").Value),
-                                            Double.Parse(myMarkerSpecification.Attribute("Y").Value),
+                                            Double.Parse(myMarkerSpecification.Attribute("X").Value, CultureInfo.InvariantCulture),
+                                            Double.Parse(myMarkerSpecification.Attribute("Y").Value, CultureInfo.InvariantCulture),
                                             GetFractureMarkerToolTip(myTitle, myMarkerSpecification)
                                             )
                                     );
@@ -729,8 +730,8 @@ namespace TorneNex.SymeLix
                                     (
                                     GetMarkerDrawing
                                             (
-                                            Double.Parse(myMarkerSpecification.Attribute("X").Value),
-                                            Double.Parse(myMarkerSpecification.Attribute("Y").Value)
+                                            Double.Parse(myMarkerSpecification.Attribute("X").Value, CultureInfo.InvariantCulture),
+                                            Double.Parse(myMarkerSpecification.Attribute("Y").Value, CultureInfo.InvariantCulture)
                                             )
                                     );
                                 }
@@ -776,8 +777,8 @@ namespace TorneNex.SymeLix
                                 (
                                 GetAnimatedPositionMarkerDrawing
                                         (
-                                        Double.Parse(myMarkerSpecification.Attribute("X").Value),
-                                        Double.Parse(myMarkerSpecification.Attribute("Y").Value),
+                                        Double.Parse(myMarkerSpecification.Attribute("X").Value, CultureInfo.InvariantCulture),
+                                        Double.Parse(myMarkerSpecification.Attribute("Y").Value, CultureInfo.InvariantCulture),
                                         myPosition.Attribute("Title").Value
                                         )
                                 );
@@ -788,8 +789,8 @@ namespace TorneNex.SymeLix
                                 (
                                 GetMarkerDrawing
                                         (
-                                        Double.Parse(myMarkerSpecification.Attribute("X").Value),
-                                        Double.Parse(myMarkerSpecification.Attribute("Y").Value)
+                                        Double.Parse(myMarkerSpecification.Attribute("X").Value, CultureInfo.InvariantCulture),
+                                        Double.Parse(myMarkerSpecification.Attribute("Y").Value, CultureInfo.InvariantCulture)
                                         )
                                 );
                             }
@@ -833,7 +834,7 @@ namespace TorneNex.SymeLix
 
                 foreach (XElement myMarkerSpecification in myFracture.Element("GarralioManMarkers").Elements("GarralioManMarker"))
                     {
-                    myMarkerPathData.Append(GetMarkerPath(Double.Parse(myMarkerSpecification.Attribute("X").Value),Double.Parse(myMarkerSpecification.Attribute("Y").Value)));
+                    myMarkerPathData.Append(GetMarkerPath(Double.Parse(myMarkerSpecification.Attribute("X").Value, CultureInfo.InvariantCulture),Double.Parse(myMarkerSpecification.Attribute("Y").Value, CultureInfo.InvariantCulture)));
                     }
 
                 return     new XElement
@@ -928,7 +929,7 @@ namespace TorneNex.SymeLix
         /// </summary>
         private string GetMarkerPath(double theX, double theY)
             {
-            return String.Format("M {0},{1} h{2} v{3} h-{2} Z ",
+            return String.Format(CultureInfo.InvariantCulture, "M {0},{1} h{2} v{3} h-{2} Z ",
                                     theX - myMarkerWidth /2,
                                     theY - myMarkerHeight/2,
                                     myMarkerWidth,
