@@ -168,7 +168,8 @@ namespace TorneNex.SymeLix
 
             for (int i = 0; i < myHyperlinkSetters.Count; i++)
                 {
-                myHyperlinkSetters[i].Parent.RemoveNodes();
+                if (myHyperlinkSetters[i].Parent != null)
+                    myHyperlinkSetters[i].Parent.RemoveNodes();
 				}
 			}
         }
