@@ -185,8 +185,9 @@ namespace TorneNex.SymeLix
             }
             catch (Exception e)
             {
-                // A failed size is only logged and the remaining sizes still run.
+                // A failed size is logged and passed on, so the remaining sizes do not run.
                 ProtocolNormalAction(string.Format("- create resized icon files with id '{0}' based on placeholder bitmap failed ({1})", theIconId, e.Message));
+                throw;
             }
             finally
             {

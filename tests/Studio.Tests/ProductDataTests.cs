@@ -284,6 +284,22 @@ namespace TorneNex.SymeLix.Tests
             {
                 File.Delete(aBrokenTemplate);
             }
+
+            // An icon size that can't be saved cancels the run the same way.
+            string aBlockedTemplate = SuitePath(@"Sf-Pictures\Icons\Templates\Applikation-Blockiert.png");
+            string aBlockedIcon = SuitePath(@"Sf-Images\Data\Icons\Images\Applikation-Blockiert--016x016.png");
+            DrawPng(aBlockedTemplate);
+            Directory.CreateDirectory(aBlockedIcon);
+            try
+            {
+                Assert.False(new ApplicationIconsCreator(SuiteFixture.CreateController(null, "Test")).Create());
+                Assert.Equal(aRegister, File.ReadAllText(mySuite.ApplicationPath(@"Data\Images\Icons.xml")));
+            }
+            finally
+            {
+                File.Delete(aBlockedTemplate);
+                Directory.Delete(aBlockedIcon);
+            }
         }
 
         [Fact]
