@@ -63,12 +63,12 @@ namespace TorneNex.SymeLix
         {
             get
             {
-                // Builds one empty Illustration element per source entry. Only the count carries
-                // over, not the titles or any content.
+                // Builds one Illustration element per source entry. Only the Title attribute
+                // carries over, not any other content.
                 XElement lElement = new XElement("Illustrations");
                 foreach (XElement lIllustration in myData.Elements("Illustration"))
                 {
-                    lElement.Add(new XElement("Illustration"));
+                    lElement.Add(new XElement("Illustration", lIllustration.Attribute("Title")));
                 }
                 return lElement;
             }
