@@ -6,6 +6,7 @@ namespace TorneNex.SymeLix
     using System.Windows.Controls;
     using System.Threading;
     using System.Linq;
+    using System.Runtime.ExceptionServices;
     using static TorneNex.SymeLix.ImageConverter;
 
 
@@ -24,20 +25,35 @@ namespace TorneNex.SymeLix
         {
             this.Xaml = theXaml;
             this.ImageFileInfo = theImageFileInfo;
-            // A missing width or height is taken from the root's Width/Height attributes, which
-            // must then exist and parse. A length is then always present, so passing a scale
-            // factor too makes GetStretchValue throw.
-            this.TargetWidth = !theTargetWidth.HasValue ? Double.Parse(this.Xaml.Attribute("Width").Value) : theTargetWidth;
-            this.TargetHeight = !theTargetHeight.HasValue ? Double.Parse(this.Xaml.Attribute("Height").Value) : theTargetHeight;
+            // Without a scale factor, a missing width or height is taken from the root's Width/Height
+            // attributes, which must then exist and parse. With a scale factor, missing lengths stay
+            // unset so GetStretchValue can use the scale factor.
+            this.TargetWidth = !theTargetWidth.HasValue && !theTargetScaleFactor.HasValue ? Double.Parse(this.Xaml.Attribute("Width").Value) : theTargetWidth;
+            this.TargetHeight = !theTargetHeight.HasValue && !theTargetScaleFactor.HasValue ? Double.Parse(this.Xaml.Attribute("Height").Value) : theTargetHeight;
             this.TargetFormat = theTargetFormat;
             this.TargetScaleFactor = theTargetScaleFactor;
 
-            Thread thread = new Thread(new ThreadStart(ConvertXamlToImage));
+            Exception workerException = null;
+            Thread thread = new Thread(new ThreadStart(() =>
+            {
+                try
+                {
+                    ConvertXamlToImage();
+                }
+                catch (Exception ex)
+                {
+                    workerException = ex;
+                }
+            }));
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            // Join blocks until the file is written. An exception on the worker thread is not
+            // Join blocks until the file is written. An exception on the worker thread is
             // passed back to this caller.
             thread.Join();
+            if (workerException != null)
+            {
+                ExceptionDispatchInfo.Capture(workerException).Throw();
+            }
         }
 
         private void ConvertXamlToImage()
