@@ -787,7 +787,7 @@ namespace TorneNex.SymeLix
                                 .Select(aBodyPart => new XElement("BodyPart",
                                                                     new XAttribute("Code", aBodyPart.Attribute("Code").Value),
                                                                     new XAttribute("Defect", aBodyPart.Attribute("Defect").Value),
-                                                                    aBodyPart.DescendantNodes()))
+                                                                    aBodyPart.Nodes()))
                                 .Distinct(new BodyPartElementEqualityComparer()));
         }
 
