@@ -2,6 +2,7 @@ using System;
 using System.Web.Hosting;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Text.RegularExpressions; // z. B. Regex()
 using System.Windows;
@@ -342,8 +343,8 @@ namespace TorneNex.SymeLix
        try
         {
          iTag = myLocations.Descendants("SceneImage").Where(aTag => aTag.Element("FileName").Value == theLocationPictureFileName).Single();
-         iX = Double.Parse(iTag.Element("Place").Attribute("X").Value);
-         iY = Double.Parse(iTag.Element("Place").Attribute("Y").Value);
+         iX = Double.Parse(iTag.Element("Place").Attribute("X").Value, CultureInfo.InvariantCulture);
+         iY = Double.Parse(iTag.Element("Place").Attribute("Y").Value, CultureInfo.InvariantCulture);
          iLocationPosition = new Point(iX, iY);
         }
        catch(Exception anError) { throw new GarbeLor(String.Format("Get Location picture position related to picture file name '{0}' failed.", theLocationPictureFileName), anError); }
