@@ -233,12 +233,12 @@ namespace TorneNex.SymeLix
 			if (theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement").Count() > 1)
 			{
 				theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement").Where(aStatement => aStatement.Value == "keine").Select(aStatement => aStatement).Remove();
-				foreach (var aStatement in theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement"))
-				{
-					// References are built after "keine" is removed, so the placeholder never gets
-					// one.
-					aStatement.Add(new XAttribute("Reference", string.Format("Location::{0}", aStatement.Value)));
-				}
+			}
+			foreach (var aStatement in theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement").Where(aLocation => aLocation.Value != "keine").ToList())
+			{
+				// References skip the "keine" placeholder, so the placeholder never gets
+				// one.
+				aStatement.Add(new XAttribute("Reference", string.Format("Location::{0}", aStatement.Value)));
 			}
 		}
 
