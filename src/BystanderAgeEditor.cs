@@ -21,7 +21,7 @@ namespace TorneNex.SymeLix
       NumberOfSourceItems = theAttributes.Count();
 
       // Ages are sorted as text, so for example "100" comes before "25".
-      theAttributes = theAttributes.Distinct(new AttributeValueEqualityComparer()).OrderBy(aAge => aAge.Value);
+      theAttributes = theAttributes.Where(aAge => aAge != null).Distinct(new AttributeValueEqualityComparer()).OrderBy(aAge => aAge.Value);
 
       NumberOfSourceEnumerations = theAttributes.Count();
 

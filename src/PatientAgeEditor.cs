@@ -27,7 +27,7 @@ namespace TorneNex.SymeLix
          NumberOfSourceItems = XAges.Count();
 
          // Ordering is by string, so "9" sorts after "10".
-         var sAges = from XAge in XAges.Distinct(new AttributeValueEqualityComparer())
+         var sAges = from XAge in XAges.Where(a => a != null).Distinct(new AttributeValueEqualityComparer())
                      orderby XAge.Value
                      select XAge.Value;
 
