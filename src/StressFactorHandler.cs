@@ -64,7 +64,7 @@ namespace TorneNex.SymeLix
             var aValue = myMedicalRecord.XPathEvaluate(theCondition.Value);
             if (aValue is bool)
                 return (bool)myMedicalRecord.XPathEvaluate(theCondition.Value);
-            else if (((IEnumerable)myMedicalRecord.XPathEvaluate(theCondition.Value)).Cast<XObject>().Any())
+            else if (aValue is IEnumerable && !(aValue is string) && ((IEnumerable)aValue).Cast<XObject>().Any())
                 return true;
 
             return false;
