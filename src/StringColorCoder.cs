@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Text.RegularExpressions;
@@ -19,7 +20,7 @@ namespace TorneNex.SymeLix
             if (!Regex.IsMatch(theText, thePattern))
                 return new Span(new Run(theText));
 
-            // Wrapping the pattern in a capture group makes Regex.Split keep each matched text as
+            // The text is split so that each matched text is kept as
             // its own part. Example: text "abcab" with pattern "b" gives "a","b","c","b","".
             return GetColoredText(theText, new Regex(string.Format("({0})", thePattern), RegexOptions.Compiled));
         }
@@ -28,7 +29,7 @@ namespace TorneNex.SymeLix
         {
             Span aSpan = new Span();
 
-            foreach (var aPart in theRegularExpression.Split(theText))
+            foreach (var aPart in SplitKeepingMatches(theRegularExpression, theText))
             {
                 Run aRun = new Run(aPart);
 
@@ -59,7 +60,7 @@ namespace TorneNex.SymeLix
 
         private static object[] GetColoredHtmlTagText(string theText, Regex theRegularExpression)
         {
-            var aParts = theRegularExpression.Split(theText);
+            var aParts = SplitKeepingMatches(theRegularExpression, theText);
             var aTextParts = new object[aParts.Length];
             for (int i = 0; i < aParts.Length; i++)
             {
@@ -95,7 +96,7 @@ namespace TorneNex.SymeLix
 
         private static object[] GetColoredXamlRunText(string theText, Regex theRegularExpression)
         {
-            var aParts = theRegularExpression.Split(theText);
+            var aParts = SplitKeepingMatches(theRegularExpression, theText);
             var aTextParts = new object[aParts.Length];
             for (int i = 0; i < aParts.Length; i++)
             {
@@ -107,6 +108,20 @@ namespace TorneNex.SymeLix
             }
 
             return aTextParts;
+        }
+
+        private static string[] SplitKeepingMatches(Regex theRegularExpression, string theText)
+        {
+            var aParts = new List<string>();
+            int aStart = 0;
+            foreach (Match aMatch in theRegularExpression.Matches(theText))
+            {
+                aParts.Add(theText.Substring(aStart, aMatch.Index - aStart));
+                aParts.Add(aMatch.Value);
+                aStart = aMatch.Index + aMatch.Length;
+            }
+            aParts.Add(theText.Substring(aStart));
+            return aParts.ToArray();
         }
     }
 }
