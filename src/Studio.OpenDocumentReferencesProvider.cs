@@ -95,7 +95,7 @@ namespace TorneNex.SymeLix
                 aReferences.Add(
                         new XElement("Reference",
                                 new XAttribute("href", aOpenReference.Attribute("href").Value),
-                                aOpenReference.Element(XhtmlDocumentProvider.XhtmlNamespace + "span").Value)
+                                (aOpenReference.Element(XhtmlDocumentProvider.XhtmlNamespace + "span") ?? aOpenReference).Value)
                     );
             }
 
