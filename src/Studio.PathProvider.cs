@@ -373,7 +373,7 @@ namespace TorneNex.SymeLix
             try
             {
                 if (HostingEnvironment.IsHosted)
-                    return @"...\Sf-Images";
+                    return @"..\Sf-Images";
                 return GetRootDirectoryPath("Images");
             }
             catch (Exception e)
