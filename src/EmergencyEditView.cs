@@ -509,6 +509,7 @@ namespace TorneNex.SymeLix {
         private XElement GetActorMakeUp(Grid theItem) {
             XElement result = new XElement("Darstellung");
             foreach(string statement in (theItem.Children[6] as TextBlock).Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None)) {
+                if(statement.Length < 2) continue;
                 result.Add(new XElement("Anweisung", new XAttribute("Titel", statement.Substring(2))));
             }
             return result;
@@ -519,6 +520,7 @@ namespace TorneNex.SymeLix {
         private XElement GetActorPart(Grid theItem) {
             XElement result = new XElement("Rolle");
             foreach(string statement in (theItem.Children[8] as TextBlock).Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None)) {
+                if(statement.Length < 2) continue;
                 result.Add(new XElement("Anweisung", new XAttribute("Titel", statement.Substring(2))));
             }
             return result;

@@ -480,6 +480,7 @@ namespace TorneNex.SymeLix
             {
                 // Each list line drops its two-character list prefix before it becomes an
                 // Anweisung Titel, which mirrors GetListTextValue on load.
+                if (aStatement.Length < 2) continue;
                 aMakeUp.Add(new XElement("Anweisung", new XAttribute("Titel", aStatement.Substring(2))));
             }
 
@@ -490,6 +491,7 @@ namespace TorneNex.SymeLix
             XElement aRole = new XElement("Rolle");
             foreach (string aStatement in (theItem.Children[10] as TextBlock).Text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None))
             {
+                if (aStatement.Length < 2) continue;
                 aRole.Add(new XElement("Anweisung", new XAttribute("Titel", aStatement.Substring(2))));
             }
 
