@@ -51,7 +51,7 @@ namespace TorneNex.SymeLix
 			try
 			{
 				// If the Type attribute or StoryBook is missing, the exception lands in the catch;
-				// when the item was never built, SetSequenceToError then gets null and throws.
+				// when the item was never built, an empty one is created there to be marked as error.
 				tTitleItem = new XElement("Sequence", new XAttribute(theSequence.Attribute("Type")));
 				tTitleItem.Add(new XElement("StoryBook", theSequence.Element("StoryBook").Value));
 				tTitleItem.Add(new XElement("DisplayTitle", string.Format("{0}", theSequence.Element("StoryBook").Value)));
@@ -60,6 +60,7 @@ namespace TorneNex.SymeLix
 			}
 			catch (Exception e)
 			{
+				if (tTitleItem == null) tTitleItem = new XElement("Sequence", new XAttribute("Type", string.Empty));
 				SetSequenceToError(tTitleItem, e.Message);
 				return tTitleItem;
 			}

@@ -52,7 +52,7 @@ namespace TorneNex.SymeLix
     #region helper methods...
     /// <summary>
     /// A sequence missing Type, StoryBook or Location is still listed, marked as error with the
-    /// exception message, unless the Type attribute itself is missing.
+    /// exception message.
     /// </summary>
     private XElement SetScene(XElement theSequence)
     {
@@ -68,8 +68,9 @@ namespace TorneNex.SymeLix
       }
       catch (Exception ex)
       {
-        // If the element could not even be created, myTitleItem is null here and this call throws
-        // NullReferenceException.
+        // If the element could not even be created, an empty item is created here so it can be
+        // marked as error.
+        if (myTitleItem == null) myTitleItem = new XElement("Sequence", new XAttribute("Type", String.Empty));
         SetSequenceToError(myTitleItem, ex.Message);
         return myTitleItem;
       }

@@ -123,6 +123,13 @@ namespace TorneNex.SymeLix.Tests
             anExercise.AddSequence(Exercise.CreateActor("Sturz bei der Radtour", null, "mitte", null));
             Assert.Contains("'mitte'", anExercise.CreateActorSequenceDescription(1).Elements("Section").Single(aSection => aSection.Attribute("Title").Value == "Fehlerreport").Value);
             Assert.Equal("Error", new ExerciseSequenceListProvider(anExercise).TitleItems.Last().Attribute("Type").Value);
+
+            // A sequence without its Type is listed as faulty too.
+            XElement anUntyped = new XElement("Sequence", new XElement("StoryBook", "Sturz von der Leiter"));
+            aTraining.Sequences = new[] { anUntyped };
+            anExercise.Sequences = new[] { anUntyped };
+            Assert.Equal("Error", new TrainingSequenceListProvider(aTraining).TitleItems.Single().Attribute("Type").Value);
+            Assert.Equal("Error", new ExerciseSequenceListProvider(anExercise).TitleItems.Single().Attribute("Type").Value);
         }
 
         [Fact]
