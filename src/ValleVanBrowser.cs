@@ -364,7 +364,7 @@ namespace TorneNex.SymeLix
             //
             ValleVanDocument myDocument = myDocumentServer.GetDocument(string.Format("XamlFilePath::Data\\Documents\\CoverPages\\CoverPage-{0}.xaml", theCoverPageId), null);
             myDocumentList.Add(myDocument);
-            Display(myDocumentHistory.Add(myDocument.Title, myDocumentList.FirstIndex));
+            Display(myDocumentHistory.Add(myDocument.Title, myDocumentList.LastIndex));
         }
 
         public void Navigate(string theUniformDocumentIdentifier)
