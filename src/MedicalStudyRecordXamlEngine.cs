@@ -1,11 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Printing;
-using static System.Net.Mime.MediaTypeNames;
-using System.Security;
-using static System.Collections.Specialized.BitVector32;
-using System.Collections.Specialized;
-
 namespace TorneNex.SymeLix
 {
     /// <summary>
