@@ -144,7 +144,7 @@ namespace TorneNex.SymeLix
       {
       // Ordering uses the default culture-sensitive string comparison of the code, and equal codes
       // keep their found order.
-      return (from aItem in theAcronyms orderby ((XElement)aItem).Element("AcronymCode").Value select aItem).ToList();
+      return (from aItem in theAcronyms orderby aItem.Element("AcronymCode").Value select aItem).ToList();
       }
     }
   }

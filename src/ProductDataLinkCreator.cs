@@ -78,7 +78,7 @@ namespace TorneNex.SymeLix
                 // before any edit, because EditLink removes attributes and the document must not
                 // change while it is being enumerated.
                 IList<XElement> links = (
-                    from XNode aNode in theXamlDocument.DescendantNodes()
+                    from aNode in theXamlDocument.DescendantNodes()
                     where aNode.NodeType == System.Xml.XmlNodeType.Element && (aNode as XElement).Attribute("Tag") != null && IsTagUsedToLink((aNode as XElement).Attribute("Tag"))
                     select aNode as XElement).ToList();
                 ProtocolMajorAction($"- {links.Count()}'D links to edit found");

@@ -116,7 +116,7 @@ namespace TorneNex.SymeLix
 
             // Every reference is expected to carry a Type attribute; one without it throws and
             // cancels the step.
-            return (from  System.Xml.Linq.XElement aItem in References where aItem.Attribute("Type").Value == theReferenceType select aItem).ToList();
+            return (from aItem in References where aItem.Attribute("Type").Value == theReferenceType select aItem).ToList();
         }
         private IList<System.Xml.Linq.XElement> NormalizeReferences(IList<System.Xml.Linq.XElement> theReferences)
         {
@@ -133,7 +133,7 @@ namespace TorneNex.SymeLix
                 // The list is sorted by display title so that the groups built next are added in
                 // title order.
                 normalizedReferences = (
-                    from System.Xml.Linq.XElement aItem in unNormalizedReferences
+                    from aItem in unNormalizedReferences
                     orderby aItem.Element("ReferenceDisplayTitle").Value
                     select aItem).ToList();
             }
@@ -188,7 +188,7 @@ namespace TorneNex.SymeLix
                     quotationsItem = new System.Xml.Linq.XElement("Quotations");
                     // Within one title, quotations are sorted by the title of the document they
                     // came from.
-                    foreach (System.Xml.Linq.XElement quotation in (from System.Xml.Linq.XElement aItem in theBundledReferences[referenceDisplayTitle]
+                    foreach (System.Xml.Linq.XElement quotation in (from aItem in theBundledReferences[referenceDisplayTitle]
                                                                     orderby aItem.Element("SourceTitle").Value
                                                                     select aItem))
                     {
