@@ -51,8 +51,7 @@ namespace TorneNex.SymeLix
 
     private IList<XElement> CollectAcronymTags()
       {
-      var result = default(IList<XElement>);
-      result = GetAcronymTagsFromProcedures();
+      var result = GetAcronymTagsFromProcedures();
       result = SortFoundAcronymTags(result);
       // The count is logged after sorting, which keeps every item, so it equals the number of tags
       // found.

@@ -41,8 +41,7 @@ namespace TorneNex.SymeLix
 
       ProtocolMajorAction(string.Format("- use release list file '{0}'", file.FullName));
       // A missing or malformed release list throws, which the caller turns into a cancel.
-      var result = XElement.Load(file.FullName);
-      return result;
+      return XElement.Load(file.FullName);
       }
 
     private string ComposeReleaseListFilePath(string theProductId)

@@ -27,15 +27,13 @@ namespace TorneNex.SymeLix
 
     public static CreatorProgressData GetSubtitleProgressData(string theTitle)
       {
-      var result = new CreatorProgressData(theTitle, "Black", "18", "Bold");
-      return result;
+      return new CreatorProgressData(theTitle, "Black", "18", "Bold");
       }
 
     public static CreatorProgressData GetTitleGapProgressData()
       {
       // An empty text line used as vertical spacing between titles.
-      var result = new CreatorProgressData("", "Black", "18", "Bold");
-      return result;
+      return new CreatorProgressData("", "Black", "18", "Bold");
       }
 
     public static CreatorProgressData GetCreationStartProgressData(string theMessage)

@@ -68,8 +68,7 @@ namespace TorneNex.SymeLix
 		}
 		private IList<string> GetXhtmlDocumentFilePaths()
 		{
-			IList<string> aDocumentFilePaths = null;
-			aDocumentFilePaths = Directory
+			IList<string> aDocumentFilePaths = Directory
 				.GetFiles(PathProvider.Instance.ApplicationRootDirectoryPath, "*.xhtml", SearchOption.AllDirectories)
 				.ToList();
 			// Single throws unless exactly one file ends with this name. If the cover page is
@@ -177,12 +176,10 @@ namespace TorneNex.SymeLix
 		}
 		private IList<XElement> GetSupplementDocuments(string theSupplementType)
 		{
-			IList<XElement> aDocuments = null;
 			XElement aSupplementXml = XElement.Load(PathProvider.Instance.ApplicationRootDirectoryPath + @"\Data\Supplements\" + theSupplementType + ".xml");
 			// Only direct children of the supplement root with the class-specific name, Entry or
 			// Note, are read. Nested entries are ignored.
-			aDocuments = aSupplementXml.Elements(GetSupplementDocumentClass(theSupplementType)).ToList();
-			return aDocuments;
+			return aSupplementXml.Elements(GetSupplementDocumentClass(theSupplementType)).ToList();
 		}
 		private void AddSupplementDocumentsToDocumentsImagesData(IList<XElement> theSupplementDocuments)
 		{
@@ -278,10 +275,8 @@ namespace TorneNex.SymeLix
 		}
 		private IList<XElement> GetMedicalCasesLocationsDocuments()
 		{
-			IList<XElement> aLocationsDocuments = null;
 			XElement aStudysXml = XElement.Load(PathProvider.Instance.ApplicationRootDirectoryPath + @"\Data\MedicalCases\Fallbeispiele.xml");
-			aLocationsDocuments = aStudysXml.Descendants("Notfallort").ToList();
-			return aLocationsDocuments;
+			return aStudysXml.Descendants("Notfallort").ToList();
 		}
 		private void AddMedicalCasesLocationsDocumentsToDocumentsImagesData(IList<XElement> theMedicalCasesLocationsDocuments)
 		{
@@ -363,11 +358,9 @@ namespace TorneNex.SymeLix
 		}
 		private IList<string> GetXsltCodeFilePaths()
 		{
-			IList<string> aXsltCodeFilePaths = null;
-			aXsltCodeFilePaths = Directory
+			return Directory
 				.GetFiles(PathProvider.Instance.ApplicationRootDirectoryPath + @"\Data\Xslt", "*.xslt", SearchOption.TopDirectoryOnly)
 				.ToList();
-			return aXsltCodeFilePaths;
 		}
 		private void AddXsltCodesToDocumentsImagesData(IList<string> theXsltCodeFilePaths)
 		{

@@ -31,9 +31,7 @@ namespace TorneNex.SymeLix
 				{
 					foreach (XElement tSequence in this.myExercise.Sequences)
 					{
-						XElement aSpeakerTitleItem = null;
-						aSpeakerTitleItem = SetActor(tSequence);
-						tTitleItems.Add(aSpeakerTitleItem);
+						tTitleItems.Add(SetActor(tSequence));
 					}
 				}
 				return tTitleItems;

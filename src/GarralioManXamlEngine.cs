@@ -510,9 +510,7 @@ namespace TorneNex.SymeLix
                             XElement theFigure
                             )
             {
-            XElement myGeometry = GetGeometry(theFigure);
-
-            return myGeometry;
+            return GetGeometry(theFigure);
             }
 
         /// <summary>

@@ -122,8 +122,7 @@ namespace TorneNex.SymeLix
             // collapsed.
             XElement lSpan = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "span", " ");
             XElement lParagraph = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "p", new XAttribute("class", "Absatz"), lSpan);
-            XElement lCell = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
-            return lCell;
+            return new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
         }
 
         private XElement CreateInfectionDataRow(XElement theInfection)
@@ -152,16 +151,14 @@ namespace TorneNex.SymeLix
             // double colon, so the name must match the entry name in the infection list.
             XElement lLink = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "a", new XAttribute("class", "UniformDocumentIdentifier"), new XAttribute("href", $"Information.List.Supplement-Infections::{theInfectionName}"), lSpan);
             XElement lParagraph = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "p", lLink);
-            XElement lCell = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
-            return lCell;
+            return new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
         }
 
         private XElement CreateInfectionPathogenCell(string thePathogen)
         {
             XElement lSpan = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "span", thePathogen);
             XElement lParagraph = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "p", lSpan);
-            XElement lCell = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
-            return lCell;
+            return new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
         }
 
         private XElement CreateInfectionPreprocessingCell(XElement theProtectiveAction)
@@ -207,8 +204,7 @@ namespace TorneNex.SymeLix
             // element throws.
             XElement lSpan = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "span", theCleanup.Element("Ambulance").Value);
             XElement lParagraph = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "p", lSpan);
-            XElement lCell = new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
-            return lCell;
+            return new XElement(XhtmlDocumentProvider.XhtmlNamespace + "td", lParagraph);
         }
 
         private void ReadSourceDocument()

@@ -47,8 +47,7 @@ namespace TorneNex.SymeLix
         {
             try
             {
-                Bitmap lBitmap = null;
-                lBitmap = new Bitmap(theTargetWidth, theTargetHeight);
+                Bitmap lBitmap = new Bitmap(theTargetWidth, theTargetHeight);
                 // The output is fixed at 96 DPI whatever the resolution of the source.
                 lBitmap.SetResolution(96, 96);
 

@@ -146,9 +146,7 @@ namespace TorneNex.SymeLix
         {
             Double width = theCanvas.Width * theCanvas.LayoutTransform.Value.M11;
             Double height = theCanvas.Height * theCanvas.LayoutTransform.Value.M22;
-            Size imageSize = new Size(width, height);
-
-            return imageSize;
+            return new Size(width, height);
         }
 
         private void RearrageCanvasToImageSize(Canvas theCanvas, Size theImageSize)

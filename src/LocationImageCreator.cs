@@ -71,9 +71,7 @@ namespace TorneNex.SymeLix
             // picture and plan heights.
             SetLocationBitmapParts();
             DrawingVisual aLocationComposition = ComposeLocationBitmap();
-            RenderTargetBitmap aLocationBitmap = RenderLocationBitmap(aLocationComposition);
-
-            return aLocationBitmap;
+            return RenderLocationBitmap(aLocationComposition);
         }
         private void SetLocationBitmapParts()
         {

@@ -37,15 +37,11 @@ namespace TorneNex.SymeLix
         /// </summary>
         public static XElement GetExerciseCallSheetsXamlXElement(Exercise theExercise, string theQualificationTitle)
         {
-            XElement aExerciseCallSheetsXamlXElement = GetCallSheetXamlXElement(new MedicalExerciseRecordFactory().GetExerciseCallSheetsData(theExercise, theQualificationTitle));
-
-            return aExerciseCallSheetsXamlXElement;
+            return GetCallSheetXamlXElement(new MedicalExerciseRecordFactory().GetExerciseCallSheetsData(theExercise, theQualificationTitle));
         }
         public static XElement GetExerciseProcessingsXamlXElement(Exercise theExercise, string theQualificationTitle)
         {
-            XElement aExerciseProcessingsXamlXElement = GetProcessingXamlXElement(new MedicalExerciseRecordFactory().GetExerciseProcessingsData(theExercise, theQualificationTitle));
-
-            return aExerciseProcessingsXamlXElement;
+            return GetProcessingXamlXElement(new MedicalExerciseRecordFactory().GetExerciseProcessingsData(theExercise, theQualificationTitle));
         }
 
 		#region Privates

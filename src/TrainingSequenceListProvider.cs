@@ -36,9 +36,7 @@ namespace TorneNex.SymeLix
         {
           foreach (XElement aSequence in myTraining.Sequences)
           {
-            XElement myTitleItem = null;
-              myTitleItem = SetScene(aSequence);
-              myTitleItems.Add(myTitleItem);
+            myTitleItems.Add(SetScene(aSequence));
           }
         }
         return myTitleItems;
