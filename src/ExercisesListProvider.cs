@@ -37,8 +37,7 @@ namespace TorneNex.SymeLix
 				{
 					SetTitleItemToTitleList(tTitleItems, tSheet);
 				}
-				IList<XElement> tData = tTitleItems;
-				return tData;
+				return tTitleItems;
 			}
 		}
 

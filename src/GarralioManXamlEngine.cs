@@ -905,16 +905,15 @@ namespace TorneNex.SymeLix
 
         /// <summary>
         /// Margin offsets the 10 x 10 square by half its size, so its centre sits on (theX, theY):
-        /// a marker at (50,80) gets a left and top margin of 45 and 75. The literal 10s must stay
-        /// equal to myMarkerWidth and myMarkerHeight, or the square is no longer centred.
+        /// a marker at (50,80) gets a left and top margin of 45 and 75.
         /// </summary>
         private Rectangle GetMarkerDrawing(double theX, double theY)
             {
             Rectangle myMarkerDrawing = new Rectangle();
 
             myMarkerDrawing.Margin    = new Thickness(theX - myMarkerWidth /2, theY -myMarkerHeight/2,0,0);
-            myMarkerDrawing.Width     = 10;
-            myMarkerDrawing.Height    = 10;
+            myMarkerDrawing.Width     = myMarkerWidth;
+            myMarkerDrawing.Height    = myMarkerHeight;
             myMarkerDrawing.Fill      = Brushes.Blue;
 
             return myMarkerDrawing;
