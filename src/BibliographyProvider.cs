@@ -72,10 +72,10 @@ namespace TorneNex.SymeLix
 
     public string GetTitle( string theIsbn )
     {
-      string aReference;
+      string aTitle;
       try
       {
-        aReference = myData.Elements( "Reference" ).
+        aTitle = myData.Elements( "Reference" ).
           Where( aItem => aItem.Attribute( "Isbn" ) != null &&  aItem.Attribute( "Isbn" ).Value == theIsbn ).
           Single().Attribute( "DisplayTitle" ).Value;
       }
@@ -86,7 +86,7 @@ namespace TorneNex.SymeLix
           anException );
       }
 
-      return aReference;
+      return aTitle;
     }
 
     private void LoadData()

@@ -20,8 +20,8 @@ namespace TorneNex.SymeLix
       public override void StartEditor()
       {
          // Counts every KoerperTeil element, duplicates included.
-         var all_items = from aField in MedicalRecordProvider.Instance.Emergencys.Descendants( "KoerperTeil" )
-                         select aField.Attribute( "Code" );
+         var all_items = from aBodyPart in MedicalRecordProvider.Instance.Emergencys.Descendants( "KoerperTeil" )
+                         select aBodyPart.Attribute( "Code" );
          NumberOfSourceItems = all_items.Count();
 
          // The titles keep the provider's order, with no sorting or deduplication here.

@@ -29,8 +29,8 @@ namespace TorneNex.SymeLix
          var unique_items = all_items.Distinct( new AttributeValueEqualityComparer() );
          NumberOfSourceEnumerations = unique_items.Count();
 
-         Source = ( from aPart in unique_items
-                    select aPart.Value ).ToArray();
+         Source = ( from aTitle in unique_items
+                    select aTitle.Value ).ToArray();
 
          SetEditor();
       }

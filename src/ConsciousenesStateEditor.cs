@@ -129,7 +129,7 @@ namespace TorneNex.SymeLix
 
             // Only the text values go to Source. The elements themselves are dropped once the
             // distinct, sorted order is fixed.
-            this.Source = _enumerations.Select(aAge => aAge.Value).ToArray();
+            this.Source = _enumerations.Select(aPupilla => aPupilla.Value).ToArray();
 
             SetEditor();
         }

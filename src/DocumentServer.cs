@@ -17,12 +17,12 @@ namespace TorneNex.SymeLix
             ValleVanDocument result;
 
             // This string is computed even when theFindPattern is empty and it goes unused.
-            string search = XmlDocumentXamlEngine.GetXElementXamlString(theXElement);
+            string xamlString = XmlDocumentXamlEngine.GetXElementXamlString(theXElement);
             // With no find pattern, a flow document is built directly. With a pattern, the XAML
             // string is parsed back into an XElement so the document can search and mark within
             // it.
             result = string.IsNullOrEmpty(theFindPattern) ? new ValleVanDocument(XmlDocumentXamlEngine.GetXElementFlowDocument(theXElement)) :
-                                                            new ValleVanDocument(XElement.Parse(search), theFindPattern);
+                                                            new ValleVanDocument(XElement.Parse(xamlString), theFindPattern);
             result.Title = GetTitle(theXElement);
             return result;
         }
@@ -49,9 +49,9 @@ namespace TorneNex.SymeLix
             // The identifier is expected to hold at least three dot-separated parts, as in
             // "Information.<a>.<b>". Parts 1 and 2 select the item and its style sheet. With fewer
             // parts the indexing throws IndexOutOfRangeException.
-            string[] temp = theUniformInformationIdentifier.Split(new string[] { "." }, StringSplitOptions.None);
-            return GetDocument("XmlData", InformationProvider.Instance.GetInformationItemDataById(temp[1], temp[2], theItemTitle),
-                                          InformationProvider.Instance.GetItemXsltFileInfoById(temp[1], temp[2]), theFindPattern);
+            string[] identifierParts = theUniformInformationIdentifier.Split(new string[] { "." }, StringSplitOptions.None);
+            return GetDocument("XmlData", InformationProvider.Instance.GetInformationItemDataById(identifierParts[1], identifierParts[2], theItemTitle),
+                                          InformationProvider.Instance.GetItemXsltFileInfoById(identifierParts[1], identifierParts[2]), theFindPattern);
         }
 
         /// <summary>
@@ -156,8 +156,8 @@ namespace TorneNex.SymeLix
                 string[] files = theSpecification.Split(new string[] { "|" }, StringSplitOptions.None);
                 if (files.Length != 3)
                     throw new ArgumentOutOfRangeException("theSpecification.", "Format is not '<XML Data Id>|<XSLT File Path>|<Uniform Topic Identifier>' -");
-                string search = DocumentTransformer.GetXmlDataXamlStringWriter(GetXmlData(files[0]), files[1]).ToString();
-                return XElement.Parse(search);
+                string xamlString = DocumentTransformer.GetXmlDataXamlStringWriter(GetXmlData(files[0]), files[1]).ToString();
+                return XElement.Parse(xamlString);
 
             }
             catch (Exception ex)
@@ -170,12 +170,12 @@ namespace TorneNex.SymeLix
         public static XElement GetInformationItemDocument(string theUniformInformationIdentifier, string theItemTitle)
         {
             // Same rule as the private overload: at least three dot-separated parts are needed, or
-            // temp[2] throws. Nothing here wraps the exception, but it is caught and wrapped by
+            // identifierParts[2] throws. Nothing here wraps the exception, but it is caught and wrapped by
             // the static GetDocument when called from there.
-            string[] temp = theUniformInformationIdentifier.Split(new string[] { "." }, StringSplitOptions.None);
-            string search = DocumentTransformer.GetXmlDataXamlStringWriter(InformationProvider.Instance.GetInformationItemDataById(temp[1], temp[2], theItemTitle),
-                                                        InformationProvider.Instance.GetItemXsltFileInfoById(temp[1], temp[2]).FullName).ToString();
-            return XElement.Parse(search);
+            string[] identifierParts = theUniformInformationIdentifier.Split(new string[] { "." }, StringSplitOptions.None);
+            string xamlString = DocumentTransformer.GetXmlDataXamlStringWriter(InformationProvider.Instance.GetInformationItemDataById(identifierParts[1], identifierParts[2], theItemTitle),
+                                                        InformationProvider.Instance.GetItemXsltFileInfoById(identifierParts[1], identifierParts[2]).FullName).ToString();
+            return XElement.Parse(xamlString);
         }
 
         public static XElement GetStudyScriptByTitleChainDocument(string theTitleChain)

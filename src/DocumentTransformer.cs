@@ -293,10 +293,10 @@ namespace TorneNex.SymeLix
     /// <summary>
     /// Renders its input through the stress factor stylesheet.
     /// </summary>
-    public static StringWriter GetStressFactorXamlStringWriter(XElement theLocationData)
+    public static StringWriter GetStressFactorXamlStringWriter(XElement theStressFactorData)
     {
       return DocumentTransformerFactory.TransformToWriter(
-             new StringReader(theLocationData.ToString()),
+             new StringReader(theStressFactorData.ToString()),
              PathProvider.Instance.ApplicationRootDirectoryPath +
              "\\Data\\Xslt\\StressFactor-Xaml.xslt",
              null,

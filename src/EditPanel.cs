@@ -132,34 +132,34 @@ namespace TorneNex.SymeLix
         /// </summary>
         public static TextBlock GetListItem(string theText)
         {
-            TextBlock list = new TextBlock(new Run(theText));
-            list.Background = Brushes.Transparent;
-            list.TextWrapping = TextWrapping.Wrap;
+            TextBlock listItem = new TextBlock(new Run(theText));
+            listItem.Background = Brushes.Transparent;
+            listItem.TextWrapping = TextWrapping.Wrap;
             
-            return list;             
+            return listItem;             
         }
 
         public static TextBlock GetColoredListItem(string theText, Regex theRegularExpression)
         {
-            TextBlock list = new TextBlock();
-            list.Background = Brushes.Transparent;
-            list.TextWrapping = TextWrapping.Wrap;
+            TextBlock listItem = new TextBlock();
+            listItem.Background = Brushes.Transparent;
+            listItem.TextWrapping = TextWrapping.Wrap;
             
             // Regex.Split drops the matched text unless the pattern captures it in a group, so
             // only captured matches come back as parts and get highlighted here.
             foreach (string subString in theRegularExpression.Split(theText))
             {
-                Run list2 = new Run(subString);
+                Run partRun = new Run(subString);
 
                 // Each part is tested on its own, so a part that merely contains a match is
                 // highlighted as a whole.
                 if (theRegularExpression.IsMatch(subString))
-                    list2.Background = new SolidColorBrush(Colors.YellowGreen);
+                    partRun.Background = new SolidColorBrush(Colors.YellowGreen);
 
-                list.Inlines.Add(list2);
+                listItem.Inlines.Add(partRun);
             }
 
-            return list;
+            return listItem;
         }
 
         #endregion
@@ -522,9 +522,9 @@ namespace TorneNex.SymeLix
                 if (myManipulationMultiItemListBox.SelectedItems.Count > 0)
                 {
                     int index = myManipulationMultiItemListBox.SelectedIndex;
-                    string emergencyTitle = ((myManipulationMultiItemListBox.SelectedItem as TextBlock).Inlines.FirstInline as Run).Text.Replace(" (EH)", "").Replace(" (San)", "").Replace(" (RD)", "");
+                    string medicalAid = ((myManipulationMultiItemListBox.SelectedItem as TextBlock).Inlines.FirstInline as Run).Text.Replace(" (EH)", "").Replace(" (San)", "").Replace(" (RD)", "");
 
-                    myManipulationMultiItemListBox.Items[index] = GetListItem(string.Format("{0} (San)", emergencyTitle));
+                    myManipulationMultiItemListBox.Items[index] = GetListItem(string.Format("{0} (San)", medicalAid));
 
                     myManipulationMultiItemListBox.SelectedIndex = -1;
                     myManipulationMultiItemListBox.SelectedIndex = index;
@@ -543,9 +543,9 @@ namespace TorneNex.SymeLix
                 if (myManipulationMultiItemListBox.SelectedItems.Count > 0)
                 {
                     int index = myManipulationMultiItemListBox.SelectedIndex;
-                    string emergencyTitle = ((myManipulationMultiItemListBox.SelectedItem as TextBlock).Inlines.FirstInline as Run).Text.Replace(" (EH)", "").Replace(" (San)", "").Replace(" (RD)", "");
+                    string medicalAid = ((myManipulationMultiItemListBox.SelectedItem as TextBlock).Inlines.FirstInline as Run).Text.Replace(" (EH)", "").Replace(" (San)", "").Replace(" (RD)", "");
 
-                    myManipulationMultiItemListBox.Items[index] = GetListItem(string.Format("{0} (RD)", emergencyTitle));
+                    myManipulationMultiItemListBox.Items[index] = GetListItem(string.Format("{0} (RD)", medicalAid));
 
                     myManipulationMultiItemListBox.SelectedIndex = -1;
                     myManipulationMultiItemListBox.SelectedIndex = index;
@@ -882,16 +882,16 @@ namespace TorneNex.SymeLix
 
         private TextBlock GetSelectionListItem(string theText)
         {
-            TextBlock list = new TextBlock(new Run(theText));
+            TextBlock listItem = new TextBlock(new Run(theText));
             // Tag keeps the full entry text; the click handlers copy the value from Tag, not from
             // the displayed Run.
-            list.Tag = theText;
-            list.LineHeight = 0.0034;
-            list.Margin = new Thickness(0, 0, 0, 2);
-            list.Background = Brushes.Transparent;
-            list.TextWrapping = TextWrapping.Wrap;
+            listItem.Tag = theText;
+            listItem.LineHeight = 0.0034;
+            listItem.Margin = new Thickness(0, 0, 0, 2);
+            listItem.Background = Brushes.Transparent;
+            listItem.TextWrapping = TextWrapping.Wrap;
 
-            return list;
+            return listItem;
         }
 
 

@@ -224,9 +224,9 @@ namespace TorneNex.SymeLix
             // This relies on the value element being added to the grid's Children directly after
             // its key, as both AddDataGridDataRow overloads do. The value is looked up by
             // position, not by grid row or column.
-            var theEditableDataKey = theParent.Children[theParent.Children.IndexOf(theSender as TextBlock) + 1] as TextBlock;
-            theEditableDataKey.Background = Application.Current.Resources["myEditorBackground"] as System.Windows.Media.Brush;
-            theEditableDataKey.Foreground = System.Windows.Media.Brushes.White;
+            var theDataValue = theParent.Children[theParent.Children.IndexOf(theSender as TextBlock) + 1] as TextBlock;
+            theDataValue.Background = Application.Current.Resources["myEditorBackground"] as System.Windows.Media.Brush;
+            theDataValue.Foreground = System.Windows.Media.Brushes.White;
             EditApplicationController.StartEditing(theSender as TextBlock);
         }
 

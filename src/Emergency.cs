@@ -163,7 +163,7 @@ namespace TorneNex.SymeLix
         /// checks whether an LINQ XML-Element 'Emergency' is valid.
         /// </summary>
         /// <seealso cref="Validate(System.Xml.Linq.XElement)"/>
-        public static Boolean IsValid(XElement theStudy)
+        public static Boolean IsValid(XElement theEmergency)
         {
             // The nullable flag stays null while no validation event fires; the handler only ever
             // sets it to false.
@@ -175,7 +175,7 @@ namespace TorneNex.SymeLix
                                     new XAttribute(
                                         "Version",
                                         DateTime.Now.ToString("yyyy-MM-dd")),
-                                        new XElement(theStudy))
+                                        new XElement(theEmergency))
                             });
             // Any event, including a warning, marks the scenario as invalid, so a scenario with
             // only warnings counts as not valid here while Validate still lists those warnings.
