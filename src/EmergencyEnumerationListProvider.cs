@@ -308,17 +308,17 @@ namespace TorneNex.SymeLix
         /// <summary>
         /// Übersetzung Organ ID -> Organ-Titel
         /// </summary>
-        /// <param name="theBodyPartId">Organ ID</param>
+        /// <param name="theOrganId">Organ ID</param>
         /// <returns>Organ-Titel</returns>
-        public string GetOrganTitle(string theBodyPartId)
+        public string GetOrganTitle(string theOrganId)
         {
             try
             {
-                // Same "%LR%" rule as for body parts, despite the parameter name: exactly one
-                // space, and the part after it is the title.
-                if (theBodyPartId.StartsWith("%LR%"))
+                // Same "%LR%" rule as for body parts: exactly one space, and the part after it is
+                // the title.
+                if (theOrganId.StartsWith("%LR%"))
                 {
-                    string[] aSplitted = theBodyPartId.Split(' ');
+                    string[] aSplitted = theOrganId.Split(' ');
 
                     if (aSplitted.Length == 2)
                     {
@@ -327,11 +327,11 @@ namespace TorneNex.SymeLix
 
                     throw new ArgumentOutOfRangeException();
                 }
-                return theBodyPartId;
+                return theOrganId;
             }
             catch (Exception anException)
             {
-                throw new GarbeLor(string.Format("Get Organ Title from ID '{0}' failed.", theBodyPartId), anException);
+                throw new GarbeLor(string.Format("Get Organ Title from ID '{0}' failed.", theOrganId), anException);
             }
         }
 

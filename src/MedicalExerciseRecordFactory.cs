@@ -150,7 +150,7 @@ namespace TorneNex.SymeLix
               "Drehbuch"));
             wExerciseSpecification.Add(new XElement("ExerciseQualification", theQualificationTitle));
             // The table of content is requested with the same code as the "ExerciseType"
-            // attribute. Both must stay "Script" for the coverage checks at lines 367 and 369.
+            // attribute. Both must stay "Script" for the coverage checks in SetExerciseSpecification1Coverage.
             wExerciseSpecification.Add(theExercise.GetTableOfContent("Script"));
             // Remarks are only added when an information file path is set.
             if (theExercise.InformationFilePath != null)
@@ -282,7 +282,8 @@ namespace TorneNex.SymeLix
 
             // The messages are added to the actor location while they still belong to
             // "LocationPatient". LINQ to XML copies an element that already has a parent. The
-            // removal at line 241 then drops the originals and leaves the copies on the location.
+            // removal in RemoveObsoleteInformation then drops the originals and leaves the copies on
+            // the location.
             foreach (XElement wMessage in theActorLocation.Element("LocationPatient").Elements("Message"))
             {
                 theActorLocation.Add(wMessage);
@@ -326,7 +327,7 @@ namespace TorneNex.SymeLix
                 RemoveNonPatientActors(theMedicalRecord);
                 // Unlike the call sheet variant, no scene is passed here. The rebuilt location
                 // holds only the patient part. The sequence specification still gets the scene Id
-                // at line 266.
+                // in UpdateSequenceSpecification.
                 RecreateLocationData(theMedicalRecord, null, thePatientLocation);
                 RecreateLocationImageFilePaths(theMedicalRecord, theExercise.FilesDirectoryPath);
 
@@ -654,8 +655,8 @@ namespace TorneNex.SymeLix
 
         private void SetExerciseActorsSummaryByPartsBystander(XElement theExerciseRecord, IList<SequenceActorsSummaryItem> theItems)
         {
-            // For scripts, bystanders were already removed at line 29. So this group only appears
-            // for records that keep them.
+            // For scripts, bystanders were already removed by RemoveNonPatientActors. So this group
+            // only appears for records that keep them.
             if (theItems.Where(aItem => aItem.Part == "Bystander").Any())
             {
                 theExerciseRecord.Element("ExerciseSummary").Element("ExerciseActors").Element("PartList").Add(
