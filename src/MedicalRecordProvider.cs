@@ -741,8 +741,7 @@ namespace TorneNex.SymeLix
       { 
        try
         {
-         XElement iLocationsData = null;
-         iLocationsData = XElement.Load(String.Format("{0}\\Data\\MedicalCases\\Notfallorte.xml", PathProvider.Instance.ApplicationRootDirectoryPath));
+         XElement iLocationsData = XElement.Load(String.Format("{0}\\Data\\MedicalCases\\Notfallorte.xml", PathProvider.Instance.ApplicationRootDirectoryPath));
          iLocationsData.Add(new XAttribute("IconsDirectoryPath", PathProvider.Instance.IconsDirectoryPath));
          if(!HostingEnvironment.IsHosted)
           {

@@ -28,11 +28,10 @@ namespace TorneNex.SymeLix
 						// A sequence without its own Laterality element falls back to the
 						// provider's default, so every script is built with some laterality.
 						string aLateralityCode = (aStudyScriptXElement.Element("Laterality") != null ? aStudyScriptXElement.Element("Laterality").Value : MedicalRecordProvider.Instance.DefaultLaterality);
-						string aQualificationTitle = theQualificationTitle;
 						// A missing StressFactors element gives an empty array rather than null,
 						// so GetStudyScriptData always receives an array.
 						string[] aStressFactors = (aStudyScriptXElement.Element("StressFactors") != null ? aStudyScriptXElement.Element("StressFactors").Elements("StressFactor").Select(aStressFactor => aStressFactor.Value).ToArray() : new string[] { });
-						aMedicalRecordsXElement.Add(GetStudyScriptData(aStoryBookCode, aLocationCode, aQualificationTitle, aLateralityCode, aStressFactors));
+						aMedicalRecordsXElement.Add(GetStudyScriptData(aStoryBookCode, aLocationCode, theQualificationTitle, aLateralityCode, aStressFactors));
 					}
 				}
 			}
@@ -84,9 +83,8 @@ namespace TorneNex.SymeLix
 						string aStoryBookCode = aStudyScriptXElement.Element("StoryBook").Value;
 						string aLocationCode = aStudyScriptXElement.Element("Location").Value;
 						string aLateralityCode = (aStudyScriptXElement.Element("Laterality") != null ? aStudyScriptXElement.Element("Laterality").Value : MedicalRecordProvider.Instance.DefaultLaterality);
-						string aQualificationTitle = theQualificationTitle;
 						string[] aStressFactors = (aStudyScriptXElement.Element("StressFactors") != null ? aStudyScriptXElement.Element("StressFactors").Elements("StressFactor").Select(aStressFactor => aStressFactor.Value).ToArray() : new string[] { });
-						XElement aStudyScriptDataXElement = GetStudyScriptData(aStoryBookCode, aLocationCode, aQualificationTitle, aLateralityCode, aStressFactors);
+						XElement aStudyScriptDataXElement = GetStudyScriptData(aStoryBookCode, aLocationCode, theQualificationTitle, aLateralityCode, aStressFactors);
 						// The call sheet data is derived from the full script data: it is first
 						// transformed and then has its location data rebuilt, in that order.
 						aStudyScriptDataXElement = TransformStudyScriptDataToCallSheetData(aStudyScriptDataXElement);
@@ -114,9 +112,8 @@ namespace TorneNex.SymeLix
 						string aStoryBookCode = aStudyScriptXElement.Element("StoryBook").Value;
 						string aLocationCode = aStudyScriptXElement.Element("Location").Value;
 						string aLateralityCode = (aStudyScriptXElement.Element("Laterality") != null ? aStudyScriptXElement.Element("Laterality").Value : MedicalRecordProvider.Instance.DefaultLaterality);
-						string aQualificationTitle = theQualificationTitle;
 						string[] aStressFactors = (aStudyScriptXElement.Element("StressFactors") != null ? aStudyScriptXElement.Element("StressFactors").Elements("StressFactor").Select(aStressFactor => aStressFactor.Value).ToArray() : new string[] { });
-						XElement aStudyScriptDataXElement = GetStudyScriptData(aStoryBookCode, aLocationCode, aQualificationTitle, aLateralityCode, aStressFactors);
+						XElement aStudyScriptDataXElement = GetStudyScriptData(aStoryBookCode, aLocationCode, theQualificationTitle, aLateralityCode, aStressFactors);
 						// Processings run the same pipeline as call sheets with a different
 						// transform, and ABCDE action data is added last, after the location data
 						// has been rebuilt.

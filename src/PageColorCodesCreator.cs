@@ -76,9 +76,7 @@ namespace TorneNex.SymeLix
         /// <returns></returns>
         private IList<XElement> CollectAndEditColorCodeTags()
         {
-            IList<XElement> colorCodeTags = null;
-
-            colorCodeTags = GetColorCodeTagsFromProcedures();
+            IList<XElement> colorCodeTags = GetColorCodeTagsFromProcedures();
 
             colorCodeTags = SortFoundColorCodeTags(colorCodeTags);
 

@@ -44,9 +44,7 @@ namespace TorneNex.SymeLix {
         }
 
         private IList<XElement> CollectScoreTags() {
-            IList<XElement> scoreTags = null;
-
-            scoreTags = this.GetScoreTagsFromProcedures();
+            IList<XElement> scoreTags = this.GetScoreTagsFromProcedures();
             scoreTags = this.SortFoundScoreTags(scoreTags);
 
             this.ProtocolMajorAction(string.Format("- {0}'D score tags found", scoreTags.Count.ToString()));

@@ -30,41 +30,35 @@ namespace TorneNex.SymeLix
         public static XElement GetTrainingCallSheetsXamlXElement(Training theTraining, string theQualificationTitle)
         {
             // Call sheets never get remarks, whatever the information file path.
-            var aTrainingCallSheetsData = GetCallSheetXamlXElement(new MedicalTrainingRecordFactory().GetTrainingCallSheetsData(theTraining, theQualificationTitle));
-            return aTrainingCallSheetsData;
+            return GetCallSheetXamlXElement(new MedicalTrainingRecordFactory().GetTrainingCallSheetsData(theTraining, theQualificationTitle));
         }
 
         public static XElement GetTrainingProcessingsXamlXElement(Training theTraining, string theQualificationTitle)
         {
             // Processings, like call sheets, are returned without remarks.
-            var aTrainingProcessingsData = GetProcessingXamlXElement(new MedicalTrainingRecordFactory().GetTrainingProcessingsData(theTraining, theQualificationTitle));
-            return aTrainingProcessingsData;
+            return GetProcessingXamlXElement(new MedicalTrainingRecordFactory().GetTrainingProcessingsData(theTraining, theQualificationTitle));
         }
 
         private static XElement GetTrainingScriptsXamlXElement(XElement theTrainingScriptsData)
         {
             // The transform writes text, so the result is parsed again; output that is not
             // well-formed XML throws here.
-            var aXamlXElement = XElement.Parse(DocumentTransformer.GetTrainingXamlStringWriter(theTrainingScriptsData).ToString());
-            return aXamlXElement;
+            return XElement.Parse(DocumentTransformer.GetTrainingXamlStringWriter(theTrainingScriptsData).ToString());
         }
 
         private static string GetTrainingScriptsXamlString(XElement theTrainingScriptsData)
         {
-            var aXamlString = DocumentTransformer.GetTrainingXamlStringWriter(theTrainingScriptsData).ToString();
-            return aXamlString;
+            return DocumentTransformer.GetTrainingXamlStringWriter(theTrainingScriptsData).ToString();
         }
 
         private static XElement GetTrainingDataPagesXamlXElement(XElement theTrainingDataPagesData)
         {
-            var aXamlXElement = XElement.Parse(DocumentTransformer.GetTrainingXamlStringWriter(theTrainingDataPagesData).ToString());
-            return aXamlXElement;
+            return XElement.Parse(DocumentTransformer.GetTrainingXamlStringWriter(theTrainingDataPagesData).ToString());
         }
 
         private static string GetTrainingDataPagesXamlString(XElement theTrainingDataPagesData)
         {
-            var aXamlString = DocumentTransformer.GetTrainingXamlStringWriter(theTrainingDataPagesData).ToString();
-            return aXamlString;
+            return DocumentTransformer.GetTrainingXamlStringWriter(theTrainingDataPagesData).ToString();
         }
     }
 }
