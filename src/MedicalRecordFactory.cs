@@ -873,11 +873,11 @@ namespace TorneNex.SymeLix
         /// </summary>
         private void SetPosioning(XElement thePatient, IEnumerable<XElement> theEmergencys)
         {
-            foreach (XAttribute vPositioning in theEmergencys.Elements("Befund").Elements("Erkrankungen").Attributes("Vergiftung").Distinct(new AttributeValueEqualityComparer()))
+            foreach (XAttribute vPoisoning in theEmergencys.Elements("Befund").Elements("Erkrankungen").Attributes("Vergiftung").Distinct(new AttributeValueEqualityComparer()))
             {
                 thePatient.Element("Supplements").Element("Remarks").Add(new XElement("Remark",
                                                                                         new XAttribute("Type", "Intoxication"),
-                                                                                        new XAttribute("Title", vPositioning.Value)));
+                                                                                        new XAttribute("Title", vPoisoning.Value)));
             }
         }
 
@@ -1074,8 +1074,8 @@ namespace TorneNex.SymeLix
         /// </summary>
         private XElement GetNormalizedPatientDiagnosticResultConsciousnessStateStatement(IList<string> theValues, string thePrefix, string thePostfix)
         {
-            string vVaulue = GetNormalizedPatientDiagnosticResultConsciousnessStateValue(theValues);
-            if (vVaulue == "-")
+            string vValue = GetNormalizedPatientDiagnosticResultConsciousnessStateValue(theValues);
+            if (vValue == "-")
                 return new XElement("Statement",
                                     new XAttribute("Prefix", thePrefix),
                                     new XAttribute("ValueDecoration", "Inconspicuous"),
@@ -1084,13 +1084,13 @@ namespace TorneNex.SymeLix
                 return new XElement("Statement",
                                     new XAttribute("Prefix", thePrefix),
                                     ((thePostfix == null) ? (null) : (new XAttribute("Postfix", thePostfix))),
-                                    vVaulue);
+                                    vValue);
         }
 
         private XElement GetNormalizedPatientDiagnosticResultConsciousnessPainStatement(IList<string> theValues, string thePrefix, string thePostfix)
         {
-            string vVaulue = GetNormalizedPatientDiagnosticResultConsciousnessPainValue(theValues);
-            if (vVaulue == "-")
+            string vValue = GetNormalizedPatientDiagnosticResultConsciousnessPainValue(theValues);
+            if (vValue == "-")
                 return new XElement("Statement",
                                     new XAttribute("Prefix", thePrefix),
                                     new XAttribute("ValueDecoration", "Inconspicuous"),
@@ -1099,13 +1099,13 @@ namespace TorneNex.SymeLix
                 return new XElement("Statement",
                                     new XAttribute("Prefix", thePrefix),
                                     ((thePostfix == null) ? (null) : (new XAttribute("Postfix", thePostfix))),
-                                    vVaulue);
+                                    vValue);
         }
 
         private XElement GetNormalizedPatientDiagnosticResultStatement(IList<string> theValues, string thePrefix, string thePostfix)
         {
-            string vVaulue = GetNormalizedValue(theValues);
-            if (vVaulue == "-")
+            string vValue = GetNormalizedValue(theValues);
+            if (vValue == "-")
                 return new XElement("Statement",
                                     new XAttribute("Prefix", thePrefix),
                                     new XAttribute("ValueDecoration", "Inconspicuous"),
@@ -1114,7 +1114,7 @@ namespace TorneNex.SymeLix
                 return new XElement("Statement",
                                     new XAttribute("Prefix", thePrefix),
                                     ((thePostfix == null) ? (null) : (new XAttribute("Postfix", thePostfix))),
-                                    vVaulue);
+                                    vValue);
         }
 
         #endregion
@@ -1271,7 +1271,7 @@ namespace TorneNex.SymeLix
                                                                                                     aStatement.Attribute("Titel").Value,
                                                                                                     (aStatement.Attribute("Survey") == null) ? null : new XAttribute(aStatement.Attribute("Survey")),
                                                                                                     (aStatement.Attribute("mSTaRT") == null) ? null : new XAttribute(aStatement.Attribute("mSTaRT")))));
-            GetNormalizedPatientRolePatientPosition(thePatient.Element("Acting").Element("Role"));
+            NormalizePatientRolePatientPosition(thePatient.Element("Acting").Element("Role"));
         }
 
         /// <summary>
@@ -1280,7 +1280,7 @@ namespace TorneNex.SymeLix
         /// is the collapsed status of those statements. If no posture statement exists, the result
         /// is still "steht" with no mSTaRT attribute.
         /// </summary>
-        private void GetNormalizedPatientRolePatientPosition(XElement thePatientRole)
+        private void NormalizePatientRolePatientPosition(XElement thePatientRole)
         {
             IEnumerable<XElement> vPatientPositionStatements = thePatientRole.Elements("Statement").Where(aStatement => aStatement.Value == "steht" || aStatement.Value == "sitzt" || aStatement.Value == "liegt");
             // Both lists are read before Remove below, because vPatientPositionStatements is a
@@ -1308,7 +1308,7 @@ namespace TorneNex.SymeLix
         /// <summary>
         /// Collapses several mSTaRT values into one. The order checked here is schwarz, blau-IV,
         /// rot-I, gelb-II, gruen-III, which differs from the order in
-        /// GetMstartStatusStatementWihtHighesProtoity: blau-IV outranks rot-I here but not there.
+        /// GetMstartStatusStatementWithHighestPriority: blau-IV outranks rot-I here but not there.
         /// An empty list gives null, so no attribute is added. If the list is non-empty but holds
         /// none of the five known values, the first entry is reported in the exception.
         /// </summary>
@@ -2406,7 +2406,7 @@ namespace TorneNex.SymeLix
             try
             {
                 XElement vMstartElement = new XElement("Mstart");
-                XElement vMStartStatusStatement = GetMstartStatusStatementWihtHighesProtoity(theActing);
+                XElement vMStartStatusStatement = GetMstartStatusStatementWithHighestPriority(theActing);
                 vMstartElement.Add(new XAttribute("Status", vMStartStatusStatement.Attribute("mSTaRT").Value));
                 if (vMStartStatusStatement.Attribute("mSTaRT").Value == "rot-I") vMstartElement.Value = GetReasonOfRedMstartStatus(vMStartStatusStatement);
                 return vMstartElement;
@@ -2423,7 +2423,7 @@ namespace TorneNex.SymeLix
         /// matching statement in document order wins, because each slot is overwritten. Any value
         /// outside these five is ignored. If no slot is filled, a MissingFieldException is thrown.
         /// </summary>
-        private XElement GetMstartStatusStatementWihtHighesProtoity(XElement theActing)
+        private XElement GetMstartStatusStatementWithHighestPriority(XElement theActing)
         {
             XElement[] vResult = new XElement[5];
             // ToList takes a snapshot, so the result does not depend on the tree changing while

@@ -420,7 +420,7 @@ namespace TorneNex.SymeLix
 
 		private IList<SequenceMaterialSummaryItem> GetTrainingMaterialSummaryByObjectsItems(XElement theTrainingRecord)
 		{
-			IList<SequenceMaterialSummaryItem> aMaterialSummaryByObjectsi = new List<SequenceMaterialSummaryItem>();
+			IList<SequenceMaterialSummaryItem> aMaterialSummaryByObjectsGroup = new List<SequenceMaterialSummaryItem>();
 			
 			int i = 0;
 			foreach (XElement aMedicalRecordXElement in theTrainingRecord.Element("MedicalRecords").Elements("MedicalRecord"))
@@ -434,7 +434,7 @@ namespace TorneNex.SymeLix
 							// only statements placed directly under an Equipment, Requisite or
 							// MakeUp element land in a listed group. Statements under any other
 							// parent are collected but never shown.
-							aMaterialSummaryByObjectsi.Add(new SequenceMaterialSummaryItem(aStatementXElement.Parent.Name.LocalName,
+							aMaterialSummaryByObjectsGroup.Add(new SequenceMaterialSummaryItem(aStatementXElement.Parent.Name.LocalName,
 								new XElement("Statement",
 									aStatementXElement.Attribute("Qualification"),
 									aStatementXElement.Attribute("Number"),
@@ -445,7 +445,7 @@ namespace TorneNex.SymeLix
 						}
 			}
 			
-			return aMaterialSummaryByObjectsi;
+			return aMaterialSummaryByObjectsGroup;
 		}
 
 		private void SetTrainingMaterialSummaryByMaterialGroupEquipment(XElement theTrainingRecord, IList<SequenceMaterialSummaryItem> theItems)

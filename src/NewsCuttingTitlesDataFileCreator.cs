@@ -29,8 +29,8 @@ namespace TorneNex.SymeLix
         {
             try
             {
-                var documents = this.GetNewsCuttingFilePathes();
-                var document = this.GetNewsCuttingItemsDocument(documents);
+                var filePathes = this.GetNewsCuttingFilePathes();
+                var document = this.GetNewsCuttingItemsDocument(filePathes);
                 this.SaveNewsCuttingItemsDocument(document);
             }
             catch (Exception exception)

@@ -373,11 +373,11 @@ namespace TorneNex.SymeLix
                 aSum = 0;
                 // Every sequence must carry InstructionMethod and TeachingUnits; one missing
                 // attribute or a non-integer value fails the whole sum, and no match gives 0.
-                foreach (var aMinutes in Instance.Sequences
+                foreach (var aTeachingUnits in Instance.Sequences
                     .Where(aItem => aItem.Attribute("InstructionMethod").Value == theInstructionMethod)
                     .Select(aItem => aItem.Attribute("TeachingUnits").Value))
                 {
-                    aSum += int.Parse(aMinutes);
+                    aSum += int.Parse(aTeachingUnits);
                 }
             }
             catch (Exception e)
@@ -393,11 +393,11 @@ namespace TorneNex.SymeLix
             try
             {
                 aSum = 0;
-                foreach (var aMinutes in Instance.Sequences
+                foreach (var aTeachingUnits in Instance.Sequences
                     .Where(aItem => aItem.Attribute("InstructionField").Value == theInstructionField)
                     .Select(aItem => aItem.Attribute("TeachingUnits").Value))
                 {
-                    aSum += int.Parse(aMinutes);
+                    aSum += int.Parse(aTeachingUnits);
                 }
             }
             catch (Exception e)
@@ -484,14 +484,14 @@ namespace TorneNex.SymeLix
                 aSum = 0;
                 // A sequence counts only when both its field and its method match, so the four
                 // method sums for one field add up to that field's total.
-                foreach (var aMinutes in Instance.Sequences
+                foreach (var aTeachingUnits in Instance.Sequences
                     .Where(
                         aItem => 
                             aItem.Attribute("InstructionField").Value == theInstructionFieldCode &&
                             aItem.Attribute("InstructionMethod").Value == theInstructionMethod)
                     .Select(aItem => aItem.Attribute("TeachingUnits").Value))
                 {
-                    aSum += int.Parse(aMinutes);
+                    aSum += int.Parse(aTeachingUnits);
                 }
             }
             catch (Exception e)
@@ -506,7 +506,7 @@ namespace TorneNex.SymeLix
         private IList<XElement> GetSequenceThemes(XElement theProgram, string theSequenceName)
         {
             return theProgram.Descendants("Theme")
-                .Where(aSequence => aSequence.Attribute("Sequence") != null && aSequence.Attribute("Sequence").Value == theSequenceName).ToList();
+                .Where(aTheme => aTheme.Attribute("Sequence") != null && aTheme.Attribute("Sequence").Value == theSequenceName).ToList();
         }
 
         private string GetSequenceTopicIndexTitle(string theSortId)

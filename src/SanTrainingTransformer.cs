@@ -160,10 +160,10 @@ namespace TorneNex.SymeLix {
 				// InstructionField and Title attributes, or the query throws. An unknown code
 				// yields an empty list.
 				XElement aProgram = new XElement( XhtmlDocumentProvider.XhtmlNamespace + "ul" );
-				foreach( XElement aItem2 in SanTrainingProvider.Instance.Sequences
+				foreach( XElement aSequence in SanTrainingProvider.Instance.Sequences
 					.Where( aItem => aItem.Attribute( "InstructionField" ).Value == theInstructionFieldCode )
 					.OrderBy( aItem => aItem.Attribute( "Title" ).Value ) ) {
-					aProgram.Add( CreateModuleListItem( aItem2 ) );
+					aProgram.Add( CreateModuleListItem( aSequence ) );
 				}
 				theReference.AddAfterSelf( aProgram );
 				return true;

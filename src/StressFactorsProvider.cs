@@ -53,19 +53,19 @@ namespace TorneNex.SymeLix
 
         public XElement GetStressFactor(string theStressFactorTitle)
         {
-            XElement aDataPageContent;
+            XElement aStressFactorElement;
 
             try
             {
                 // Single() also fails on duplicate titles, not only on missing ones.
-                aDataPageContent = myData.Elements("StressFactor").Where(aStressFactor => aStressFactor.Attribute("Title").Value == theStressFactorTitle).Single();
+                aStressFactorElement = myData.Elements("StressFactor").Where(aStressFactor => aStressFactor.Attribute("Title").Value == theStressFactorTitle).Single();
             }
             catch (Exception e)
             {
                 throw new GarbeLor(string.Format("Get stress factor by title '{0}' failed.", theStressFactorTitle), e);
             }
 
-            return aDataPageContent;
+            return aStressFactorElement;
         }
 
         /// <summary>

@@ -126,9 +126,9 @@ namespace TorneNex.SymeLix
         {
             var aTitles = new ObservableCollection<string>();
             // Reads Item elements and ignores the given type, sorting the titles by their text.
-            foreach (var aItem in myData.Elements("Item").OrderBy(aTitle => aTitle.Value).Select(aTitle => aTitle.Value))
+            foreach (var aTitle in myData.Elements("Item").OrderBy(aItem => aItem.Value).Select(aItem => aItem.Value))
             {
-                aTitles.Add(aItem);
+                aTitles.Add(aTitle);
             }
             return aTitles;
         }

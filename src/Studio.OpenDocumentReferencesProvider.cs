@@ -67,7 +67,7 @@ namespace TorneNex.SymeLix
                     );
                 // A null result adds nothing, so the OpenReferences element appears only when
                 // there are matches.
-                theDocumentData.Add(FillDocumentOpenReferences(aXhtmlDocument));
+                theDocumentData.Add(GetDocumentOpenReferences(aXhtmlDocument));
             }
             catch (Exception e)
             {
@@ -79,7 +79,7 @@ namespace TorneNex.SymeLix
         {
         }
 
-        private XElement FillDocumentOpenReferences(XElement theXhtmlDocument)
+        private XElement GetDocumentOpenReferences(XElement theXhtmlDocument)
         {
             // Open References
             IList<XElement> aOpenReferences = theXhtmlDocument.Descendants(XhtmlDocumentProvider.XhtmlNamespace + "a")
