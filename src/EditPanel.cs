@@ -145,9 +145,9 @@ namespace TorneNex.SymeLix
             listItem.Background = Brushes.Transparent;
             listItem.TextWrapping = TextWrapping.Wrap;
             
-            // Regex.Split drops the matched text unless the pattern captures it in a group, so
-            // only captured matches come back as parts and get highlighted here.
-            foreach (string subString in theRegularExpression.Split(theText))
+            // Each matched text comes back as a part of its own, however many groups the pattern
+            // holds, and gets highlighted here.
+            foreach (string subString in StringColorCoder.SplitKeepingMatches(theRegularExpression, theText))
             {
                 Run partRun = new Run(subString);
 

@@ -110,7 +110,7 @@ namespace TorneNex.SymeLix
             return aTextParts;
         }
 
-        private static string[] SplitKeepingMatches(Regex theRegularExpression, string theText)
+        internal static string[] SplitKeepingMatches(Regex theRegularExpression, string theText)
         {
             var aParts = new List<string>();
             int aStart = 0;
