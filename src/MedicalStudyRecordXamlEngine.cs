@@ -19,9 +19,8 @@ namespace TorneNex.SymeLix
             string[] theStressFactorsTitles
         )
         {
-            System.Xml.Linq.XElement aStudyScriptData = null;
             MedicalRecordFactory aMedicalRecordFactory = new MedicalRecordFactory();
-            aStudyScriptData = aMedicalRecordFactory.GetStudyScriptData(
+            System.Xml.Linq.XElement aStudyScriptData = aMedicalRecordFactory.GetStudyScriptData(
                 theStudyTitle,
                 theLocationTitle,
                 theQualificationTitle,
@@ -38,11 +37,10 @@ namespace TorneNex.SymeLix
             string theStudyTitle
             )
         {
-            System.Xml.Linq.XElement aStudyDataPageData = null;
             MedicalRecordFactory aMedicalRecordFactory = new MedicalRecordFactory();
             // The data page needs only the study title; location, qualification, laterality and
             // stress factors play no part in it.
-            aStudyDataPageData = aMedicalRecordFactory.GetStudyDataPageData(theStudyTitle);
+            System.Xml.Linq.XElement aStudyDataPageData = aMedicalRecordFactory.GetStudyDataPageData(theStudyTitle);
 
             return GetStudyDataPageXamlXElement(aStudyDataPageData);
         }
@@ -55,9 +53,8 @@ namespace TorneNex.SymeLix
             string[] theStressFactorsTitles
         )
         {
-            System.Xml.Linq.XElement aCallSheetData = null;
             MedicalRecordFactory aMedicalRecordFactory = new MedicalRecordFactory();
-            aCallSheetData = aMedicalRecordFactory.GetStudyScriptData(
+            System.Xml.Linq.XElement aCallSheetData = aMedicalRecordFactory.GetStudyScriptData(
                 theStudyTitle,
                 theLocationTitle,
                 theQualificationTitle,
@@ -81,9 +78,8 @@ namespace TorneNex.SymeLix
             string[] theStressFactorsTitles
         )
         {
-            System.Xml.Linq.XElement aProcessingData = null;
             MedicalRecordFactory aMedicalRecordFactory = new MedicalRecordFactory();
-            aProcessingData = aMedicalRecordFactory.GetStudyScriptData(
+            System.Xml.Linq.XElement aProcessingData = aMedicalRecordFactory.GetStudyScriptData(
                 theStudyTitle,
                 theLocationTitle,
                 theQualificationTitle,

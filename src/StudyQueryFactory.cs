@@ -13,10 +13,8 @@ namespace TorneNex.SymeLix
     {
         public static XElement GetFindings(string theQueryPattern, bool theDetailsFlag)
         {
-            XElement aFindings = null;
-
             // No and operation
-            aFindings = StudyQueryProvider.Instance.GetFindings(theQueryPattern.Replace('&', '|'));
+            XElement aFindings = StudyQueryProvider.Instance.GetFindings(theQueryPattern.Replace('&', '|'));
             // Drops hits whose title is no longer a known study.
             ValueFindings(aFindings);
 

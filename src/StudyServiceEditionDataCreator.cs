@@ -31,9 +31,7 @@ namespace TorneNex.SymeLix {
 
             // An unreadable or missing release list throws and is reported with its path, setting
             // Cancel.
-            var releaseList = XElement.Load(theReleaseListFilePath);
-
-            return releaseList;
+            return XElement.Load(theReleaseListFilePath);
             }
         }
     }

@@ -44,17 +44,15 @@ namespace TorneNex.SymeLix
         /// </summary>
         private static void CreateColumnsDefinition(Grid theGrid)
         {
-            ColumnDefinition aSkillTitleColumn = null;
-
-            aSkillTitleColumn = new ColumnDefinition();
-            aSkillTitleColumn.Width = new System.Windows.GridLength(10);
-            theGrid.ColumnDefinitions.Add(aSkillTitleColumn);
-            aSkillTitleColumn = new ColumnDefinition();
-            aSkillTitleColumn.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
-            theGrid.ColumnDefinitions.Add(aSkillTitleColumn);
-            aSkillTitleColumn = new ColumnDefinition();
-            aSkillTitleColumn.Width = new System.Windows.GridLength(60);
-            theGrid.ColumnDefinitions.Add(aSkillTitleColumn);
+            ColumnDefinition aColumn = new ColumnDefinition();
+            aColumn.Width = new System.Windows.GridLength(10);
+            theGrid.ColumnDefinitions.Add(aColumn);
+            aColumn = new ColumnDefinition();
+            aColumn.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Star);
+            theGrid.ColumnDefinitions.Add(aColumn);
+            aColumn = new ColumnDefinition();
+            aColumn.Width = new System.Windows.GridLength(60);
+            theGrid.ColumnDefinitions.Add(aColumn);
         }
 
         private static void CreateRows(string theQualification, Grid theGrid, SubjectViewManager theSubjectViewManager)

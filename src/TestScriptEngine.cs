@@ -18,9 +18,7 @@ namespace TorneNex.SymeLix
         /// </summary>
         public static XElement GetTestScriptData(object theTestScriptSpecification)
         {
-            XElement aTestScriptData;
-
-            aTestScriptData = XElement.Parse((theTestScriptSpecification as XmlElement).OuterXml);
+            XElement aTestScriptData = XElement.Parse((theTestScriptSpecification as XmlElement).OuterXml);
             FilterTestScriptData(aTestScriptData);
             ReformateTestScriptData(aTestScriptData);
             AddGradingKey(aTestScriptData);
@@ -58,9 +56,7 @@ namespace TorneNex.SymeLix
 
         private static void AddGradingKey(XElement theTestScriptData)
         {
-            XElement aGradingKeys;
-
-            aGradingKeys = new XElement("GradingKeys");
+            XElement aGradingKeys = new XElement("GradingKeys");
             foreach (XElement aSkill in theTestScriptData.Descendants("Skill"))
             {
                 XElement aGradingKey = new XElement("GradingKey");

@@ -18,8 +18,7 @@ namespace TorneNex.SymeLix
         {
             try
             {
-                XElement aDocument = null;
-                aDocument = LoadDocument(theDocumentFilePath);
+                XElement aDocument = LoadDocument(theDocumentFilePath);
                 // The path is stored on the root before the upgrade steps run, so they can read it
                 // from the document.
                 aDocument.Add(new XAttribute("data-filepath", theDocumentFilePath));

@@ -65,9 +65,7 @@ namespace TorneNex.SymeLix
                 // package as fixed pages.
                 anXpsSerializationManager.SaveAsXaml( ( ( IDocumentPaginatorSource )theFlowDocument ).DocumentPaginator );
 
-                IDocumentPaginatorSource aFixedDocumentSequence = anXpsDocument.GetFixedDocumentSequence();
-
-                return ( aFixedDocumentSequence );
+                return anXpsDocument.GetFixedDocumentSequence();
             }
             catch ( Exception theException )
             {
