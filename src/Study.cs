@@ -554,20 +554,20 @@ namespace TorneNex.SymeLix
         {
             if (theSequence.Element("StressFactors") != null)
             {
-                foreach (XElement aHelper in theSequence.Element("StressFactors").Elements("StressFactor"))
+                foreach (XElement aStressFactor in theSequence.Element("StressFactors").Elements("StressFactor"))
                 {
                     // "keine" marks the absence of stress factors and is accepted without a
                     // lookup.
-                    if (aHelper.Value == "keine")
+                    if (aStressFactor.Value == "keine")
                     {
                     }
-                    else if (!IsStressFactorTitleApplicable(aHelper.Value))
+                    else if (!IsStressFactorTitleApplicable(aStressFactor.Value))
                     {
                         SetSequenceToError
                         (
                             theSequence,
                             String.Format("Der Stressfaktor '{0}' ist falsch geschrieben oder steht nicht zur Verfügung.",
-                                          aHelper.Value)
+                                          aStressFactor.Value)
                         );
                     }
                 }
@@ -610,12 +610,12 @@ namespace TorneNex.SymeLix
             // StressFactors element counts as applicable.
             bool? aResult = null;
 
-            foreach (XElement aHelper in theStressFactors.Elements("StressFactor"))
+            foreach (XElement aStressFactor in theStressFactors.Elements("StressFactor"))
             {
-                if (aHelper.Value == "keine")
+                if (aStressFactor.Value == "keine")
                 {
                 }
-                else if (!IsStressFactorTitleApplicable(aHelper.Value)) aResult = false;
+                else if (!IsStressFactorTitleApplicable(aStressFactor.Value)) aResult = false;
             }
 
             return aResult == false ? false : true;
@@ -746,14 +746,14 @@ namespace TorneNex.SymeLix
             InspectBystanderPersonData(theStudy, theBystanderIndex, theErrors);
             InspectBystanderAgeData(theStudy, theBystanderIndex, theErrors);
             InspectBystanderSexData(theStudy, theBystanderIndex, theErrors);
-            InspectBystanderRoleData(theStudy, theBystanderIndex, theErrors);
             InspectBystanderMakeUpData(theStudy, theBystanderIndex, theErrors);
+            InspectBystanderRoleData(theStudy, theBystanderIndex, theErrors);
         }
 
         private static void InspectBystanderPersonData(XElement theStudy, int theBystanderIndex, XElement theErrors)
         {
             // Rolle here is the attribute; the Rolle element is checked separately in
-            // InspectBystanderMakeUpData.
+            // InspectBystanderRoleData.
             if (theStudy.Descendants("Mime").ElementAt(theBystanderIndex).Attribute("Rolle") == null)
             {
                 theErrors.Add(new XElement("Error", String.Format("Person des {0}. Mimen fehlt. Bitte Person definieren oder Mimen löschen.", theBystanderIndex + 1)));
@@ -788,7 +788,7 @@ namespace TorneNex.SymeLix
             }
         }
 
-        private static void InspectBystanderRoleData(XElement theStudy, int theBystanderIndex, XElement theErrors)
+        private static void InspectBystanderMakeUpData(XElement theStudy, int theBystanderIndex, XElement theErrors)
         {
             // A mime without Darstellung is allowed; only a Darstellung that exists must hold at
             // least one Anweisung, and each Anweisung must carry a Titel.
@@ -806,7 +806,7 @@ namespace TorneNex.SymeLix
             }
         }
 
-        private static void InspectBystanderMakeUpData(XElement theStudy, int theBystanderIndex, XElement theErrors)
+        private static void InspectBystanderRoleData(XElement theStudy, int theBystanderIndex, XElement theErrors)
         {
             // Unlike Darstellung, the Rolle element is required; a mime without it is always
             // reported.

@@ -281,9 +281,9 @@ namespace TorneNex.SymeLix
             try
             {
                 aResult =
-                (from aParasite in myInfections.Elements(XName.Get("Infection"))
-                 where aParasite.Element("Name").Value == theTitle
-                 select aParasite).
+                (from aInfection in myInfections.Elements(XName.Get("Infection"))
+                 where aInfection.Element("Name").Value == theTitle
+                 select aInfection).
                  Single();
             }
             catch (Exception aException)

@@ -51,7 +51,7 @@ namespace TorneNex.SymeLix
             // This runs after item removal, so categories left with no direct TestItem children
             // disappear; skills that end up empty are removed next.
             theTestScriptData.Descendants("Category").Where(aCategory => aCategory.Elements("TestItem").Count() == 0).Remove();
-            theTestScriptData.Descendants("Skill").Where(aCategory => aCategory.Elements("Category").Count() == 0).Remove();
+            theTestScriptData.Descendants("Skill").Where(aSkill => aSkill.Elements("Category").Count() == 0).Remove();
         }
 
         private static void AddGradingKey(XElement theTestScriptData)

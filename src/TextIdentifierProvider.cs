@@ -120,10 +120,10 @@ namespace TorneNex.SymeLix
             return null;
         }
 
-        public string GetUniformDocumentIdentifierByTitle(string theDisplayTitle)
+        public string GetUniformDocumentIdentifierByTitle(string theTitle)
         {
             IList<XElement> aElementList = myData.Elements().Where(aElement => (aElement.Attribute("Title") != null) &&
-                                                                                (aElement.Attribute("Title").Value == theDisplayTitle)).ToList();
+                                                                                (aElement.Attribute("Title").Value == theTitle)).ToList();
             if (aElementList.Count == 1) return aElementList[0].Attribute("UniformDocumentIdentifier").Value;
             return null;
         }
@@ -148,9 +148,9 @@ namespace TorneNex.SymeLix
             string aUniformArtefactIdentifier;
             // An unknown identifier gets a new random artefact identifier. The new identifier is
             // not stored, so repeated calls return different values.
-            bool aBool = myDictionary.TryGetValue(theUniformDocumentIdentifier, out aUniformArtefactIdentifier);
+            bool aFound = myDictionary.TryGetValue(theUniformDocumentIdentifier, out aUniformArtefactIdentifier);
 
-            if (aBool) return aUniformArtefactIdentifier;
+            if (aFound) return aUniformArtefactIdentifier;
             else return CreateUniformArtefactIdentifier(theDocumentLevel);
         }
 

@@ -143,27 +143,27 @@ namespace TorneNex.SymeLix
       {
         // A Creator element overrides the origin-specific default author text; the second half
         // always names the full data file path.
-        string myV1 = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "Archiv definiertes Training";
-        string myV2 = string.Format("aus Archivdatei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
-        return string.Format("{0} ({1})", myV1, myV2);
+        string myAuthorText = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "Archiv definiertes Training";
+        string mySourceFileText = string.Format("aus Archivdatei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
+        return string.Format("{0} ({1})", myAuthorText, mySourceFileText);
       }
       else if (theTraining.Attribute("Origin").Value == "Pool")
       {
-        string myV1 = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "Pool definiertes Training";
-        string myV2 = string.Format("aus Pooldatei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
-        return string.Format("{0} ({1})", myV1, myV2);
+        string myAuthorText = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "Pool definiertes Training";
+        string mySourceFileText = string.Format("aus Pooldatei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
+        return string.Format("{0} ({1})", myAuthorText, mySourceFileText);
       }
       else if (theTraining.Attribute("Origin").Value == "User")
       {
-        string myV1 = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "User definiertes Training";
-        string myV2 = string.Format("aus Userdatei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
-        return string.Format("{0} ({1})", myV1, myV2);
+        string myAuthorText = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "User definiertes Training";
+        string mySourceFileText = string.Format("aus Userdatei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
+        return string.Format("{0} ({1})", myAuthorText, mySourceFileText);
       }
       else if (theTraining.Attribute("Origin").Value == "File")
       {
-        string myV1 = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "Extern definiertes Training";
-        string myV2 = string.Format("aus externer Datei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
-        return string.Format("{0} ({1})", myV1, myV2);
+        string myAuthorText = theTraining.Element("Creator") != null ? string.Format("von '{0}' definiertes Training", theTraining.Element("Creator").Value) : "Extern definiertes Training";
+        string mySourceFileText = string.Format("aus externer Datei '{0}' geladen", new System.IO.FileInfo(theTraining.Attribute("DataFilePath").Value).FullName);
+        return string.Format("{0} ({1})", myAuthorText, mySourceFileText);
       }
       // Reached only when Origin is none of the four known values.
       return "Training unbekannter Herkunft";

@@ -134,8 +134,8 @@ namespace TorneNex.SymeLix
     {
       // Only Spans below the first top-level Section are marked; a missing Section throws on the
       // null result.
-      IList<XElement> aRunXElements = theXamlXElement.Element(XamlEngine.WpfNamespace + "Section").Descendants(XamlEngine.WpfNamespace + "Span").ToList();
-      foreach (XElement aXElement in aRunXElements)
+      IList<XElement> aSpanXElements = theXamlXElement.Element(XamlEngine.WpfNamespace + "Section").Descendants(XamlEngine.WpfNamespace + "Span").ToList();
+      foreach (XElement aXElement in aSpanXElements)
       {
         // Spans without any child nodes have no text to mark and would make Single throw.
         if (aXElement.DescendantNodes().Count() == 0)
@@ -231,9 +231,9 @@ namespace TorneNex.SymeLix
           {
             Image aImage = (Image)((InlineUIContainer)theTextElement).Child;
             // Images whose Tag is not a string or lacks the prefix keep their markup source.
-            bool aIsImage = aImage.Tag is string && (aImage.Tag as string).StartsWith("LocationImage::");
+            bool aIsLocationImage = aImage.Tag is string && (aImage.Tag as string).StartsWith("LocationImage::");
 
-            if (aIsImage)
+            if (aIsLocationImage)
             {
               CreateLocationBitmap(aImage);
             }

@@ -30,9 +30,9 @@ namespace TorneNex.SymeLix
             // The template path is resolved against the current working directory, and the
             // template needs exactly one span with id MissingDocumentPath.
             XElement aNonConformingDocument = XhtmlDocumentProvider.LoadDocument((new FileInfo(@"Data\Documents\NonConformityHandling\FileOrDirectoryNotFound.xhtml")).FullName);
-            (from aSapn in aNonConformingDocument.Descendants(XhtmlDocumentProvider.XhtmlNamespace + "span")
-                where aSapn.Attribute("id") != null && aSapn.Attribute("id").Value == "MissingDocumentPath"
-                select aSapn).Single().Value = theMissingDocumentPath;
+            (from aSpan in aNonConformingDocument.Descendants(XhtmlDocumentProvider.XhtmlNamespace + "span")
+                where aSpan.Attribute("id") != null && aSpan.Attribute("id").Value == "MissingDocumentPath"
+                select aSpan).Single().Value = theMissingDocumentPath;
             return aNonConformingDocument;
         }
     }
