@@ -231,10 +231,9 @@ namespace TorneNex.SymeLix
 			{
 				theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement").Where(aStatement => aStatement.Value == "keine").Select(aStatement => aStatement).Remove();
 			}
-			foreach (var aStatement in theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement").Where(aLocation => aLocation.Value != "keine").ToList())
+			foreach (var aStatement in theTrainingRecord.Element("TrainingSummary").Element("TrainingCoverage").Element("Specification1Coverage").Element("Locations").Elements("Statement").Where(aLocation => aLocation.Value != "keine"))
 			{
-				// References skip the "keine" placeholder, so the placeholder never gets
-				// one.
+				// References skip the "keine" placeholder, so the placeholder never gets one.
 				aStatement.Add(new XAttribute("Reference", string.Format("Location::{0}", aStatement.Value)));
 			}
 		}

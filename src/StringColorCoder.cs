@@ -20,8 +20,8 @@ namespace TorneNex.SymeLix
             if (!Regex.IsMatch(theText, thePattern))
                 return new Span(new Run(theText));
 
-            // The text is split so that each matched text is kept as
-            // its own part. Example: text "abcab" with pattern "b" gives "a","b","c","b","".
+            // The text is split so that each matched text is kept as its own part. Example: text
+            // "abcab" with pattern "b" gives "a","b","c","b","".
             return GetColoredText(theText, new Regex(string.Format("({0})", thePattern), RegexOptions.Compiled));
         }
 
